@@ -1,0 +1,9 @@
+namespace DRAVEVIO.PCM.COUGAR.DRDispatcher
+{
+    public enum DataFileType
+    {
+        BinaryFile,
+        ASCIIFile,
+        Unknown
+    }
+}
