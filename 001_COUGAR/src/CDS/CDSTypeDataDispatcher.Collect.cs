@@ -11,7 +11,6 @@ using System.Resources;
 using System.Xml;
 using PCM =  DRAVEVIO.PCM;
 using DRAVEVIO.PCM.COUGAR.ObjectTypes;
-using DRAVEVIO.PCM.ProjectDataServer.InterfaceManager;
 
 namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
 {

@@ -9,10 +9,6 @@ using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using System.IO;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDS.CDSInterfaces;
-using DRAVEVIO.PCM.FileHandling;
-using DRAVEVIO.REF2PS.PCMRemote.IEDSymbols;
-using DRAVEVIO.PCM.COUGAR.ConPackUtilities.Version_HMIManager;
 
 namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
 {

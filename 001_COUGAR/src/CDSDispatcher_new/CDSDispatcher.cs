@@ -10,7 +10,6 @@ using System.Resources;
 using System.IO;
 using DRAVEVIO.PCM.COUGAR.ConPackUtilities;
 using System.Xml.Serialization;
-using DRAVEVIO.PCM.COUGAR.PropertyDefinitions;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Utility.Exceptions;
 
@@ -35,7 +34,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
         private string _deviceConfFilePath;
         private string _deviceSpecConfFilePath;
 
-        private static ResourceManager localizationResourceManager = new ResourceManager("DRAVEVIO.PCM.COUGAR.CDSDispatcher.Dyn_CSDDispatcher", Assembly.GetExecutingAssembly());
+        private static ResourceManager localizationResourceManager = new ResourceManager("DRAVEVIO.PCM.REF601.CDSDispatcher.Dyn_CSDDispatcher", Assembly.GetExecutingAssembly());
         #endregion
 
 

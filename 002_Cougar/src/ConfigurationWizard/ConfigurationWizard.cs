@@ -12,7 +12,6 @@ using Crownwood.DotNetMagic.Controls;
 using Crownwood.DotNetMagic.Forms;
 
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
 using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Data.EnumTypes;
@@ -217,7 +216,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
         }
         void SetDRAVEVIOLogo()
         {
-            string sep = @"\";
+            string sep = Path.DirectorySeparatorChar.ToString();
             char[] seps = sep.ToCharArray();
             string[] substrings = null;
 
@@ -229,7 +228,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
             }
             try
             {
-                Image img = System.Drawing.Image.FromFile(DRAVEVIOPath + @"\FI IED Common\Configuration Wizard\dravevio_logo.gif");
+                Image img = System.Drawing.Image.FromFile(Path.Combine(Path.Combine(Path.Combine(DRAVEVIOPath, "FI IED Common"), "Configuration Wizard"), "dravevio_logo.gif"));
                 this.parentWizard.Picture = (Image)img.GetThumbnailImage(64, 32, null, new IntPtr());
             }
             catch

@@ -4,7 +4,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Crownwood.DotNetMagic.Docking;
 using Crownwood.DotNetMagic.Forms;
 using Crownwood.DotNetMagic.Controls;
 using DRAVEVIO.PCM.PCMInterfaces;
@@ -12,7 +11,6 @@ using System.IO;
 using System.Xml;
 using System.Threading;
 using System.Collections.Generic;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
 using DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.COUGAR.ConPackUtilities;
@@ -34,19 +32,19 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
         {
             if (t_OrderCode.Length == CompositionrCodeLength)
             {
-                if (CheckFieldValidity(ConPackUtilities.OrderNumber.FieldType.StandardPos, t_OrderCode[6].ToString()))
+                if (CheckFieldValidity(ConPackUtilities.OrderNumber.FieldType.Standard, t_OrderCode[6].ToString()))
                 {
-                    if (CheckFieldValidity(ConPackUtilities.OrderNumber.FieldType.AIOPos, t_OrderCode[7].ToString() + t_OrderCode[8].ToString()))
+                    if (CheckFieldValidity(ConPackUtilities.OrderNumber.FieldType.AnalogInputsOutputs, t_OrderCode[7].ToString() + t_OrderCode[8].ToString()))
                     {
-                        if (CheckFieldValidity(ConPackUtilities.OrderNumber.FieldType.BIOPos, t_OrderCode[9].ToString() + t_OrderCode[10].ToString()))
+                        if (CheckFieldValidity(ConPackUtilities.OrderNumber.FieldType.BinaryInputsOutputs, t_OrderCode[9].ToString() + t_OrderCode[10].ToString()))
                         {
-                            if (CheckFieldValidity(ConPackUtilities.OrderNumber.FieldType.SerialCommPos, t_OrderCode[11].ToString()))
+                            if (CheckFieldValidity(ConPackUtilities.OrderNumber.FieldType.SerialComm, t_OrderCode[11].ToString()))
                             {
-                                if (CheckFieldValidity(ConPackUtilities.OrderNumber.FieldType.CommProtocolPos, t_OrderCode[12].ToString()))
+                                if (CheckFieldValidity(ConPackUtilities.OrderNumber.FieldType.CommProtocol, t_OrderCode[12].ToString()))
                                 {
-                                    if (CheckFieldValidity(ConPackUtilities.OrderNumber.FieldType.PowerSupplyPos, t_OrderCode[13].ToString()))
+                                    if (CheckFieldValidity(ConPackUtilities.OrderNumber.FieldType.PowerSupply, t_OrderCode[13].ToString()))
                                     {
-                                        if (CheckFieldValidity(ConPackUtilities.OrderNumber.FieldType.SoftwareVersionPos, t_OrderCode[14].ToString() + t_OrderCode[15].ToString()))
+                                        if (CheckFieldValidity(ConPackUtilities.OrderNumber.FieldType.Version, t_OrderCode[14].ToString() + t_OrderCode[15].ToString()))
                                         {
                                             return true;
                                         }
@@ -355,9 +353,9 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
         private void cmbStandard_SelectedIndexChanged(object sender, EventArgs e)
         {
 
-            if (CheckFieldValidity(ConPackUtilities.OrderNumber.FieldType.StandardPos, cmbStandard.Text))            
+            if (CheckFieldValidity(ConPackUtilities.OrderNumber.FieldType.Standard, cmbStandard.Text))            
             {
-                CheckRuleValidity(ConPackUtilities.OrderNumber.FieldType.StandardPos, ref cmbStandard, ref txtStandard);
+                CheckRuleValidity(ConPackUtilities.OrderNumber.FieldType.Standard, ref cmbStandard, ref txtStandard);
             }
 
             ConPackUtilities.ConPackUtilities.OrderNumber.SetIdentityStrings(asIED_arr,

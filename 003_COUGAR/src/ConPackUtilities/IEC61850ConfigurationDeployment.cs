@@ -5,9 +5,7 @@ using DRAVEVIO.PCM.PCMInterfaces;
 using System.Xml;
 using System.Resources;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.ProjectDataServer.CSDInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
-using DRAVEVIO.PCM.Core.ProjectDataServer;
 using DRAVEVIO.PCM.Communication;
 using DRAVEVIO.PCM.Utility.Exceptions;
 

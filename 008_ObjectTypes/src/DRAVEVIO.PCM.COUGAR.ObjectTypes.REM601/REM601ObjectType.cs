@@ -8,7 +8,6 @@ using DRAVEVIO.PCM.COUGAR.ConPackUtilities;
 using DRAVEVIO.PCM.COUGAR.EventDispatcher;
 using DRAVEVIO.PCM.COUGAR.TransactionDispatcher;
 using DRAVEVIO.PCM.COUGAR.CDSDispatcher;
-using DRAVEVIO.PCM.COUGAR.ParameterReader;
 using DRAVEVIO.PCM.COUGAR.SCLDispatcher;
 using DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher;
 using DRAVEVIO.PCM.COUGAR.DRDispatcher;
@@ -338,7 +337,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
                 objType = (REM601ObjectType)objectType;
                 iedType = objType.IEDType.ToString();
                 location = objType.Location.ToString();
-                listTemplateFolders.Add(location + "\\Input Files\\Template");
+                listTemplateFolders.Add(Path.Combine(Path.Combine(location, "Input Files"), "Template"));
             }
             catch
             {

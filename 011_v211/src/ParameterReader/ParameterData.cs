@@ -6,8 +6,6 @@ using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.PCMInterfaces.Data;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using System.Globalization;
-using DRAVEVIO.PCM.Data.ProjectData;
-using DRAVEVIO.PCM.PCMInterfaces.Data.ConfigurationData;
 
 using DRAVEVIO.PCM.Data.EnumTypes;
 

@@ -14,7 +14,6 @@ using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using System.Resources;
 using System.Reflection;
 using System.Data;
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.Cid;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
 using DRAVEVIO.PCM.COUGAR.ConPackUtilities;

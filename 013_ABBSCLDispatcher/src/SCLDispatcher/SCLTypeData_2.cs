@@ -123,7 +123,7 @@ namespace DRAVEVIO.PCM.COUGAR.SCLDispatcher
             }
             if (conn is DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.ISignal &&
                 (conn as DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.ISignal).GetTypeDescriptor() is DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.ISignalType_v3 &&
-                ((conn as DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.ISignal).GetTypeDescriptor() as DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.ISignalType_v3).GridVisibility == DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.ISignalType_v3.E_GridVisibility.SCL_OnlyInput)
+                ((conn as DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.ISignal).GetTypeDescriptor() as DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.ISignalType_v3).GridVisibility == (int)DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.ISignalType_v3.E_GridVisibility.SCL_OnlyInput)
             {
                 string signalName;
                 signalName =  (conn as DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.ISignal).FBlock.GetTypeDescriptor().InternalTypeName +
@@ -193,7 +193,7 @@ namespace DRAVEVIO.PCM.COUGAR.SCLDispatcher
                 if ((conn as DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.ISignal).FBlock == null || (conn as DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.ISignal).GetTypeDescriptor() == null)
                     return false;
                 else if ((conn as DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.ISignal).GetTypeDescriptor() is DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.ISignalType_v3 &&
-                ((conn as DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.ISignal).GetTypeDescriptor() as DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.ISignalType_v3).GridVisibility == DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.ISignalType_v3.E_GridVisibility.SCL_OnlyInput)
+                ((conn as DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.ISignal).GetTypeDescriptor() as DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.ISignalType_v3).GridVisibility == (int)DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.ISignalType_v3.E_GridVisibility.SCL_OnlyInput)
                     return true;
                 else
                     return base.HasInternalAddress(conn as DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.ISignal);

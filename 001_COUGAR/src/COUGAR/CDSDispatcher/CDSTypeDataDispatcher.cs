@@ -3,12 +3,8 @@ using System.Xml;
 using DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using System.Resources;
-using DRAVEVIO.PCM.COUGAR.PropertyDefinitions;
-using PCMInterfaces.FBExpansion.FBBase;
 using DRAVEVIO.PCM.COUGAR.ObjectTypes;
-using PCMInterfaces.FBExpansion.Restrictions;
 using DRAVEVIO.PCM.Utility;
-using DRAVEVIO.PCM.PCMInterfaces.Repository.CDS;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using System;
 using System.Security.Cryptography;
@@ -112,7 +108,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                                         _description = string.Empty;
                                     }
                                     sourcePin = signalNode.InnerText;
-                                    _dataType = (int)Model.PCMDataType.PCM_BINARY;
+                                    _dataType = (int)CDSDataType.Boolean;
                                     signalTypeCounter = signalTypeCounter + 1;
                                     _displayOrder = Convert.ToInt32(signalNode.Attributes["Pin"].Value);
                                     if (childNode.Attributes["desc"] != null)
@@ -203,7 +199,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
 
                         sourcePin = signalNode.InnerText;
 
-                        _dataType = (int)Model.PCMDataType.PCM_BINARY;
+                        _dataType = (int)CDSDataType.Boolean;
                         signalTypeCounter = signalTypeCounter + 1;
                         _displayOrder = Convert.ToInt32(signalNode.Attributes["Pin"].Value);
                         _formatCaption = _description;
@@ -289,7 +285,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                 {
                     _description = _description.Replace("!", "NOT");
                 }
-                _dataType = (int)Model.PCMDataType.PCM_BINARY;
+                _dataType = (int)CDSDataType.Boolean;
                 signalTypeCounter = signalTypeCounter + 1;
                 _displayOrder = Convert.ToInt32(signalNode.Attributes["Pin"].Value);
                 _formatCaption = "Logic signal";
@@ -354,7 +350,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                     sourcePin = sourcePin.Replace("!", "NOT");
                 }
 
-                _dataType = (int)Model.PCMDataType.PCM_BINARY;
+                _dataType = (int)CDSDataType.Boolean;
                 signalTypeCounter = signalTypeCounter + 1;
                 _displayOrder = Convert.ToInt32(signalNode.Attributes["Pin"].Value);
                 _formatCaption = signalNode.ParentNode.Attributes["Name"].Value;
@@ -495,7 +491,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                         _description = string.Empty;
                     }
 
-                    _dataType = (int)Model.PCMDataType.PCM_BINARY;
+                    _dataType = (int)CDSDataType.Boolean;
                     signalTypeCounter = signalTypeCounter + 1;
                     _displayOrder = Convert.ToInt32(signalNode.Attributes["Pin"].Value);
                     if (doi.Attributes["desc"] != null)
@@ -601,7 +597,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                         }
 
 
-                        _dataType = (int)Model.PCMDataType.PCM_BINARY;
+                        _dataType = (int)CDSDataType.Boolean;
                         signalTypeCounter = signalTypeCounter + 1;
                         _displayOrder = Convert.ToInt32(signalNode.Attributes["Pin"].Value);
                         _formatCaption = _description;
@@ -693,7 +689,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                 {
                     _description = _description.Replace("!", "NOT");
                 }
-                _dataType = (int)Model.PCMDataType.PCM_BINARY;
+                _dataType = (int)CDSDataType.Boolean;
                 signalTypeCounter = signalTypeCounter + 1;
                 _displayOrder = Convert.ToInt32(signalNode.Attributes["Pin"].Value);
                 _formatCaption = "Logic signal";
@@ -760,7 +756,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                 {
                     sourcePin = sourcePin.Replace("!", "NOT");
                 }
-                _dataType = (int)Model.PCMDataType.PCM_BINARY;
+                _dataType = (int)CDSDataType.Boolean;
                 signalTypeCounter = signalTypeCounter + 1;
                 _displayOrder = Convert.ToInt32(signalNode.Attributes["Pin"].Value);
                 _formatCaption = signalNode.ParentNode.Attributes["Name"].Value;

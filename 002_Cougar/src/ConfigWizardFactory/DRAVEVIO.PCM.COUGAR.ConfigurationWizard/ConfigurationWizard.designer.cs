@@ -11,25 +11,15 @@ using System.Resources;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using DRAVEVIO.PCM.Base;
 using DRAVEVIO.PCM.Communication;
-using DRAVEVIO.PCM.Communication.Datagram;
 using DRAVEVIO.PCM.COUGAR.ConPackUtilities;
 using DRAVEVIO.PCM.Data;
-using DRAVEVIO.PCM.Exceptions;
-using DRAVEVIO.PCM.Logging;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.COM;
-using DRAVEVIO.PCM.Utilities;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.SACT.Connectivity.Package;
 using Crownwood.DotNetMagic.Controls;
-using Crownwood.DotNetMagic.Docking;
 using Crownwood.DotNetMagic.Forms;
-using log4net;
 using Microsoft.Win32;
 using Microsoft.VisualBasic;
 
@@ -54,7 +44,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
         private string t_CurrentProductType = "";
         private List<ProductTypeCodeData> l_ProductTypeCodes;
         private Hashtable h_resources = null;
-        private OrderNumber OrderNumber;
+        private OrderNumber OrderNumber { get { return ConPackUtilities.ConPackUtilities.OrderNumber; } }
 
         public XmlDocument xDoc = new XmlDocument();
         private string CompositionCodeVersion = "A";
@@ -322,13 +312,13 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
         private void Init()
         {
             //Parse the ConnectivityPackagePath for ConnectivityPackageRoot access
-            String str = @"\";
+            String str = Path.DirectorySeparatorChar.ToString();
             char[] delimiter = str.ToCharArray();
             string[] split = null;
             split = ConnectivityPackagePath.Split(delimiter);
             if (split.Length > 0)
             {
-                ConPackRootPath = String.Join(@"\", split, 0, split.Length - 2);
+                ConPackRootPath = String.Join(str, split, 0, split.Length - 2);
             }
 
             mre = new ManualResetEvent(false);

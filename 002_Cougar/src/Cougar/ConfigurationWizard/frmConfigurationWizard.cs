@@ -7,21 +7,15 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.ComponentModel;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 using System.Xml;
 using System.Xml.Serialization;
 using DRAVEVIO.PCM.Data;
-using DRAVEVIO.PCM.Controls;
 using DRAVEVIO.PCM.COUGAR.ConPackUtilities;
 using Crownwood.DotNetMagic.Controls;
-using Crownwood.DotNetMagic.Docking;
-using Crownwood.DotNetMagic.Menus;
 using Crownwood.DotNetMagic.Forms;
-using CommunicationConfigWizard;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
-using DevExpress.XtraEditors;
 using System.Linq;
 
 namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
@@ -134,7 +128,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
 
                 List<string> newFunctionTypes = new List<string>();
 
-                if (ValidCompositionCodeFields[(int)OrderNumber.FieldType.Control] && nso.Dso.GetPropertyValue("ADModulesFile") != null)
+                if (ValidCompositionCodeFields[(int)OrderNumber.FieldType.CommProtocol] && nso.Dso.GetPropertyValue("ADModulesFile") != null)
                 {
                     if (string.IsNullOrEmpty(MandatoryFBNames) == false)
                     {
@@ -388,7 +382,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
                 return false;
             }
 
-            if (ConPackUtilities.OrderNumber.CheckFieldValidity(type, text))
+            if (ConPackUtilities.ConPackUtilities.OrderNumber.CheckFieldValidity(type, text))
             {
                 ValidCompositionCodeFields[Convert.ToUInt16(type)] = false;
             }
@@ -446,11 +440,11 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
                     section = 0;
                     field = 1;
                     break;
-                case OrderNumber.FieldType.AnalogInputOutput:
+                case OrderNumber.FieldType.AnalogInputsOutputs:
                     section = 1;
                     field = 2;
                     break;
-                case OrderNumber.FieldType.BinaryInputOutput:
+                case OrderNumber.FieldType.BinaryInputsOutputs:
                     section = 3;
                     field = 2;
                     break;
@@ -467,8 +461,8 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
             switch (type)
             {
                 case OrderNumber.FieldType.Standard:
-                case OrderNumber.FieldType.AnalogInputOutput:
-                case OrderNumber.FieldType.BinaryInputOutput:
+                case OrderNumber.FieldType.AnalogInputsOutputs:
+                case OrderNumber.FieldType.BinaryInputsOutputs:
                 case OrderNumber.FieldType.CommProtocol:
                 case OrderNumber.FieldType.Version:
                     standardCode = this.cmbStandard.Text + this.cmbAnalogInputOutput.Text + this.cmbBinaryInputOutput.Text + this.cmbCommProtocol.Text + this.cmbVersion.Text;
@@ -536,7 +530,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
                         }
                     }
                     break;
-                case OrderNumber.FieldType.AnalogInputOutput:
+                case OrderNumber.FieldType.AnalogInputsOutputs:
                     if (validstandard.Length == 8)
                     {
                         if (!this.IsMatch(validstandard.Substring(0, 1), this.cmbStandard.Text))
@@ -576,7 +570,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
                         }
                     }
                     break;
-                case OrderNumber.FieldType.BinaryInputOutput:
+                case OrderNumber.FieldType.BinaryInputsOutputs:
                     if (validstandard.Length == 8)
                     {
                         if (!this.IsMatch(validstandard.Substring(0, 1), this.cmbStandard.Text))

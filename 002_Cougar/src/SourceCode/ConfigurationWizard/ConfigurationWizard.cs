@@ -2,16 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Crownwood.DotNetMagic.Controls;
-using Crownwood.DotNetMagic.Common;
-using Crownwood.DotNetMagic.Docking;
 using Crownwood.DotNetMagic.Forms;
 using System.Resources;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
-using DRAVEVIO.PCM.ProjectDataServer;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.LoggingUtilities;
 
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
 
 
 namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard

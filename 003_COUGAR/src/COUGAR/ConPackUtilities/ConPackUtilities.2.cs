@@ -87,7 +87,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
                                 if (String.Compare(target.GetType().Name, "Signal", StringComparison.InvariantCultureIgnoreCase) == 0)
                                 {
                                     toPath = ((ISignal)target).GetTypeDescriptor().InternalTypeName;
-                                    if (((ISignal)target).GetTypeDescriptor().Visibility == SignalVisibility.Out)
+                                    if (((ISignal)target).GetTypeDescriptor().Visibility == PCMDataVisibility.Hidden)
                                     {
                                         changeType = "Static";
                                     }
@@ -145,7 +145,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
             string signalpath = string.Empty;
             string targetPath = string.Empty;
             List<string> secondPath = new List<string>();
-            string instNumber = string.Empty;
+            int instNumber = 0;
             ExtRefSignal src = null;
             ExtRefSignal dst = null;
             string logic = "OR";
@@ -180,7 +180,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
                                 targetPath = ((ISignal)t).GetTypeDescriptor().InternalTypeName;
                                 iecSignalName = targetPath.Split(splitter);
                                 executionOrder = ((ISignal)t).FBlock.ExecutionOrder;
-                                int cycleTimeMS = ((ISignal)t).FBlock.POU.Task.CycleTimeMs;
+                                int cycleTimeMS = (int)((ISignal)t).FBlock.POU.Task.CycleTimeMs;
                                 if ((iecSignalName.Length < 4 && ((ISignal)t).FBlock.GetTypeDescriptor().LogicType != LogicType.None) || isFBAvailalbe)
                                 {
                                     logic = ((ISignal)t).FBlock.GetTypeDescriptor().LogicType.ToString().ToUpperInvariant();

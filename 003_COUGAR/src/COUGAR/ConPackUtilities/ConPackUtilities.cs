@@ -6,7 +6,6 @@ using System.Threading;
 using System.Linq.Expressions;
 
 using DRAVEVIO.PCM.COUGAR.Utilities;
-using DRAVEVIO.PCM.COUGAR.PropertyDefinitions;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;

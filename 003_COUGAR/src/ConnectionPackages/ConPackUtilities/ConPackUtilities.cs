@@ -118,6 +118,13 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
             MON = 16384,
 
         }
+        /// <summary>Event list capabilities that a dispatcher reports to the event list tool.</summary>
+        [Flags]
+        public enum PCMEventListCapabilities
+        {
+            EVT_ALL_EVENTS_LIST = 1,
+            EVT_DIFF_EVENTS_LIST = 2,
+        }
 		private static ResourceManager localizationResourceManager = new ResourceManager("DRAVEVIO.PCM.COUGAR.ConPackUtilities.Dyn_ConPackUtilities", Assembly.GetExecutingAssembly());
         public enum FileType
         {

@@ -3,17 +3,10 @@ using System.Collections.Generic;
 using System.Text;
 using System.IO;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.Tools.ACTInterfaces;
-using DRAVEVIO.PCM.INEXTableManager;
-using DRAVEVIO.SwitchgearManufacturing.MigrationForms;
 using DRAVEVIO.PCM.Data;
-using DRAVEVIO.PCM.Data.Structure;
 using DRAVEVIO.PCM.Utility.Exceptions;
 
 using Microsoft.Win32;
-using Value = DRAVEVIO.PCM.COUGAR.ValueTypes.Value;
-using DRAVEVIO.PCM.COUGAR.MigrationActions;
-using DRAVEVIO.PCM.Api;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using System.Resources;
 using DRAVEVIO.PCM.COUGAR.Utilities;
@@ -690,9 +683,9 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
         /// <returns></returns>
         public static string GetDescriptionFileDirectory(IPCMNavigatorStructureObject nso)
         {
-            return Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\DRAVEVIO\Products\SA Connectivity Packages\REx601\1.1",
+            return Path.Combine(Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\DRAVEVIO\Products\SA Connectivity Packages\REx601\1.1",
                                      "Path",
-                                     null).ToString() + @"\Application Designs";
+                                     null).ToString(), "Application Designs");
         }
 
         public static IPCMNavigatorStructureObject GetParentIEDNso(IPCMNavigatorStructureObject selectedNso)

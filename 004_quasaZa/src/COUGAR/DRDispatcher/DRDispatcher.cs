@@ -138,7 +138,7 @@ namespace DRAVEVIO.PCM.COUGAR.DRDispatcher
             bool isSessionModbus = true;
             bool? isOnline;
 
-            isOnline = this.commHelper.IsDeviceOnline(this.refNso, ConPackUtilities.ConPackUtilities.ConnPackDispatcher.DR);
+            isOnline = this.commHelper.IsDeviceOnline(this.refNso, ConPackUtilities.ConPackUtilities.ConnPackDispatcher.DRT);
 
             if (isOnline.HasValue)
             {
@@ -184,8 +184,10 @@ namespace DRAVEVIO.PCM.COUGAR.DRDispatcher
                     FaultListDescriptions = commHelper.ReadFaultFromIEDVia103(refNso, address);
                 }
 
+                numberOfRecordings = 0;
                 foreach (Fault row in FaultListDescriptions)
                 {
+                    isValid = false;
                     ackBytes = new byte[row.Response.Length - 5];
                     Array.Copy(row.Response, 3, ackBytes, 0, ackBytes.Length);
                     
@@ -366,7 +368,7 @@ namespace DRAVEVIO.PCM.COUGAR.DRDispatcher
 
                 bool? isOnline;
 
-                isOnline = this.commHelper.IsDeviceOnline(this.refNso, ConPackUtilities.ConPackUtilities.ConnPackDispatcher.DR);
+                isOnline = this.commHelper.IsDeviceOnline(this.refNso, ConPackUtilities.ConPackUtilities.ConnPackDispatcher.DRT);
 
                 if (isOnline.HasValue)
                 {

@@ -48,7 +48,7 @@ namespace DRAVEVIO.PCM.COUGAR.EventDispatcher
 
         private Dictionary<String, String> eventListValueDetails;
         private ConPackUtilities.ConPackUtilities.ConnPackDispatcher dispatcher =
-            ConPackUtilities.ConPackUtilities.ConnPackDispatcher.eventList;
+            ConPackUtilities.ConPackUtilities.ConnPackDispatcher.EVT;
         private string timeOut = "";
         private string communicationFailed = "";
         private Dictionary<string, string> eventTextResources;
@@ -184,7 +184,7 @@ namespace DRAVEVIO.PCM.COUGAR.EventDispatcher
 
             try
             {
-                IsDeviceOnline = commHelper.IsDeviceOnline(nso, ConPackUtilities.ConPackUtilities.ConnPackDispatcher.eventList).Value;
+                IsDeviceOnline = commHelper.IsDeviceOnline(nso, ConPackUtilities.ConPackUtilities.ConnPackDispatcher.EVT).Value;
 
                 if (!IsDeviceOnline)
                 {
@@ -430,7 +430,7 @@ namespace DRAVEVIO.PCM.COUGAR.EventDispatcher
                 }
                 lock (lockDeviceOnline)
                 {
-                    IsDeviceOnline = commHelper.IsDeviceOnline(refNso, ConPackUtilities.ConPackUtilities.ConnPackDispatcher.eventList).Value;
+                    IsDeviceOnline = commHelper.IsDeviceOnline(refNso, ConPackUtilities.ConPackUtilities.ConnPackDispatcher.EVT).Value;
                     if (IsDeviceOnline && commHelper.ModbusSession)
                     {
                         dtStart = DateTime.Now;
@@ -614,7 +614,7 @@ namespace DRAVEVIO.PCM.COUGAR.EventDispatcher
                             EventType = PCMEventType.PCM_EVTTYPE_PROCESSEVENT;
                         }
                         PCMEventListEntry EventResult = new PCMEventListEntry(EventType,
-                            PCMEventStatus.PCM_EVTSTATUS_ON, EventSataTime, new Guid(refNso.Dso.GuidValue), EventGUID, val, " ", " ", " ");
+                            PCMEventStatus.PCM_EVTSTATUS_ON, EventSataTime, new Guid(refNso.Dso.GuidValue.ToString()), EventGUID, val, " ", " ", " ");
                         listParsedLogs.Add(EventResult);
                     }
 

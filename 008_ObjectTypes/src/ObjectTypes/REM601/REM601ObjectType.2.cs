@@ -17,8 +17,7 @@ using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
 using DRAVEVIO.PCM.PCMInterfaces.Tools;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
-using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.PropertyCollection;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.COUGAR.TransactionDispatcher;
 using DRAVEVIO.PCM.COUGAR.ConPackUtilities;
@@ -73,7 +72,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
         private Dictionary<int, string> _sldStrings = new Dictionary<int, string>();
         private Dictionary<Guid, string> _gdeStringHash = new Dictionary<Guid, string>();
         private string REM601Type = resourceManager.GetString("IedType").ToString();
-        private PropertyDescriptorsREM601.REM601Revision revisionREM601 = PropertyDescriptorsREM601.REM601Revision.B;
+        private PropertyDescriptorsREM601.REM601Revision revisionREM601 = PropertyDescriptorsREM601.REM601Revision.A;
         private PropertyDescriptorsREM601.REM601ComPort comPortREM601 = PropertyDescriptorsREM601.REM601ComPort.COM1;
         private string baudRateREM601 = "19200";
         private PropertyDescriptorsREM601.REM601Parity parityREM601 = PropertyDescriptorsREM601.REM601Parity.Odd;

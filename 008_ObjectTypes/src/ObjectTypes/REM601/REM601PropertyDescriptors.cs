@@ -24,42 +24,42 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
         {
             get
             {
-                return _desc.GetDefaultType();
+                return (REM601Type)_desc.GetDefaultType();
             }
         }
         public static REM601ComPort DefaultComPort
         {
             get
             {
-                return _desc.GetDefaultComPort();
+                return (REM601ComPort)_desc.GetDefaultComPort();
             }
         }
         public static string DefaultBaudRate
         {
             get
             {
-                return _desc.GetDefaultBaudRate();
+                return (string)_desc.GetDefaultBaudRate();
             }
         }
         public static REM601Parity DefaultParity
         {
             get
             {
-                return _desc.GetDefaultParity();
+                return (REM601Parity)_desc.GetDefaultParity();
             }
         }
         public static string DefaultStationAddress
         {
             get
             {
-                return _desc.GetDefaultStationAddress();
+                return (string)_desc.GetDefaultStationAddress();
             }
         }
         public static PropertyDescriptorsREM601.REM601Revision DefaultRevision
         {
             get
             {
-                return _desc.GetDefaultRevision();
+                return (PropertyDescriptorsREM601.REM601Revision)_desc.GetDefaultRevision();
             }
         }
     }

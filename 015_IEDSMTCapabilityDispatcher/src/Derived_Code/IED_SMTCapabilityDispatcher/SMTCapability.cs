@@ -15,7 +15,6 @@ namespace DRAVEVIO.PCM.COUGAR.SMTCapabilityDispatcher
     using System.Text;
     using System.Xml;
     using DRAVEVIO.PCM.PCMInterfaces.IEC61850Interfaces;
-    using DRAVEVIO.PCM.PCMInterfaces.SCLDataServerInterfaces;
     using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
     using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
     using DRAVEVIO.PCM.Utility.Logging;

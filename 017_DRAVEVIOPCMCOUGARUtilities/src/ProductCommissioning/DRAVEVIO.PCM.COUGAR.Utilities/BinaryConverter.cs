@@ -254,7 +254,7 @@ namespace DRAVEVIO.PCM.COUGAR.Utilities
             {
                 totNeedToBytes += int.Parse(node.SelectSingleNode("strLen").Attributes["Value"].Value);
             }
-            paddingBytes = (xSlfStrtable.Count + totNeedToBytes) % 4;
+            paddingBytes = (4 - ((xSlfStrtable.Count + totNeedToBytes) % 4)) % 4;
 
             for (int dummy = 0; dummy < paddingBytes; dummy++)
             {

@@ -7,8 +7,6 @@ using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.PCMInterfaces.Data;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using System.Xml;
-using DRAVEVIO.XMLFuncProf.Tools;
-using DRAVEVIO.PCM.COUGAR.PropertyDefinitions;
 using DRAVEVIO.PCM.Utility.Logging;
 using System.Resources;
 using System.IO;

@@ -516,7 +516,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                 else
                     _name = systemSignalName;
 
-                _dataType = (int)SignalDataType.BooleanData;//bool
+                _dataType = (int)CDSDataType.Boolean;//bool
 
                 signalTypeCounter++;
                 _displayOrder = signalTypeCounter;
@@ -528,7 +528,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
 
                 _defaultValue = "1";
                 _isConnectionMandatory = false;
-                _allowedDataTypes = new int[1] { (int)SignalDataType.BooleanData };
+                _allowedDataTypes = new int[1] { (int)CDSDataType.Boolean };
                 _signalQuantity = Quantity.NoQuantity;
                 _signalPcmDataVisibility = PCMDataVisibility.ManualCreatable;
                 _signalDirection = Direction.input_direction;
@@ -551,7 +551,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                 {
                     _signalPcmDataVisibility -= (int)PCMDataVisibility.Branding;
                 }
-                ISignalType signal = new DRAVEVIO.PCM.COUGAR.ObjectTypes.Signal(_signalObjOid, _name, _description, _dataType, _displayOrder,_formatCaption, _type,  _unitType, _visibility, this, _defaultValue,
+                ISignalType signal = new DRAVEVIO.PCM.COUGAR.CDSDispatcher.Signal(_signalObjOid, _name, _description, _dataType, _displayOrder,_formatCaption, _type,  _unitType, _visibility, this, _defaultValue,
                     _isConnectionMandatory, _allowedDataTypes, _signalDirection, _signalQuantity, _signalPcmDataVisibility, systemSignalName, false);
                 ((FunctionBlockType)func).AddSignal(signal);
             }
@@ -577,7 +577,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                     new PCMToolMessage(systemSignalName + " --> Missing name", Utility.Logging.Category.Error);
                     _name = systemSignalName;
                 }
-                _dataType = (int)SignalDataType.BooleanData;//bool
+                _dataType = (int)CDSDataType.Boolean;//bool
 
                 signalTypeCounter++;
                 _displayOrder = signalTypeCounter;
@@ -589,7 +589,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
 
                 _defaultValue = "1";
                 _isConnectionMandatory = false;
-                _allowedDataTypes = new int[1] { (int)SignalDataType.BooleanData };
+                _allowedDataTypes = new int[1] { (int)CDSDataType.Boolean };
                 _signalQuantity = Quantity.NoQuantity;
                 _signalPcmDataVisibility = PCMDataVisibility.ManualCreatable;
                 _signalDirection = Direction.input_direction;
@@ -613,13 +613,13 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                 }
                 if (_ISignalType_v3)
                 {
-                    ISignalType_v3 signal = new DRAVEVIO.PCM.COUGAR.ObjectTypes.Signal_v3(_signalObjOid, _name, _description, _dataType, _displayOrder, _formatCaption,_type, _unitType, _visibility, this, _defaultValue,
+                    ISignalType_v3 signal = new DRAVEVIO.PCM.COUGAR.CDSDispatcher.Signal_v3(_signalObjOid, _name, _description, _dataType, _displayOrder, _formatCaption,_type, _unitType, _visibility, this, _defaultValue,
                     _isConnectionMandatory, _allowedDataTypes, _signalDirection, _signalQuantity, _signalPcmDataVisibility, systemSignalName, false, _udnNameRef, _gridVisibility);
                     func_v2.AddSignal(signal);
                 }
                 else
                 {
-                    ISignalType signal = new DRAVEVIO.PCM.COUGAR.ObjectTypes.Signal(_signalObjOid, _name, _description, _dataType, _displayOrder,_formatCaption, _type,  _unitType, _visibility, this, _defaultValue,
+                    ISignalType signal = new DRAVEVIO.PCM.COUGAR.CDSDispatcher.Signal(_signalObjOid, _name, _description, _dataType, _displayOrder,_formatCaption, _type,  _unitType, _visibility, this, _defaultValue,
                     _isConnectionMandatory, _allowedDataTypes, _signalDirection, _signalQuantity, _signalPcmDataVisibility, systemSignalName, false);
                     func_v2.AddSignal(signal);
                 }

@@ -4,20 +4,13 @@ using System.Collections.Generic;
 using System.Resources;
 using System.Text;
 using System.Xml;
-using DRAVEVIO.PCM.Utility.Data;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.COUGAR.Data;
-using DRAVEVIO.PCM.COUGAR.PropertyDefinitions.Detailed;
-using DRAVEVIO.PCM.COUGAR.PropertyDefinitions.Detailed.UDN;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 
 using DRAVEVIO.PCM.COUGAR.ObjectTypes;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.PCMInterfaces.Connectivity.Attribute;
-using DRAVEVIO.PCM.COUGAR.Shared;
-using DRAVEVIO.PCM.COUGAR.TreeTypes.Logging;
 using DRAVEVIO.PCM.COUGAR.ConPackUtilities;
 
 
@@ -315,7 +308,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
 						}
 						
 
-						_dataType = (int)DataType.BOOLEAN;
+						_dataType = (int)CDSDataType.Boolean;
 						signalTypeCounter++;
 						_displayOrder = signalTypeCounter;
 						_formatCaption = "CMT signal";
@@ -324,7 +317,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
 						_type = 1;
 						_defaultValue = "1";
 						_isConnectionMandatory = false;
-						this._allowedDataTypes = new int[] { (int)DataType.BOOLEAN };
+						this._allowedDataTypes = new int[] { (int)CDSDataType.Boolean };
 						_signalQuantity = Quantity.Constant;
 						_signalPcmDataVisibility = PCMDataVisibility.CbwVisible;
 						

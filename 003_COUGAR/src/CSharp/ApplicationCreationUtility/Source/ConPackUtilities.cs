@@ -9,24 +9,11 @@ using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.ProjectData;
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.ParameterData;
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.Distribution;
-using DRAVEVIO.PCM.PCMInterfaces.CRW;
-using DRAVEVIO.PCM.PCMInterfaces.Logging.CRW;
 using DRAVEVIO.PCM.Utility;
-using DRAVEVIO.PCM.Utility.Common;
 using DRAVEVIO.PCM.COUGAR.Utilities;
-using DRAVEVIO.PCM.COUGAR.Utilities.ProgressView;
-using DRAVEVIO.PCM.COUGAR.Utilities.SignalLogic;
-using DRAVEVIO.PCM.COUGAR.Utilities.SignalNaming;
-using DRAVEVIO.PCM.COUGAR.ModbusUtility;
-using DRAVEVIO.PCM.COUGAR.PropertyDefinitions;
-using DRAVEVIO.PCM.Tools.ACTInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.CRW;
-using DRAVEVIO.PCM.LoggingUtilities;
 
 
 
@@ -388,7 +375,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
             foreach (ISignal sig in fb.GetSignals(sigDirection))
             {
                 //Bellow check is only for XIO signals which IEDFileReading does not work with at all.
-                if (fb.GetTypeDescriptor().LogicType != LogicBlockType.UNKNOWN || conversionFunctions.Contains(fb.GetTypeDescriptor().InternalTypeName))
+                if (fb.GetTypeDescriptor().LogicType != LogicType.None || conversionFunctions.Contains(fb.GetTypeDescriptor().InternalTypeName))
                 {
                     if (!String.IsNullOrEmpty(sig.GetTypeDescriptor().InternalTypeName))
                     {

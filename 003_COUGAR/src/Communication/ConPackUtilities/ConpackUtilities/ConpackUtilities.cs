@@ -6,18 +6,13 @@ using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
-using DRAVEVIO.PCM.Tools.ACTInterfaces.Data;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using System.IO;
 
 using DRAVEVIO.PCM.Data;
-using DRAVEVIO.PCM.ProjectDataServer;
-using DRAVEVIO.PCM.Providers.Common;
-using CommunicationServer;
 using System.Xml;
 using DRAVEVIO.PCM.COUGAR.Utilities;
 using System.Linq;
-using DRAVEVIO.PCM.COUGAR.PropertyDefinitions;
 
 namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
 {

@@ -5,7 +5,6 @@ using System.Xml;
 using System.ComponentModel;
 using System.Threading;
 
-using DRAVEVIO.PCM.Tools.ACTInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.CRW;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
@@ -15,14 +14,14 @@ using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.ProjectDataServer;
 using DRAVEVIO.PCM.COUGAR.Utilities;
-using DRAVEVIO.PCM.COUGAR.ModbusUtility;
 using System.Windows.Forms;
 using System.IO;
 
 namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
 {
+    public delegate void ConnPackEventHandler(object sender, EventArgs e);
+
     public partial class ConPackUtilities : IDisposable
     {
         public event ConnPackEventHandler ConnPackEvent;

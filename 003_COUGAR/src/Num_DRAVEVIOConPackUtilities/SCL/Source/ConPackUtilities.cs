@@ -7,8 +7,6 @@ using System.Xml;
 using DRAVEVIO.PCM.COUGAR.Utilities;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.ProjectDataServer;
-using DRAVEVIO.PCM.COUGAR.ModbusUtility;
 namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
 {
     /// <summary>
@@ -391,7 +389,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
                                     {
                                         intType = ((ISignal)mapping).GetTypeDescriptor().InternalTypeName;
 
-                                        if (((ISignal)mapping).GetTypeDescriptor().Visibility == DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Visibility.PLC_Hidden)
+                                        if (((ISignal)mapping).GetTypeDescriptor().Visibility == DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.PCMDataVisibility.Hidden)
                                         {
                                             refType = "Static";
                                         }

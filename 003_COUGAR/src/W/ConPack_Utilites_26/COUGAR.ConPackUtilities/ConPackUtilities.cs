@@ -14,30 +14,14 @@ using System.Reflection;
 using System.Resources;
 using System.Globalization;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.COUGAR.Utilities.Extensions.Reflection;
-using DRAVEVIO.PCM.COUGAR.Utilities.Extensions.Xml;
-using DRAVEVIO.PCM.COUGAR.Services.Consts;
-using DRAVEVIO.PCM.COUGAR.Services.Xml;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
-using DRAVEVIO.PCM.Base;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.Data.Log.Interface;
-using DRAVEVIO.PCM.Data.Syscon.DataTypes;
-using DRAVEVIO.PCM.Data.Syscon.QueriesDataAccess;
-using DRAVEVIO.PCM.Data.Syscon.TransactionDataAccess;
-using DRAVEVIO.PCM.FunctionLibrary;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces.QueryServer;
-using IChannelData_5338 = DRAVEVIO.PCM.Data.Log.Interface.IChannelData_5338;
 using System.Linq;
-using DRAVEVIO.PCM.PCMInterfaces.Log.DataStructure;
 using System.Xml.Serialization;
 using System.Xml.Schema;
 using System.Xml.XPath;
-using DRAVEVIO.Tools.HWCode;
 using DRAVEVIO.PCM.COUGAR.ObjectTypes;
-using DRAVEVIO.PCM.COUGAR.ModbusUtility;
-using DRAVEVIO.PCM.COUGAR.PropertyDefinitions;
 
 namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
 {

@@ -14,17 +14,12 @@ using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.PCMInterfaces.Tools;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
 using DRAVEVIO.PCM.ObjectTypes;
-using DRAVEVIO.PCM.ObjectTypes.IED;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.GraphReferenceHandling;
 
-using PST = DRAVEVIO.PCM.COUGAR.ConPackUtilities.PST;
 using DRAVEVIO.PCM.COUGAR.ConPackUtilities;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces;
-using SCLDS = DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 
 namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
 {

@@ -34,7 +34,6 @@ using DRAVEVIO.PCM.PCMInterfaces.Tools.CRW;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Data.Events;
 using DRAVEVIO.PCM.ObjectTypes;
-using DRAVEVIO.PCM.COUGAR.PropertyDefinitions;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
 
 namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
@@ -70,7 +69,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
             _kernel = kernel;
             
             propertyHandler = new PropertyHandler(kernel);
-            propertyHandler.ADFileLocation = _REM601Location + @"\" + resourceManager.GetString("APPLICATION_DESIGNS_PATH").ToString();
+            propertyHandler.ADFileLocation = Path.Combine(_REM601Location, resourceManager.GetString("APPLICATION_DESIGNS_PATH").ToString());
             propertyHandler.ProductTypeCode = productTypeCodeREM601;
             propertyHandler.IEDType = REM601Type;
             propertyHandler.Revision = revisionREM601;
@@ -81,7 +80,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
             propertyHandler.ConPackRevision = resourceManager.GetString("connpackVersion").ToString();
             propertyHandler.Location = Location;
 
-            GetObjectDetails(Location + @"\ConnPackConfigV01.xml");
+            GetObjectDetails(Path.Combine(Location, "ConnPackConfigV01.xml"));
 
             Data.ProjectDataServer ps = kernel.ProjectDataServer as Data.ProjectDataServer;
             ps.OpenProjectPostEvent += new Data.Events.ProjectOpenedPostEventHandler(pds_OpenProjectPostEvent);

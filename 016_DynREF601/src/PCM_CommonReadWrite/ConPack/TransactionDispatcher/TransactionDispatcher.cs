@@ -172,7 +172,7 @@ namespace DRAVEVIO.PCM.COUGAR.TransactionDispatcher
             if (isLogicGateSupported)
             {
                 List<string> invalidSignals = new List<string>();
-                if (!ConPackUtilities.ConPackUtilities.ValidateBlockingLogic(nso, ref invalidSignals, parameter))
+                if (!ConPackUtilities.ConPackUtilities.ValidateBlockingLogic(nso, out invalidSignals, parameter))
                 {
                     string invalidStrings = string.Join(",", invalidSignals.ToArray());
                     new PCMToolException(resourceManager.GetString("blockingLogicError") + invalidStrings + resourceManager.GetString("blockingLogicErrorReason"), Category.Exception);                    

@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using DRAVEVIO.PCM.COUGAR.ConPackUtilities;
-using DRAVEVIO.PCM.COUGAR.PropertyDefinitions;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using Tools = DRAVEVIO.PCM.COUGAR.ConPackUtilities.XMLHandler;

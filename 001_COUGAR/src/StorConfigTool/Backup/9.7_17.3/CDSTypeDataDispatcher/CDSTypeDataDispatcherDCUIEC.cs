@@ -7,14 +7,11 @@ using System.Collections.Generic;
 using System.Resources;
 using System.Xml;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.ProjectDataServer.ObjectInterfaces;
-using DRAVEVIO.PCM.ProjectDataServer;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.COUGAR.ConPackUtilities;
-using DRAVEVIO.PCM.COUGAR.PropertyDefinitions;
 
 namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
 {

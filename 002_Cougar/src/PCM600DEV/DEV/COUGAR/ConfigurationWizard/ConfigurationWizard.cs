@@ -5,12 +5,9 @@ using System.Drawing;
 
 using Crownwood.DotNetMagic.Controls;
 using Crownwood.DotNetMagic.Forms;
-using Crownwood.DotNetMagic.Docking;
-using Crownwood.DotNetMagic.Common;
 
 using DRAVEVIO.PCM.PCMConfigurationWizard;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;//used for config data structure
 using DRAVEVIO.PCM.Data;
 
 using DRAVEVIO.PCM.COUGAR.ConPackUtilities;
@@ -202,8 +199,8 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
                 lblSerialCommVal.Text = communicationOptions[str];
             }
 
-            if (CheckFieldValidity(OrderNumber.FieldType.VERSION, cmbVersion.Text))
-                CheckRuleValidity(OrderNumber.FieldType.VERSION, ref this.cmbVersion, ref this.txtVersion);
+            if (CheckFieldValidity(OrderNumber.FieldType.Version, cmbVersion.Text))
+                CheckRuleValidity(OrderNumber.FieldType.Version, ref this.cmbVersion, ref this.txtVersion);
             /* Call the OrderNumber.SetIdentityStrings() function */
             ConPackUtilities.ConPackUtilities.OrderNumber.SetIdentityStrings(asIED_arr, asStandard_arr, asAnalogInputsOutputs_arr, asBinaryInputsOutputs_arr, asSerialComm_arr, asCommProtocol_arr, asPowerSupply_arr, asVersion_arr);
             //change in analog communication
@@ -318,8 +315,8 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
         #region Binary Input/Output Combo Box
         private void cmbBinaryInputOutput_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (CheckFieldValidity(OrderNumber.FieldType.BINARYINPUT_OUTPUT, cmbBinaryInputOutput.Text))
-                CheckRuleValidity(OrderNumber.FieldType.BINARYINPUT_OUTPUT, ref this.cmbBinaryInputOutput, ref this.txtBinaryInputOutput);
+            if (CheckFieldValidity(OrderNumber.FieldType.BinaryInputsOutputs, cmbBinaryInputOutput.Text))
+                CheckRuleValidity(OrderNumber.FieldType.BinaryInputsOutputs, ref this.cmbBinaryInputOutput, ref this.txtBinaryInputOutput);
             /* Call the OrderNumber.SetIdentityStrings() function */
             ConPackUtilities.ConPackUtilities.OrderNumber.SetIdentityStrings(asIED_arr, asStandard_arr, asAnalogInputsOutputs_arr, asBinaryInputsOutputs_arr, asSerialComm_arr, asCommProtocol_arr, asPowerSupply_arr, asVersion_arr);
 
@@ -360,8 +357,8 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
         #region Analog Input/Output Combo Box
         private void cmbAnalogInputOutput_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (CheckFieldValidity(OrderNumber.FieldType.ANALOGINPUT_OUTPUT, cmbAnalogInputOutput.Text))
-                CheckRuleValidity(OrderNumber.FieldType.ANALOGINPUT_OUTPUT, ref this.cmbAnalogInputOutput, ref this.txtBinaryInputOutput);
+            if (CheckFieldValidity(OrderNumber.FieldType.AnalogInputsOutputs, cmbAnalogInputOutput.Text))
+                CheckRuleValidity(OrderNumber.FieldType.AnalogInputsOutputs, ref this.cmbAnalogInputOutput, ref this.txtBinaryInputOutput);
             /* Call the OrderNumber.SetIdentityStrings()  function */
             ConPackUtilities.ConPackUtilities.OrderNumber.SetIdentityStrings(asIED_arr, asStandard_arr, asAnalogInputsOutputs_arr, asBinaryInputsOutputs_arr, asSerialComm_arr, asCommProtocol_arr, asPowerSupply_arr, asVersion_arr);
             if (string.Compare(cmbAnalogInputOutput.SelectedItem.ToString(), "invalid", 
@@ -483,8 +480,8 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
         #region Communication Protocol Card Configuration Section
         private void cmbCommProtocol_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (CheckFieldValidity(OrderNumber.FieldType.COMMUNICATION_PROTOCOL, cmbCommProtocol.Text))
-                CheckRuleValidity(OrderNumber.FieldType.COMMUNICATION_PROTOCOL, ref this.cmbCommProtocol, ref this.txtCommProtocol);
+            if (CheckFieldValidity(OrderNumber.FieldType.CommProtocol, cmbCommProtocol.Text))
+                CheckRuleValidity(OrderNumber.FieldType.CommProtocol, ref this.cmbCommProtocol, ref this.txtCommProtocol);
             /* Call the OrderNumber.SetIdentityStrings()  function */
             ConPackUtilities.ConPackUtilities.OrderNumber.SetIdentityStrings(asIED_arr, asStandard_arr, asAnalogInputsOutputs_arr, asBinaryInputsOutputs_arr, asSerialComm_arr, asCommProtocol_arr, asPowerSupply_arr, asVersion_arr);
             if (string.Compare(cmbCommProtocol.SelectedItem.ToString(), "invalid", 

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using DRAVEVIO.PCM.Communication.IED;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.Cougar.Projectdata;
 using DRAVEVIO.PCM.Communication;
 using DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.Data.EnumTypes;
@@ -15,17 +13,7 @@ using System.Threading;
 using System.Net.NetworkInformation;
 using System.Globalization;
 using DRAVEVIO.PCM.COUGAR.Utilities;
-using DRAVEVIO.PCM.COUGAR.Utilities.Common;
-using DRAVEVIO.PCM.COUGAR.Models;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.CDSInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.CRWInterfaces;
-using DRAVEVIO.PCM.LoggingUtilities;
-using DRAVEVIO.PCM.ProjectDataServer;
 using System.Diagnostics;
-using DRAVEVIO.PCM.PCMInterfaces.Scada;
-using DRAVEVIO.PCM.PCMInterfaces.TraceServerInterfaces;
-using DRAVEVIO.PCM.Communication.Scada;
-using DRAVEVIO.PCM.PCMInterfaces.Navigator.StructureStructs;
 using LogCategory = DRAVEVIO.PCM.Utility.Logging.Category;
 
 namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities

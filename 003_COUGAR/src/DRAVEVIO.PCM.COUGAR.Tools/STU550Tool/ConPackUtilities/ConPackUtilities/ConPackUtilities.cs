@@ -12,19 +12,13 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
 
     using DRAVEVIO.PCM;
     using DRAVEVIO.PCM.Utility;
-    using DRAVEVIO.PCM.UtilityInterfaces;
     using DRAVEVIO.PCM.Utility.Exceptions;
     using DRAVEVIO.PCM.Utility.Logging;
-    using DRAVEVIO.PCM.UtilityInterfaces.Logging;
     using DRAVEVIO.PCM.PCMInterfaces;
     using DRAVEVIO.PCM.PCMInterfaces.Data;
     using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
     using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
     using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-    using DRAVEVIO.PCM.Engineering.ProjectDataServer;
-    using DRAVEVIO.PCM.Tools.Log;
-    using DRAVEVIO.PCM.Core;
-    using DRAVEVIO.PCM.PCMInterfaces.Tools.PDSInterfaces;
     using DRAVEVIO.PCM.COUGAR.Utilities;
     using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
 

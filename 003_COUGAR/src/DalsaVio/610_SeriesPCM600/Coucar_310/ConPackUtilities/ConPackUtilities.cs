@@ -16,21 +16,13 @@ using DRAVEVIO.PCM.PCMInterfaces.Tools;
 using DRAVEVIO.PCM.COUGAR.ObjectTypes;
 using DRAVEVIO.PCM.COUGAR.Utilities;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.AST;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
-using DRAVEVIO.PCM.COUGAR.PropertyDefinitions;
-using DRAVEVIO.PCM.PCMInterfaces.Localization;
-using DRAVEVIO.PCM.Tools.ACTInterfaces;
 using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.Utility.Collections;
-using DRAVEVIO.PCM.Data.SystemData;
 using DRAVEVIO.PCM.Utility;
-using DRAVEVIO.PCM.Utility.Resources;
-using DRAVEVIO.PCM.Utility.SchemaValidation;
 using Category = DRAVEVIO.PCM.Utility.Logging.Category;
 
 namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities

@@ -5,16 +5,12 @@ using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.Utility.Exceptions;
 
-using PackageHandler = DRAVEVIO.PCM.Tools.ACTInterfaces.PackageHandler;
 
 namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
 {
 	using System;
-  using DRAVEVIO.PCM.Tools.ACTInterfaces;
 using System.Xml;
   using System.Windows.Forms;
-  using ProjDataServer = ProjectDataServer.ProjectDataServer;
-  using CommunicationServerLib;
   using System.Linq;
 
 	public partial class ConPackUtilities : IDisposable
@@ -665,6 +661,8 @@ using System.Xml;
       }
       return newFBs;
     }
+
+    private object d;
 
     public void Dispose()
     {

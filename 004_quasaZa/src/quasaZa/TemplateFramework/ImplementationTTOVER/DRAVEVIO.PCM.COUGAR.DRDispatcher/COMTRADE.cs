@@ -11,11 +11,9 @@ namespace DRAVEVIO.PCM.COUGAR.DRDispatcher
     using System.Net.Sockets;
 
 
-    using DRAVEVIO.PCM.Utility.SharedConstants;
 
     using DRAVEVIO.PCM.Utility.Exceptions;
 
-    using DRAVEVIO.PCM.COUGAR.ModbusUtility;
 
     using Ctrl = DRAVEVIO.PCM.COUGAR.ConPackUtilities;
 

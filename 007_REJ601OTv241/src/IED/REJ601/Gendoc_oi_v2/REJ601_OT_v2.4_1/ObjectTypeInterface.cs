@@ -8,26 +8,11 @@ using System.ComponentModel;
 using System.Linq.Expressions;
 using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Data.EnumTypes;
-using DRAVEVIO.PCM.Legacy.IOServer;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.CMT;
-using DRAVEVIO.PCM.PCMInterfaces.Database;
-using DRAVEVIO.PCM.PCMInterfaces.Event;
-using DRAVEVIO.PCM.PCMInterfaces.Monitor;
-using DRAVEVIO.PCM.PCMInterfaces.PDMT;
-using DRAVEVIO.PCM.PCMInterfaces.PST;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.DR;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.EVT;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.Monitoring;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.SMT;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.Utility.ProtocolTypes;
-using DRAVEVIO.PCM.PCMInterfaces.CRW;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces;
 
 namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REJ601
 {
@@ -94,9 +79,9 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REJ601
 
         public override TypeConverter.StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
             {
-            PropertyDescriptorsREJ601.REJ601Parity[] PropertyValues = new PropertyDescriptorsREJ601.REJ601Parity[] { PropertyDescriptorsREJ601.REJ601Parity.CtrlON,
-                PropertyDescriptorsREJ601.REJ601Parity.CtrlOFF,
-                PropertyDescriptorsREJ601.REJ601Parity.CtrlStDy};
+            PropertyDescriptorsREJ601.REJ601Parity[] PropertyValues = new PropertyDescriptorsREJ601.REJ601Parity[] { PropertyDescriptorsREJ601.REJ601Parity.None,
+                PropertyDescriptorsREJ601.REJ601Parity.Even,
+                PropertyDescriptorsREJ601.REJ601Parity.Odd};
 
             return new TypeConverter.StandardValuesCollection(PropertyValues);
 

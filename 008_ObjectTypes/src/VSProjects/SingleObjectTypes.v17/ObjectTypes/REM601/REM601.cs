@@ -13,7 +13,6 @@ using System.ComponentModel;
 using System.Xml;
 using System.Resources;
 using System.IO;
-using PST = DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
 using BOT = DRAVEVIO.PCM.ObjectTypes;
 
 using DRAVEVIO.PCM.ObjectTypes;
@@ -24,24 +23,17 @@ using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
-using DRAVEVIO.PCM.PCMInterfaces.Transaction;
 using DRAVEVIO.PCM.PCMInterfaces.Tools;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.MenuHandling;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.MonitoringInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.EVTCapabilityInterface;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.SMTInterfaces.SMTCapability;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.CRW;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.DRInterfaces;
-using DRAVEVIO.PCM.LoggingUtilities;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
 using DRAVEVIO.PCM.COUGAR.ConfigurationWizard;
 
-using DRAVEVIO.PCM.COUGAR.PropertyDefinitions;
-using DRAVEVIO.PCM.COUGAR.ParameterReader;
 
-using DRAVEVIO.PCM.ObjectTypes.DisplayLogic;
 
 using DRAVEVIO.PCM.Data.EnumTypes;
 
@@ -49,7 +41,6 @@ using DRAVEVIO.PCM.COUGAR.ConPackUtilities;
 
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.Properties;
 
 using DRAVEVIO.PCM.PCMInterfaces.Tools.SMTInterfaces;
 

@@ -37,6 +37,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
         private string _connpackVersion = String.Empty;
         private bool _IFunctionBlockType_v2 = true;
         private bool _ISignalType_v3 = true;
+        private CreationRule _creationRule;
     }
     internal class SignalTypes
     {

@@ -9,16 +9,9 @@ using System.ComponentModel;  // For any class that designed to be shown and use
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.Data;
+using DRAVEVIO.PCM.PCMInterfaces;
 using Microsoft.Win32;
-using Axis.Admin.Data.Interface;
-using Axis.Admin.XMLConfiguration;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
-using DRAVEVIO.PCM.PCMConfigurationWizard.Utilities;
-using PCMConfigurationWizard.Utilities;
-using DRAVEVIO.PCM.StxRelay;
-using DRAVEVIO.PCM.StxRelay.Enums;
-using DRAVEVIO.PCM.IEC61850V2Utilities.Enums;
-using PCMConfigurationWizard;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using System.Resources;
 using DRAVEVIO.PCM.Utility.Logging;
@@ -243,9 +236,9 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
                 {
                     txtbxOdrNumber.Text = " " + nso.Dso.GetPropertyValue("OrderCode").ToString();
                 }
-                if (nso.Dso.HasProperty("SCLConfigVersion"))
+                if (nso.Dso.HasProperty("SCLConfVersion"))
                 {
-                    txtbxIEDVersn.Text = " " + nso.Dso.GetPropertyValue("SCLConfigVersion").ToString();
+                    txtbxIEDVersn.Text = " " + nso.Dso.GetPropertyValue("SCLConfVersion").ToString();
                 }
                 if (nso.Dso.HasProperty("IEDType"))
                 {
@@ -812,7 +805,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
 
             try
             {
-                if (!COUGAR.ConPackUtilities.ConPackUtilities.GetStandardVersionConditionsList(ref supportedConditionNodes))
+                if (!COUGAR.ConPackUtilities.ConPackUtilities.GetStandardVersionConditionsList(out supportedConditionNodes))
                     return;
 
                 if (supportedConditionNodes == null || supportedConditionNodes.Count == 0)

@@ -10,9 +10,8 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
     using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
     using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
     using DRAVEVIO.PCM.PCMInterfaces.CMTInterfaces;
-    using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
+    using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
     using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
-    using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces;
     using DRAVEVIO.PCM.PCMInterfaces.Tools;
     using DRAVEVIO.PCM.PCMInterfaces.Tools.CRW;
     using DRAVEVIO.PCM.PCMInterfaces.Tools.DRInterfaces;
@@ -23,8 +22,6 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
     using DRAVEVIO.PCM.PCMInterfaces.Tools.SMTInterfaces.SMTCapability;
     using DRAVEVIO.PCM.Utility.Exceptions;
     using DRAVEVIO.PCM.Utility.Logging;
-    using DRAVEVIO.PCM.Utility.Services;
-    using DotNetMagic.Controls;
     using System;
     using System.Collections;
     using System.Collections.Generic;

@@ -15,10 +15,8 @@ using DRAVEVIO.PCM.PCMInterfaces.Tools.SMTInterfaces.SMTCapability;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 
 using DRAVEVIO.PCM.COUGAR.ConPackUtilities;
-using DRAVEVIO.PCM.COUGAR.PropertyDefinitions;
 using DRAVEVIO.PCM.ObjectTypes;
 using DRAVEVIO.PCM.Utility.Exceptions;
-using DRAVEVIO.PCM.LoggingUtilities;
 using DRAVEVIO.PCM.Utility.Logging;
 
 

@@ -8,17 +8,13 @@ using System.Xml;
 
 using PCMInterfaces = DRAVEVIO.PCM.PCMInterfaces;
 using ParameterDataServer = DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
-using CDSInterfaces = DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
-using SCLDSInterfaces = DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces;
-using PropertyDefinitions = DRAVEVIO.PCM.COUGAR.PropertyDefinitions;
+using CDSInterfaces = DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using Logging = DRAVEVIO.PCM.Utility.Logging;
 using Exceptions = DRAVEVIO.PCM.Utility.Exceptions;
 using ConPackUtilities = DRAVEVIO.PCM.COUGAR.ConPackUtilities;
 using PackUtils = DRAVEVIO.PCM.COUGAR.ConPackUtilities;
-using DRAVEVIO.PCM.ProjectDataServer;
 using PCMDocumentViewer = DRAVEVIO.PCM.PCMInterfaces.Tools;
 
-using DRAVEVIO.PCM.COUGAR.ConPackUtilities.Widgets.AD;
 namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
 {
     internal partial class REM601ObjectType :

@@ -10,15 +10,9 @@
     using System.Windows.Forms;
     using System.Xml.Serialization;
     using Microsoft.Win32;
-    using DRAVEVIO.PCM.Common.Filemanagement;
-    using DRAVEVIO.PCM.Plugins.Logicenvelope.Services;
-    using DRAVEVIO.PCM.COUGAR.ModbusUtility;
-    using DRAVEVIO.PCM.Common.Function;
-    using DRAVEVIO.PCM.COUGAR.PropertyDefinitions;
     using DRAVEVIO.PCM.COUGAR.Utilities;
     using System.Collections.Generic;
     using DRAVEVIO.PCM.PCMInterfaces;
-    using DRAVEVIO.PCM.Tools.ACTInterfaces;
     using DRAVEVIO.PCM.Data.EnumTypes;
     using DRAVEVIO.PCM.Utility.Exceptions;
     #endregion Assembly References
@@ -559,7 +553,7 @@
             {
                 ArrayList appIdNsoList = new ArrayList();
                 if (nso.Dso.DataStructureObjectType == DataStructureObjectType.AppIDReference ||
-                     nso.PCMObjectType.Type == 1040)
+                     (int)nso.PCMObjectType.Type == 1040)
                 {
                     appIdNsoList.Add(nso);
                 }

@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Xml;
-using PST = DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
-using DotNetMagic.Docking;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Tools;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.ObjectTypes;
 using DRAVEVIO.PCM.Utility;
@@ -57,10 +55,10 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
                        //Access CDS Type Data
                        IPCMCDSTypeDataBroker,
                        //COM600 specific interfaces
-                       PST.IPCMParameterDispatcherBrokerWithIedNso,       //Access PST Dispatcher
+                       DRAVEVIO.PCM.PCMInterfaces.Tools.PST.IPCMParameterDispatcherBrokerWithIedNso,       //Access PST Dispatcher
                        IPCMParameterTypeDataBroker,
                        IPCMParameterTypeDataInterfaceVersionBroker,
-                       PST.IPCMParameterDispatcherInterfaceVersionBroker,
+                       DRAVEVIO.PCM.PCMInterfaces.Tools.PST.IPCMParameterDispatcherInterfaceVersionBroker,
                        IPCMParameterForCommunicationBroker,
                        IPCMGetLanguageMappedParameterDataBroker,
                        IPCMSCLHandler,

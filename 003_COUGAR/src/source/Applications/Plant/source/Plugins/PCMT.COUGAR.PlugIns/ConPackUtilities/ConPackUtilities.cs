@@ -2,24 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using CommunicationServer;
-using DRAVEVIO.PCM.COUGAR.ModbusUtility;
-using DRAVEVIO.PCM.COUGAR.ModbusUtility.Data;
 using DRAVEVIO.PCM.PCMInterfaces;
 using CDSInterfaces = DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
-using ParameterInterfaces = DRAVEVIO.PCM.PCMInterfaces.ParameterInterface.ParameterDataServer;
 using PCMUtilityException = DRAVEVIO.PCM.Utility.Exceptions;
 using Utility = DRAVEVIO.PCM.Utility.Logging;
-using PDSInterfaces = DRAVEVIO.PCM.PCMInterfaces.DataServerInterface.PDS;
-using Utilities = DRAVEVIO.PCM.COUGAR.Utilities.Utilities;
 using System.Xml;
 using System.Windows.Forms;
-using DRAVEVIO.PCM.COUGAR.PropertyDefinitions;
-using DRAVEVIO.PCM.LoggingUtilities;
 
 #region Glue Logic With Minimal Poutines
 
-using FP = DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.Functions.FunctionsPackageInterface;
 using CDS = DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using IL_Build = DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
@@ -45,7 +36,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
             }
 
             IL_Build.ISignal[] sigs = null;
-            var message = new PCMUtilityException.PCMToolMessage("Using the existing Glue Logic: ", Utility.Category.DebugMessage);
+            var message = new PCMUtilityException.PCMToolMessage("Using the existing Glue Logic: ", Utility.Logging.Category.DebugMessage);
 
             foreach (var item in connectObj.GetSourceObjects())
             {
@@ -74,7 +65,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
             {
                 var nr = GetAvailableOrLogicInstanceNumber(targetPou);
 
-                var message = new PCMUtilityException.PCMToolMessage("Creating a new Glue Logic with instance number: " + nr, Utility.Category.DebugMessage);
+                var message = new PCMUtilityException.PCMToolMessage("Creating a new Glue Logic with instance number: " + nr, Utility.Logging.Category.DebugMessage);
 
                 var orLogic = targetPou.CreateFunctionBlock(orFbType);
                 orLogic.InstanceNumber = nr;
@@ -86,7 +77,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
             }
             catch (Exception exp)
             {
-                new PCMUtilityException.PCMToolMessage("Error in creating glue logic function." + exp, Utility.Category.ErrorMessage);
+                new PCMUtilityException.PCMToolMessage("Error in creating glue logic function." + exp, Utility.Logging.Category.ErrorMessage);
                 throw;
             }
         }
@@ -327,7 +318,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
             }
             catch(Exception exp) 
             {
-                new PCMUtilityException.PCMToolMessage("Error in writing connections between the functions. " + exp, Utility.Category.ErrorMessage);
+                new PCMUtilityException.PCMToolMessage("Error in writing connections between the functions. " + exp, Utility.Logging.Category.ErrorMessage);
                 throw;
             }
         }
@@ -383,7 +374,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
             }
             catch (Exception exp) 
             {
-                new PCMUtilityException.PCMToolMessage("Error in writing Binary inputs to Logic gate connection information. " + exp, Utility.Category.ErrorMessage);
+                new PCMUtilityException.PCMToolMessage("Error in writing Binary inputs to Logic gate connection information. " + exp, Utility.Logging.Category.ErrorMessage);
                 throw;
             }
         }
@@ -448,7 +439,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
             var targetName = ((chan as IL_Build.ISignal).GetTypeDescriptor()).InternalTypeName;
             if (!targetName.Contains("LED") && targetName.Contains(gateToWrite))
             {
-                new PCMUtilityException.PCMToolMessage(string.Format("Source: {0} connected to Target: {1}", signalInternalTypeName, targetName), Utility.Category.DebugMessage);
+                new PCMUtilityException.PCMToolMessage(string.Format("Source: {0} connected to Target: {1}", signalInternalTypeName, targetName), Utility.Logging.Category.DebugMessage);
                 int channelNumber = GetChannelNumberForGate(gateToWrite, targetName);
                 boValue[maxLength - channelNumber] = "1";
             }
@@ -520,7 +511,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
                 }
 
                 Dictionary<string, int[]> bioAddrValues = new Dictionary<string, int[]>();
-                var message = new PCMUtilityException.PCMToolMessage("ReadSMT: IED status is false", Utility.Category.DebugMessage);
+                var message = new PCMUtilityException.PCMToolMessage("ReadSMT: IED status is false", Utility.Logging.Category.DebugMessage);
 
                 var path = GetADFilePath(nso);
                 xDocument = new XmlDocument();

@@ -1,0 +1,196 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Xml;
+using DRAVEVIO.PCM.COUGAR.ConPackUtilities;
+using DRAVEVIO.PCM.COUGAR.ObjectTypes;
+using DRAVEVIO.PCM.Data;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.PCMInterfaces;
+using Microsoft.Win32;
+using Xunit;
+
+namespace COUGAR.Tests
+{
+    /// <summary>
+    /// An object type that hands out a property descriptor, as the package's object types do. Create emits a subclass
+    /// that implements IPCMObjectType (members this class lacks throw), so that it follows the interface as it grows.
+    /// </summary>
+    public abstract class DescriptorObjectType : IPropertyDescriptorBroker
+    {
+        private readonly IPropertyDescriptor descriptor;
+
+        protected DescriptorObjectType(IPropertyDescriptor descriptor) { this.descriptor = descriptor; }
+
+        public IPropertyDescriptor GetDescriptor() { return descriptor; }
+        public virtual string Name { get { return descriptor.IedTypeName; } }
+        public virtual string get_Name() { return Name; }
+
+        private static Type emitted;
+
+        public static IPCMObjectType Create(IPropertyDescriptor descriptor)
+        {
+            if (emitted == null)
+            {
+                ModuleBuilder mb = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("ConPackTestObjectTypes"), AssemblyBuilderAccess.Run).DefineDynamicModule("ConPackTestObjectTypes");
+                TypeBuilder tb = mb.DefineType("Test.DescriptorObjectType", TypeAttributes.Public | TypeAttributes.Class, typeof(DescriptorObjectType), new Type[] { typeof(IPCMObjectType) });
+                Type[] ctorArgs = new Type[] { typeof(IPropertyDescriptor) };
+                ILGenerator il = tb.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, ctorArgs).GetILGenerator();
+                il.Emit(OpCodes.Ldarg_0);
+                il.Emit(OpCodes.Ldarg_1);
+                il.Emit(OpCodes.Call, typeof(DescriptorObjectType).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, ctorArgs, null));
+                il.Emit(OpCodes.Ret);
+
+                List<Type> interfaces = new List<Type>(typeof(IPCMObjectType).GetInterfaces());
+                interfaces.Add(typeof(IPCMObjectType));
+                foreach (Type itf in interfaces)
+                    foreach (MethodInfo m in itf.GetMethods())
+                    {
+                        ParameterInfo[] ps = m.GetParameters();
+                        Type[] types = new Type[ps.Length];
+                        for (int i = 0; i < ps.Length; i++) types[i] = ps[i].ParameterType;
+                        MethodBuilder impl = tb.DefineMethod(itf.Name + "." + m.Name, MethodAttributes.Private | MethodAttributes.Virtual | MethodAttributes.Final | MethodAttributes.HideBySig | MethodAttributes.NewSlot, m.ReturnType, types);
+                        ILGenerator mil = impl.GetILGenerator();
+                        MethodInfo own = typeof(DescriptorObjectType).GetMethod(m.Name, types);
+                        if (own != null && own.ReturnType == m.ReturnType)
+                        {
+                            for (short i = 0; i <= types.Length; i++) mil.Emit(OpCodes.Ldarg, i);
+                            mil.Emit(OpCodes.Callvirt, own);
+                        }
+                        else
+                        {
+                            mil.Emit(OpCodes.Newobj, typeof(NotSupportedException).GetConstructor(Type.EmptyTypes));
+                            mil.Emit(OpCodes.Throw);
+                        }
+                        mil.Emit(OpCodes.Ret);
+                        tb.DefineMethodOverride(impl, m);
+                    }
+                emitted = tb.CreateType();
+            }
+            return (IPCMObjectType)Activator.CreateInstance(emitted, descriptor);
+        }
+    }
+
+    /// <summary>
+    /// A project as PCM600 holds it for the package: the installed package (ConnPack, registered where the code reads
+    /// it), a kernel with a data location of its own, and an IED of the given type under an activity.
+    /// </summary>
+    public class ConPackProject
+    {
+        public const string PackageKey = @"HKEY_LOCAL_MACHINE\SOFTWARE\DRAVEVIO\Products\SA Connectivity Packages\REx601\1.1";
+        public readonly string PackagePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ConnPack");
+        public readonly PCMKernel Kernel;
+        public readonly PCMNavigatorStructureObject Ied;
+
+        public ConPackProject(IPropertyDescriptor descriptor, string orderCode)
+        {
+            Registry.SetValue(PackageKey, "Path", PackagePath);
+            string dataLocation = Path.Combine(Path.GetTempPath(), "cougar-pcm-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dataLocation);
+            Kernel = new PCMKernel(dataLocation);
+            PCMNavigatorStructure structure = (PCMNavigatorStructure)Kernel.Navigator.GetStructure(DataStructureType.Substation);
+            PCMNavigatorStructureObject activity = structure.Add(Kernel, null, new DataStructureObject(DataStructureObjectType.Activity), "Project1", null);
+            Ied = activity.AddChild(DataStructureObjectType.IED, descriptor.IedTypeName, DescriptorObjectType.Create(descriptor));
+            Set("IEDType", descriptor.IedTypeName);
+            Set("ConPackRevision", "1.0");
+            Set("Location", PackagePath);
+            Set("OrderCode", orderCode);
+        }
+
+        public void Set(string property, object value)
+        {
+            if (!Ied.Dso.HasProperty(property)) Ied.Dso.CreatePropertySpec(new PropertySpec(property, value.GetType()));
+            Ied.Dso.SetPropertyValue(property, value);
+        }
+
+        /// <summary>Loads the order code data of the IED into the package's order number, as the wizard does.</summary>
+        public OrderNumber LoadOrderNumber()
+        {
+            ConPackUtilities.OrderNumber = new OrderNumber();
+            ConPackUtilities.OrderNumber.Init_OrderCodeData(Ied);
+            return ConPackUtilities.OrderNumber;
+        }
+    }
+
+    /// <summary>003: order codes, their versions, the sub-variant application description, and the relay's order code.</summary>
+    public class ConPackUtilitiesTests
+    {
+        [Fact]
+        public void OrderCodeIsSplitIntoFieldsAndCheckedAgainstTheProductRules()
+        {
+            ConPackProject project = new ConPackProject(new PropertyDescriptorsREM601(), "REM601CF446AA1NH");
+            OrderNumber on = project.LoadOrderNumber();
+
+            Assert.Equal("REM601CF446AA1NH", on.Get());
+            Assert.Equal(new int[] { 1, 2, 0, 0 }, new int[] { on.Standard, on.AnalogInputsOutputs, on.BinaryInputsOutputs, on.Version });
+            Assert.Equal("C", on.GetStandard());
+            Assert.False(on.CheckFieldValidity(OrderNumber.FieldType.AnalogInputsOutputs, "F4"));
+            Assert.True(on.CheckFieldValidity(OrderNumber.FieldType.AnalogInputsOutputs, "Z9"));
+
+            Assert.True(on.IsValidStandard("CF446ANH"));
+            Assert.False(on.IsValidStandard("BF446ANH"));
+            Assert.Equal("CF446ANH", on.GetClosestValidStandardRule(1, 2, "BF446ANH"));
+            Assert.Equal("", on.GetClosestValidStandardRule(1, 2, "BF4"));
+
+            on.Set("REM601BAA");
+            on.Set("");
+            Assert.Equal("REM601CF446AA1NH", on.Get());
+        }
+
+        [Fact]
+        public void ConfigurationOfAnOrderCodeNamesItsFiles()
+        {
+            ConPackProject project = new ConPackProject(new PropertyDescriptorsREM601(), "REM601BAA46AA1NH");
+            OrderNumber on = project.LoadOrderNumber();
+
+            OptionSetConfiguration sensor = on.GetConfiguration_of_OrderCode(project.Ied, "REM601CF446CA1NH");
+            Assert.Equal(new string[] { "Conf_Sensor", "NH", "ad.xml", "REM601_products1.0.xml", "REM601_Sensor_layout.xml" },
+                new string[] { sensor.Name, sensor.Version, sensor.ConfigFile, sensor.ModulesFile, sensor.LayoutFile });
+            Assert.Equal("Conf_CT", on.GetConfiguration_of_OrderCode(project.Ied, "REM601BA426AA1BH").Name);
+            Assert.Null(on.GetConfiguration_of_OrderCode(project.Ied, "REM601CF426AA1BH"));
+            Assert.Null(on.GetConfiguration_of_OrderCode(project.Ied, "REM601BZZ46AA1NH"));
+        }
+
+        [Fact]
+        public void OrderCodeVersionGivesIedAndPackageVersions()
+        {
+            ConPackProject project = new ConPackProject(new PropertyDescriptorsREM601(), "REM601BAA46AA1BH");
+            Assert.Equal("BH", ConPackUtilities.GetOrderCodeVersion(project.Ied));
+            OrderCodeVersionInfo info = ConPackUtilities.GetOrderCodeVersionInfo(project.Ied);
+            Assert.Equal(new string[] { "BH", "2.2.1", "1.0", "ANSI" }, new string[] { info.OrderCode_Version, info.IED_Version, info.ConPack_Version, info.IED_Variant });
+
+            ConPackProject ref601 = new ConPackProject(new PropertyDescriptorsREF601(), "REF601BAA46AA1XG");
+            Assert.Equal("2.2", ConPackUtilities.GetOrderCodeVersionInfo(ref601.Ied).IED_Version);
+            ref601.Set("OrderCode", "REF601BAA46AA1ZZ");
+            Assert.Null(ConPackUtilities.GetOrderCodeVersionInfo(ref601.Ied));
+        }
+
+        [Fact]
+        public void SubVariantApplicationDescriptionHoldsOnlyTheFunctionBlocksOfTheConfiguration()
+        {
+            ConPackProject project = new ConPackProject(new PropertyDescriptorsREM601(), "REM601BAA46AA1NH");
+            Assert.Equal(Path.Combine(Path.Combine(Path.Combine(project.PackagePath, "Application Designs"), "1.0"), "ad.xml"), ConPackUtilities.GetADFilePath(project.Ied));
+
+            OrderNumber on = project.LoadOrderNumber();
+            string file = on.CreateSubTypeConfFile_FromAd(project.Ied);
+
+            string expected = Path.Combine(Path.Combine(Path.Combine(Path.Combine(Path.Combine(project.Kernel.PCMDataLocation, "FIConPackImportedCID"), "REM601"), "Application Designs"), "1.0"),
+                project.Ied.GuidValue + "_Project1_Conf_CT.xml");
+            Assert.Equal(expected, file);
+            Assert.Equal(expected, ConPackUtilities.GetADFilePath(project.Ied));
+
+            XmlDocument doc = new XmlDocument();
+            doc.Load(file);
+            XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
+            ns.AddNamespace("scl", "http://www.iec.ch/61850/2003/SCL");
+            ns.AddNamespace("tACT", "tACT.dravevio.com");
+            List<string> fds = new List<string>();
+            foreach (XmlNode fb in doc.SelectNodes("/scl:SCL/scl:IED/scl:Private[@type='tACT']/tACT:FB/@FD", ns)) fds.Add(fb.Value);
+            Assert.Equal(new string[] { "LD0.PHLPTOC1", "LD0.PHIPTOC1" }, fds.ToArray());
+            Assert.Null(doc.SelectSingleNode("//scl:LN[@lnClass='EFLPTOC']", ns));
+            Assert.NotNull(doc.SelectSingleNode("//scl:LN[@lnClass='PHIPTOC']", ns));
+        }
+    }
+}
