@@ -760,7 +760,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
             bool? bIsDeviceOnline = null;
             string caseID = string.Empty;
             List<Channel> allChannels = new List<Channel>();
-            bIsDeviceOnline = conPackUtility.IsDeviceOnline(nso, ConPackUtilities.ConPackUtilities.ConnPackDispatcher.IEC61850Dispatcher);
+            bIsDeviceOnline = conPackUtility.IsDeviceOnline(nso, ConPackUtilities.ConPackUtilities.ConnPackDispatcher.MON);
             cntSignals = 0;
             if (xDoc != null)
             {

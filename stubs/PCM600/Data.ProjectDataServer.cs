@@ -51,6 +51,7 @@ namespace DRAVEVIO.PCM.Data
         public void CloseProject()
         {
             string name = openProjectName;
+            OnCloseProjectPre(name);
             openProjectName = null;
             if (CloseProjectPostEvent != null) CloseProjectPostEvent(this, new ProjectClosedPostEventArgs(name));
         }

@@ -15,7 +15,7 @@ namespace DRAVEVIO.PCM.Data.EnumTypes
         ROOT = Root,
         Project = 2,
         Folder = 3,
-        SubSystemFolder = 4,
+        SubSystemFolder = IED,
         System = 5,
         FunctionSystem = 6,
         SubstationAutomationSystem = 7,

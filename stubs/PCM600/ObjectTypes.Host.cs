@@ -262,6 +262,12 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Tools.PST
 
 namespace DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer
 {
+    /// <summary>The object type reads the IEC 61850 name from the type data of any version.</summary>
+    public partial interface IParameterTypeData
+    {
+        string IEC61850Name { get; set; }
+    }
+
     /// <summary>Interface versions of the parameter type data.</summary>
     public enum ParameterTypeDataInterfaceVersion
     {
@@ -400,5 +406,15 @@ namespace DRAVEVIO.PCM.PCMConfigurationWizard
     {
         IPCMConfigurationWizard GetConfigurationWizard();
         void ImportConfigurationFromWizard(IPCMNavigatorStructureObject nso, string fileName);
+    }
+}
+
+namespace DRAVEVIO.PCM.Data.EnumTypes
+{
+    /// <summary>Data server kinds. The time synchronisation of the object type passes WSDataServer to
+    /// CommunicationHelper.ReadParameter as the function code with which the package reads holding registers (4).</summary>
+    public enum DataServerType
+    {
+        WSDataServer = 4
     }
 }

@@ -16,7 +16,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
   {
     private const string ACT_DESC_PATH = "ACT";
     private const string ACT_FILE_NAME = "ACTTypes.xml";
-    private const string RESOURCE_FILE_PATH = @"Application Designs\Language Support";
+    private static readonly string RESOURCE_FILE_PATH = Path.Combine("Application Designs", "Language Support");
     private const string IEDBITMAP_PATH = "REF601.bmp";
     private const string BIBITMAP_PATH = "BI.bmp";
     private const string BOBITMAP_PATH = "BO.bmp";

@@ -266,7 +266,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
                 {
                     commhelper = new DRAVEVIO.PCM.COUGAR.ConPackUtilities.CommunicationHelper();
                 }
-                retval = commhelper.IsDeviceOnline(nso, DRAVEVIO.PCM.COUGAR.ConPackUtilities.ConPackUtilities.ConnPackDispatcher.ParameterDispatcher).Value;
+                retval = commhelper.IsDeviceOnline(nso, DRAVEVIO.PCM.COUGAR.ConPackUtilities.ConPackUtilities.ConnPackDispatcher.PST).Value;
             }
             catch (NullReferenceException nre)
             {

@@ -13,7 +13,6 @@ using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.Data.EnumTypes;
-using DRAVEVIO.PCM.PCMInterfaces.UI;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.COUGAR.ModbusUtilities;
 using DRAVEVIO.PCM.COUGAR.ConPackUtilities;
@@ -134,7 +133,7 @@ namespace ParameterDispatcher
             }
 
             commHelp = new CommunicationHelper();
-            b = commHelp.IsDeviceOnline(nso, ConPackUtilities.ConnPackDispatcher.DRAVEVIO_PCM_PARAMETER_DISPATCHER);
+            b = commHelp.IsDeviceOnline(nso, ConPackUtilities.ConnPackDispatcher.PST);
 
             if (b == null || !Convert.ToBoolean(b))
             {
@@ -523,7 +522,7 @@ namespace ParameterDispatcher
             {
                 case (ParameterJobStatus.NoneAvailable):
                 case (ParameterJobStatus.Warning):
-                case (ParameterJobStatus.Completed):
+                case (ParameterJobStatus.Finished):
                     {
                         ParameterJobStatusEvent(status, description, readParametersCounter, readAllParameters.Count);
                         break;
@@ -574,7 +573,7 @@ namespace ParameterDispatcher
             {
                 case (ParameterJobStatus.NoneAvailable):
                 case (ParameterJobStatus.Warning):
-                case (ParameterJobStatus.Completed):
+                case (ParameterJobStatus.Finished):
                     break;
 
                 default:
@@ -624,7 +623,7 @@ namespace ParameterDispatcher
             {
                 case (ParameterJobStatus.NoneAvailable):
                 case (ParameterJobStatus.Warning):
-                case (ParameterJobStatus.Completed):
+                case (ParameterJobStatus.Finished):
                     {
                         ParameterJobStatusEvent(status, description, readParametersCounter, readAllParameters.Count);
                         break;
@@ -671,7 +670,7 @@ namespace ParameterDispatcher
             {
                 case (ParameterJobStatus.NoneAvailable):
                 case (ParameterJobStatus.Warning):
-                case (ParameterJobStatus.Completed):
+                case (ParameterJobStatus.Finished):
                     break;
 
                 default:
@@ -1094,7 +1093,7 @@ namespace ParameterDispatcher
             {
                 switch (jobStatus)
                 {
-                    case ParameterJobStatus.Completed:
+                    case ParameterJobStatus.Finished:
                         {
                             string deviceName = iedNavigatorStructureObject.Caption;
                             string message = resourceManager.GetString("settingGroupChanged") + "\n" + resourceManager.GetString("recommendReRead") + " [" + deviceName + "].";
@@ -1154,7 +1153,7 @@ namespace ParameterDispatcher
             {
                 switch (jobStatus)
                 {
-                    case ParameterJobStatus.Completed:
+                    case ParameterJobStatus.Finished:
                         {
                             string deviceName = iedNavigatorStructureObject.Caption;
                             string message = resourceManager.GetString("settingGroupChanged") + "\n" + resourceManager.GetString("recommendReRead") + " [" + deviceName + "].";
@@ -1225,7 +1224,7 @@ namespace ParameterDispatcher
                 {
                     switch (jobStatus)
                     {
-                        case ParameterJobStatus.Completed:
+                        case ParameterJobStatus.Finished:
                             {
                                 string deviceName = iedNavigatorStructureObject.Caption;
                                 string message = resourceManager.GetString("settingGroupChanged") + "\n" + resourceManager.GetString("recommendReRead") + " [" + deviceName + "].";
@@ -1347,7 +1346,7 @@ namespace ParameterDispatcher
             {
                 switch (jobStatus)
                 {
-                    case ParameterJobStatus.Completed:
+                    case ParameterJobStatus.Finished:
                         {
                             string deviceName = iedNavigatorStructureObject.Caption;
                             string message = resourceManager.GetString("settingGroupChanged") + "\n" + resourceManager.GetString("recommendReRead") + " [" + deviceName + "].";
@@ -1407,7 +1406,7 @@ namespace ParameterDispatcher
             {
                 switch (jobStatus)
                 {
-                    case ParameterJobStatus.Completed:
+                    case ParameterJobStatus.Finished:
                         {
                             string deviceName = iedNavigatorStructureObject.Caption;
                             string message = resourceManager.GetString("settingGroupChanged") + "\n" + resourceManager.GetString("recommendReRead") + " [" + deviceName + "].";
@@ -1473,7 +1472,7 @@ namespace ParameterDispatcher
             {
                 switch (jobStatus)
                 {
-                    case ParameterJobStatus.Completed:
+                    case ParameterJobStatus.Finished:
                         {
                             string deviceName = iedNavigatorStructureObject.Caption;
                             string message = resourceManager.GetString("settingGroupChanged") + "\n" + resourceManager.GetString("recommendReRead") + " [" + deviceName + "].";
@@ -1525,13 +1524,13 @@ namespace ParameterDispatcher
 
             if (internalWrite)
             {
-                communicationWrapper.MODBUSSerialParameterJobReadyEventHandler = new MODBUSSerialParameterJobReadyEvent(InternalParameterWriteReadyEvent);
-                communicationWrapper.MODBUSSerialParameterJobStatusEventHandler = new MODBUSSerialParameterJobStatusEvent(InternalParameterWriteStatusEvent);
+                commHelp.CommHelperParameterJobReadyEventHandler = new CommunicationHelper.CommHelperParameterJobReadyEvent(InternalParameterWriteReadyEvent);
+                commHelp.CommHelperParameterJobStatusEventHandler = new CommunicationHelper.CommHelperParameterJobStatusEvent(InternalParameterWriteStatusEvent);
             }
             else
             {
-                communicationWrapper.MODBUSSerialParameterJobReadyEventHandler = new MODBUSSerialParameterJobReadyEvent(SGParameterWriteReadyEvent);
-                communicationWrapper.MODBUSSerialParameterJobStatusEventHandler = new MODBUSSerialParameterJobStatusEvent(SGParameterWriteStatusEvent);
+                commHelp.CommHelperParameterJobReadyEventHandler = new CommunicationHelper.CommHelperParameterJobReadyEvent(SGParameterWriteReadyEvent);
+                commHelp.CommHelperParameterJobStatusEventHandler = new CommunicationHelper.CommHelperParameterJobStatusEvent(SGParameterWriteStatusEvent);
             }
 
             writeMre.Reset();
@@ -1543,7 +1542,7 @@ namespace ParameterDispatcher
             {
                 switch (writeJobStatus)
                 {
-                    case ParameterJobStatus.Completed:
+                    case ParameterJobStatus.Finished:
                         {
                             string deviceName = iedNavigatorStructureObject.Caption;
                             string message = resourceManager.GetString("settingGroupChanged") + "\n" + resourceManager.GetString("recommendReRead") + " [" + deviceName + "].";
@@ -1604,7 +1603,7 @@ namespace ParameterDispatcher
             {
                 switch (readJobStatus)
                 {
-                    case ParameterJobStatus.Completed:
+                    case ParameterJobStatus.Finished:
                         {
                             return readJobDesc[0].Value;
                         }
@@ -1719,7 +1718,7 @@ namespace ParameterDispatcher
                 try
                 {
                     CommunicationHelper temp = new CommunicationHelper();
-                    if (temp.IsDeviceOnline(e.Nso, ConPackUtilities.ConnPackDispatcher.DRAVEVIO_PCM_PARAMETER_DISPATCHER) == true)
+                    if (temp.IsDeviceOnline(e.Nso, ConPackUtilities.ConnPackDispatcher.PST) == true)
                     {
                         isOffline = false;
                     }
@@ -3016,7 +3015,7 @@ namespace ParameterDispatcher
                     }
                 }
 
-                if (validationRequired && !ConPackUtilities.ValidateBlockingLogic(iedNavigatorStructureObject, ref parametersBlockToValidate, parametersNames))
+                if (validationRequired && !ConPackUtilities.ValidateBlockingLogic(iedNavigatorStructureObject, out parametersBlockToValidate, parametersNames))
                 {
                     string cannotBlockString = string.Join(",", parametersBlockToValidate.ToArray());
                     new PCMToolException(resourceManager.GetString("blockingLogicError") + cannotBlockString + resourceManager.GetString("blockingLogicErrorReason"), Category.Error);

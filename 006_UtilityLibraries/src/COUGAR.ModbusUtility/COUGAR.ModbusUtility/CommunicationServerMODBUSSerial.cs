@@ -124,6 +124,7 @@ namespace DRAVEVIO.PCM.COUGAR.ModbusUtilities
         public CommunicationServerMODBUSSerial()
         {
             reservation = new PCMReservationInfo();
+            waitStateEvent = new ManualResetEvent(false);
             resourceManager = new ResourceManager("DRAVEVIO.PCM.COUGAR.ModbusUtilities.ModbusUtilities_res", Assembly.GetExecutingAssembly());
             formater = new NumberFormatInfo();
             formater = CultureInfo.InvariantCulture.NumberFormat;

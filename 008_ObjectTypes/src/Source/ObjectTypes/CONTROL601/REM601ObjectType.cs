@@ -401,7 +401,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
                 if (e.Nso.Dso.DataStructureObjectType == DataStructureObjectType.SubSystemFolder)
                 {
 
-                    load = commhelper.IsDeviceOnline(e.Nso, ConPackUtilities.ConPackUtilities.ConnPackDispatcher.PCM600).Value;
+                    load = commhelper.IsDeviceOnline(e.Nso, ConPackUtilities.ConPackUtilities.ConnPackDispatcher.ObjectType).Value;
                     if (load && !commhelper.ModbusSession)
                     {
                         new PCMToolMessage(resourceManager.GetString("iec103NotSupported"), Category.Error, "", e.Nso.Caption);

@@ -264,7 +264,7 @@ namespace DRAVEVIO.PCM.COUGAR.TransactionDispatcher
 
             CommunicationHelper commHelper = new CommunicationHelper();
            
-            result_1 = commHelper.IsDeviceOnline(nso, ConPackUtilities.ConPackUtilities.ConnPackDispatcher.REF601).Value;
+            result_1 = commHelper.IsDeviceOnline(nso, ConPackUtilities.ConPackUtilities.ConnPackDispatcher.Any).Value;
 
             if(result_1 && !commHelper.ModbusSession)
             {

@@ -135,8 +135,8 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
             }
 
             // Check if NSO is of type LOGICFB
-            if (nso.PCMObjectType.Type == (UInt16)DRAVEVIO.PCM.Data.EnumTypes.DataStructureObjectType.pcmDataStructureSubSubFunctionObjectType ||
-                nso.PCMObjectType.Type == (UInt16)1040 /* LOGIC_DEVICE */)
+            if ((UInt16)nso.PCMObjectType.Type == (UInt16)DRAVEVIO.PCM.Data.EnumTypes.DataStructureObjectType.pcmDataStructureSubSubFunctionObjectType ||
+                (UInt16)nso.PCMObjectType.Type == (UInt16)1040 /* LOGIC_DEVICE */)
             {
                 #region Extract the Function Variables
                 try

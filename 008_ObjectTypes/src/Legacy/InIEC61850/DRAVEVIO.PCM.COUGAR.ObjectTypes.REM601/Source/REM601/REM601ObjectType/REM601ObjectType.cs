@@ -11,6 +11,7 @@ using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.ObjectTypes;
 using DRAVEVIO.PCM.Utility;
 using DRAVEVIO.PCM.Utility.Exceptions;
+using Logging = DRAVEVIO.PCM.Utility.Logging;
 using PCMD = DRAVEVIO.PCM.Data.EnumTypes;
 using System.IO;
 using System.Windows.Forms;

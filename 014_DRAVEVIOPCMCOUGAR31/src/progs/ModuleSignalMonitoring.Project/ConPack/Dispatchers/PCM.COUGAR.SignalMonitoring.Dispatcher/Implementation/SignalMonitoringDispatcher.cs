@@ -280,7 +280,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                 ReadingOngoing = true;
                 signalsToBeRead = allSignalSupervised;
 
-                retVal = (bool)commHelper.IsDeviceOnline(refNso, ConPackUtilities.ConnPackDispatcher.Modbus);
+                retVal = (bool)commHelper.IsDeviceOnline(refNso, ConPackUtilities.ConnPackDispatcher.MON);
                 if (!retVal)
                 {
                     deviceOnline = false;
@@ -358,7 +358,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                 new DRAVEVIO.PCM.Utility.Exceptions.PCMToolMessage(resourceManager.GetString("configFirst"), Utility.Logging.Category.Info, "", nso.Caption);
             }
             //Check the for device online, before getting the page and default configuration.
-            connectionStatus = (bool)commHelper.IsDeviceOnline(refNso, ConPackUtilities.ConnPackDispatcher.Modbus);
+            connectionStatus = (bool)commHelper.IsDeviceOnline(refNso, ConPackUtilities.ConnPackDispatcher.MON);
             modbusSession = commHelper.ModbusSession; //assign  modbusSession return (true for modbus, false for IEC103)
             if (!connectionStatus)
             {
@@ -901,7 +901,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                     bool status=false;
                     lock (readLock)
                     {
-                    bool isDeviceOnline = (bool)commHelper.IsDeviceOnline(refNso, ConPackUtilities.ConnPackDispatcher.Modbus);
+                    bool isDeviceOnline = (bool)commHelper.IsDeviceOnline(refNso, ConPackUtilities.ConnPackDispatcher.MON);
                         if (isDeviceOnline)
                         {
                             //---read grid voltage
@@ -2142,7 +2142,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
             bool retVal = false;
             try
             {
-                bool status = (bool)commHelper.IsDeviceOnline(refNso, ConPackUtilities.ConnPackDispatcher.Modbus);
+                bool status = (bool)commHelper.IsDeviceOnline(refNso, ConPackUtilities.ConnPackDispatcher.MON);
                 if (refNso != null)
                 {
                     reservationInfo = communicationWrapper.BeginSession(refNso, "127.0.0.1", "SignalMonitoringDispatcher", "xx");
@@ -2227,7 +2227,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                 {
                     if (pcmFrameVersion.Major != 2 || pcmFrameVersion.Minor != 0)
                     {
-                        bool status = (bool)commHelper.IsDeviceOnline(nso, ConPackUtilities.ConnPackDispatcher.Modbus);
+                        bool status = (bool)commHelper.IsDeviceOnline(nso, ConPackUtilities.ConnPackDispatcher.MON);
                     }
                 }
 
@@ -2326,7 +2326,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
             bool retVal = false;
             try
             {
-                bool status = (bool)commHelper.IsDeviceOnline(refNso, ConPackUtilities.ConnPackDispatcher.Modbus);
+                bool status = (bool)commHelper.IsDeviceOnline(refNso, ConPackUtilities.ConnPackDispatcher.MON);
                 System.Threading.Thread.Sleep(200);
                 for (int i = 0; i < 3; i++)
                 {
@@ -2645,7 +2645,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                 ReadingOngoing = true;
                 if (commHelper != null)
                 {
-                    statusValue = (bool)commHelper.IsDeviceOnline(refNso, ConPackUtilities.ConnPackDispatcher.Modbus);
+                    statusValue = (bool)commHelper.IsDeviceOnline(refNso, ConPackUtilities.ConnPackDispatcher.MON);
                     modbus = (bool)commHelper.ModbusSession;
                 }
                 if (statusValue)

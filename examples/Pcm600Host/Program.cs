@@ -1,0 +1,296 @@
+// Example host: does PCM600's part and no more. It registers the package path in Mono's registry, loads the
+// object type factory (009) from the built package, creates a project with an IED of the loaded object type and
+// runs one job a command through the object type's own broker methods, printing what comes back.
+//   mono Pcm600Host.exe <job> [--port <device>] [--baud <rate>] [--parity <None|Even|Odd>] [--address <n>]
+//                             [--ied <file of key=value lines>] [--file <input file>] [--auto]
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using DRAVEVIO.PCM.COUGAR.ObjectTypes;
+using DRAVEVIO.PCM.Data;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.Communication;
+using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
+using DRAVEVIO.PCM.PCMInterfaces.Tools;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
+using DRAVEVIO.PCM.Utility.Exceptions;
+
+namespace Pcm600Host
+{
+    /// <summary>What PCM600 does for the package: registry, factory, project, IED, and one job a command.</summary>
+    public class Host
+    {
+        public const string PackageKey = @"HKEY_LOCAL_MACHINE\SOFTWARE\DRAVEVIO\Products\SA Connectivity Packages\REx601\1.1";
+        public const string FactoryAssembly = "DRAVEVIO.PCM.COUGAR.ObjectTypesFactory.dll";
+        public const string FactoryType = "DRAVEVIO.PCM.COUGAR.ObjectTypesFactory.COUGARObjectTypeFactory";
+
+        private readonly Dictionary<string, string> iedProperties;
+        private string binDirectory;
+        private string packageRoot;
+        private PCMKernel kernel;
+        private ProjectDataServer projectDataServer;
+        private PCMUserManagement userManagement;
+        private IPCMObjectType[] objectTypes = new IPCMObjectType[0];
+        private PCMNavigatorStructureObject projectNso;
+        private PCMNavigatorStructureObject iedNso;
+        private readonly IPCMObjectType functionObjectType = new HostObjectType("Function", DataStructureObjectType.Function);
+
+        public Host(Dictionary<string, string> iedProperties)
+        {
+            this.iedProperties = iedProperties;
+        }
+
+        public string PackageRoot { get { return packageRoot; } }
+        public PCMKernel Kernel { get { return kernel; } }
+        public IPCMObjectType[] ObjectTypes { get { return objectTypes; } }
+        public PCMNavigatorStructureObject IedNso { get { return iedNso; } }
+        public PCMUserManagement UserManagement { get { return userManagement; } }
+
+        /// <summary>The package's assemblies are in binDirectory (PCMFrame/Bin); its root is two folders above.</summary>
+        public void RegisterPackage(string binDirectory)
+        {
+            this.binDirectory = binDirectory;
+            packageRoot = Path.GetDirectoryName(Path.GetDirectoryName(binDirectory.TrimEnd(Path.DirectorySeparatorChar)));
+            Registry.SetValue(PackageKey, "Path", packageRoot);
+        }
+
+        /// <summary>Loads the factory from the package and asks it for the object types.</summary>
+        public IPCMObjectType[] LoadPackage()
+        {
+            Assembly factoryAssembly = Assembly.LoadFrom(Path.Combine(binDirectory, FactoryAssembly));
+            IPCMObjectTypeFactory factory = (IPCMObjectTypeFactory)factoryAssembly.CreateInstance(FactoryType);
+            objectTypes = factory.GetObjectTypes();
+            return objectTypes;
+        }
+
+        /// <summary>Starts the kernel with its services and initializes each object type.</summary>
+        public void StartKernel(string dataLocation)
+        {
+            Directory.CreateDirectory(dataLocation);
+            kernel = new PCMKernel(dataLocation);
+            projectDataServer = new ProjectDataServer();
+            kernel.ProjectDataServer = projectDataServer;
+            kernel.RegisterServiceTool("ConfigurationDataServer", new ConfigurationDataServer());
+            kernel.RegisterServiceTool("ParameterDataServer", new ParameterDataServer());
+            userManagement = new PCMUserManagement();
+            userManagement.ShowWizards = false;
+            kernel.RegisterToolDescriptor("UMS", userManagement);
+            kernel.RegisterToolDescriptor("Localizer", new IEDConfigurationLocalization());
+            foreach (IPCMObjectType objectType in objectTypes)
+            {
+                objectType.Initialize(kernel);
+                kernel.RegisterObjectType(objectType.Name, objectType);
+            }
+        }
+
+        /// <summary>Opens a project: a root in each structure, then the project hooks and events.</summary>
+        public void OpenProject(string projectName)
+        {
+            PCMNavigatorStructure tool = (PCMNavigatorStructure)kernel.Navigator.GetStructure(DataStructureType.PCMTool);
+            projectNso = tool.Add(kernel, null, new DataStructureObject(DataStructureObjectType.Project), projectName, null);
+            PCMNavigatorStructure tree = (PCMNavigatorStructure)kernel.Navigator.GetStructure(DataStructureType.PwstNavigatorTree);
+            tree.Add(kernel, null, projectNso.Dso, projectName, null);
+            projectDataServer.OpenProject(projectName);
+            foreach (IPCMObjectType objectType in objectTypes)
+                if (objectType is IPCMProjectHooks)
+                    ((IPCMProjectHooks)objectType).ProjectOpen(kernel.PCMDataLocation, projectName, projectNso.GuidValue.ToString(), HookPhase.Post);
+        }
+
+        /// <summary>Creates an IED of the object type under the project, as the project explorer does: the Dso gets the
+        /// object type's properties, the IED properties of the command line override them, then the structure hooks run.</summary>
+        public PCMNavigatorStructureObject CreateIed(IPCMObjectType objectType, string caption)
+        {
+            DataStructureObject dso = new DataStructureObject(objectType.Type);
+            iedNso = projectNso.Structure.Add(kernel, projectNso, dso, caption, objectType);
+            ((PCMNavigatorStructure)kernel.Navigator.GetStructure(DataStructureType.PwstNavigatorTree)).Add(kernel, kernel.Navigator.GetStructure(DataStructureType.PwstNavigatorTree).GetRoot(), dso, caption, objectType);
+            if (objectType is IPCMObjectType_v2)
+            {
+                object properties = ((IPCMObjectType_v2)objectType).GetProperties(iedNso);
+                foreach (PropertyDescriptor pd in TypeDescriptor.GetProperties(properties))
+                {
+                    dso.CreatePropertySpec(new PropertySpec(pd.Name, pd.PropertyType));
+                    dso.SetPropertyValue(pd.Name, pd.GetValue(properties));
+                }
+            }
+            foreach (KeyValuePair<string, string> property in iedProperties)
+            {
+                dso.CreatePropertySpec(new PropertySpec(property.Key, typeof(string)));
+                dso.SetPropertyValue(property.Key, property.Value);
+            }
+            if (objectType is IPCMObjectType_v2)
+                ((IPCMObjectType_v2)objectType).InitializePropertyAttributes(dso, objectType);
+            if (objectType is IPCMStructureHooks)
+            {
+                ((IPCMStructureHooks)objectType).ObjectCreate(projectNso, iedNso, HookPhase.AfterCommit);
+                ((IPCMStructureHooks)objectType).ObjectCreate(projectNso, iedNso, HookPhase.AfterModifiedHierarchy);
+            }
+            return iedNso;
+        }
+
+        /// <summary>The plant structure object of a function of the IED's application, as PCM600 creates it from the CDS:
+        /// a Function object whose FunctionID is the guid of the function block type.</summary>
+        public PCMNavigatorStructureObject CreateFunction(PCMNavigatorStructureObject ied, DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.IFunctionBlock functionBlock)
+        {
+            PCMNavigatorStructureObject function = ied.AddChild(DataStructureObjectType.Function, functionBlock.Name, functionObjectType);
+            function.Dso.CreatePropertySpec(new PropertySpec("FunctionID", typeof(string)));
+            function.Dso.SetPropertyValue("FunctionID", functionBlock.GetTypeDescriptor().TypeObjectId.ToString());
+            ((ConfigurationDataServer)kernel.GetServiceTool("ConfigurationDataServer")).AddCDSObject(ied, function.GuidValue, functionBlock);
+            return function;
+        }
+
+        public void CloseProject()
+        {
+            foreach (IPCMObjectType objectType in objectTypes)
+                if (objectType is IPCMProjectHooks)
+                    ((IPCMProjectHooks)objectType).ProjectClose(kernel.PCMDataLocation, projectNso.Caption, projectNso.GuidValue.ToString(), HookPhase.Post);
+            projectDataServer.CloseProject();
+        }
+
+        /// <summary>Runs Windows Forms messages until no window of the job is open.</summary>
+        public static void PumpUntilClosed(int timeoutMs)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
+            do
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(50);
+            } while (Application.OpenForms.Count > 0 && DateTime.Now < end);
+        }
+    }
+
+    /// <summary>The host's own object type of the objects it creates below an IED (functions).</summary>
+    public class HostObjectType : IPCMObjectType
+    {
+        private readonly string name;
+        private readonly DataStructureObjectType type;
+
+        public HostObjectType(string name, DataStructureObjectType type)
+        {
+            this.name = name;
+            this.type = type;
+        }
+
+        public string Name { get { return name; } }
+        public string Caption { get { return name; } }
+        public string Description { get { return name; } }
+        public DataStructureObjectType Type { get { return type; } }
+        public string Location { get { return ""; } }
+        public string Group { get { return ""; } }
+        public System.Drawing.Image Icon { get { return new System.Drawing.Bitmap(16, 16); } }
+        public bool Visible { get { return true; } }
+        public bool ParentControlByNameEnabled { get { return false; } }
+        public bool ParentControlByTypeEnabled { get { return false; } }
+        public string[] ObjectTools { get { return new string[0]; } }
+        public void Initialize(IPCMKernel kernel) { }
+        public PCMVerbCollection GetVerbs(IPCMNavigatorStructureObject nso) { return new PCMVerbCollection(); }
+        public string[] GetAcceptedParentsByName(DataStructureType dst) { return null; }
+        public DataStructureObjectType[] GetAcceptedParentsByType(DataStructureType dst) { return null; }
+    }
+
+    public class Program
+    {
+        [STAThread]
+        public static int Main(string[] args)
+        {
+            if (args.Length == 0)
+            {
+                Console.WriteLine("usage: Pcm600Host <job> [--port <device>] [--baud <rate>] [--parity <None|Even|Odd>] [--address <n>] [--ied <file>] [--file <input>] [--auto]");
+                Console.WriteLine("jobs: load wizard import cds application parameters parameter-read parameter-write events records monitor smt crw scl timesync documents hooks");
+                return 1;
+            }
+            string job = args[0];
+            string inputFile = null;
+            bool auto = false;
+            Dictionary<string, string> ied = new Dictionary<string, string>();
+            for (int i = 1; i < args.Length; i++)
+            {
+                string a = args[i];
+                if (a == "--auto") { auto = true; continue; }
+                if (i + 1 >= args.Length) break;
+                string v = args[++i];
+                if (a == "--port") ied["Communication_Port"] = v;
+                else if (a == "--baud") ied["Baud_Rate"] = v;
+                else if (a == "--parity") ied["Parity_"] = v;
+                else if (a == "--address") ied["Station_Address"] = v;
+                else if (a == "--file") inputFile = Path.GetFullPath(v);
+                else if (a == "--ied")
+                    foreach (string line in File.ReadAllLines(v))
+                        if (line.Contains("=") && !line.StartsWith("#"))
+                            ied[line.Substring(0, line.IndexOf('=')).Trim()] = line.Substring(line.IndexOf('=') + 1).Trim();
+            }
+            if (auto) DialogAnswerer.Start();
+
+            Host host = new Host(ied);
+            host.RegisterPackage(AppDomain.CurrentDomain.BaseDirectory);
+            Console.WriteLine("package root: " + host.PackageRoot);
+            host.LoadPackage();
+            if (host.ObjectTypes.Length == 0)
+            {
+                Console.WriteLine("the factory loaded no object type");
+                PrintLog();
+                return 2;
+            }
+            host.StartKernel(Path.Combine(Path.GetTempPath(), "Pcm600Host"));
+            host.OpenProject("Project1");
+            IPCMObjectType objectType = host.ObjectTypes[0];
+            host.UserManagement.ShowWizards = job == "wizard";
+            PCMNavigatorStructureObject nso = host.CreateIed(objectType, objectType.Name + "_1");
+            Console.WriteLine("IED: " + nso.Caption + " (" + objectType.Name + ")");
+
+            int result = Jobs.Run(job, host, objectType, nso, inputFile);
+            PrintLog();
+            return result;
+        }
+
+        /// <summary>The tool messages that the package wrote while the job ran.</summary>
+        public static void PrintLog()
+        {
+            foreach (PCMToolMessage message in PCMToolMessage.Log)
+                Console.WriteLine("  [log] " + message.Category + ": " + message.Message);
+            PCMToolMessage.ClearLog();
+        }
+    }
+
+    /// <summary>With --auto, the host answers the package's message boxes and closes its windows, printing what they said.</summary>
+    public static class DialogAnswerer
+    {
+        private static Timer timer;
+
+        public static void Start()
+        {
+            timer = new Timer();
+            timer.Interval = 500;
+            timer.Tick += delegate(object sender, EventArgs e)
+            {
+                foreach (Form form in new ArrayList(Application.OpenForms))
+                {
+                    if (!form.Visible || !form.Modal) continue;
+                    Console.WriteLine("  [window] " + form.Text + ": " + Texts(form));
+                    form.DialogResult = DialogResult.OK;
+                    form.Close();
+                }
+            };
+            timer.Start();
+        }
+
+        private static string Texts(Control control)
+        {
+            FieldInfo drawnText = control.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+            string texts = drawnText != null ? drawnText.GetValue(control) + " " : "";
+            foreach (Control child in control.Controls)
+            {
+                if (child is Label || child is TextBox) texts += child.Text + " ";
+                texts += Texts(child);
+            }
+            return texts.Trim();
+        }
+    }
+}
