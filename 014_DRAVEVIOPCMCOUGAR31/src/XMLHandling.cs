@@ -19,6 +19,8 @@ using DRAVEVIO.PCM.PCMInterfaces.Communication;
 
 namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
 {
+	using Module = DRAVEVIO.PCM.PCMInterfaces.Tools.MonitoringInterfaces.Module;
+
 	public class XMLHandling
 	{
 		private XmlDocument xDoc = new XmlDocument();

@@ -83,7 +83,6 @@ namespace Pcm600Host
         /// <summary>Job 2: the structure hook on IED creation has opened the host's wizard dialog; the user drives it.</summary>
         public static void Wizard(Host host, PCMNavigatorStructureObject nso)
         {
-            Host.PumpUntilClosed(10 * 60 * 1000);
             IPCMNavigatorStructureObject still = host.Kernel.Navigator.ActiveStructure.GetObject(nso.GuidValue);
             Console.WriteLine("wizard closed; IED " + (still != null ? "kept" : "deleted (the wizard was not finished)"));
             PrintProperties(nso);
@@ -116,12 +115,18 @@ namespace Pcm600Host
         /// <summary>Job 5: the application read from the relay into the CDS, then written back.</summary>
         public static IApplication Application(Host host, IPCMObjectType objectType, PCMNavigatorStructureObject nso)
         {
-            IPCMCDSTypeData typeData = ((IPCMCDSTypeDataBroker)objectType).GetCDSTypeData(nso);
-            typeData.InitializeTypeData(nso);
             ConfigurationDataServer cds = (ConfigurationDataServer)host.Kernel.GetServiceTool("ConfigurationDataServer");
-            IIED ied = cds.CreateIED(nso, typeData);
-            IApplication application = ied.CreateApplication("Application");
+            IIED ied = cds.GetRootIEDObject(nso);
+            if (ied == null)
+            {
+                Console.WriteLine("the IED has no configuration in the CDS (the wizard did not generate it)");
+                return null;
+            }
+            IApplication application = ied.Applications.Length > 0 ? ied.Applications[0] : ied.CreateApplication("Application");
             IPCMConfigurationDispatcher dispatcher = ((IPCMCDSDispatcherBroker)objectType).GetPCMConfigurationDispatcher(nso);
+            if (ied.Housing != null)
+                foreach (IHardwareModule module in ied.Housing.HardwareModules)
+                    Console.WriteLine("  module " + module.Name + " (" + module.GetTypeDescriptor().Name + ")");
             Console.WriteLine("read application from IED: " + dispatcher.ReadApplicationFromIED(nso, application, ied));
             foreach (IFunctionBlock fb in ied.GetFunctions(application))
             {
@@ -141,6 +146,7 @@ namespace Pcm600Host
             IApplication application = Application(host, objectType, nso);
             ConfigurationDataServer cds = (ConfigurationDataServer)host.Kernel.GetServiceTool("ConfigurationDataServer");
             List<IParameterTypeData> all = new List<IParameterTypeData>();
+            if (application == null) return all;
             IPCMParameterTypeDataBroker broker = (IPCMParameterTypeDataBroker)objectType;
             foreach (IFunctionBlock fb in cds.GetRootIEDObject(nso).GetFunctions(application))
             {
@@ -272,10 +278,13 @@ namespace Pcm600Host
         /// <summary>Job 13: SCL type data for the IEC 61850 tools, and the SCL dispatcher.</summary>
         public static void Scl(Host host, IPCMObjectType objectType, PCMNavigatorStructureObject nso)
         {
-            IApplication application = Application(host, objectType, nso);
             ISCLTypeData typeData = ((ISCLTypeDataBroker)objectType).GetSCLTypeData(nso);
             FileInfo services = typeData.GetIEDServicesSCL(nso);
-            Console.WriteLine("services: " + (services == null ? "(none)" : services.FullName));
+            Console.WriteLine("services: " + (services == null ? "(none)" : services.FullName + (services.Exists ? " (" + services.Length + " bytes)" : " (missing)")));
+            ISCLDispatcher sclDispatcher = ((ISCLDispatcherBroker)objectType).GetDispatcher();
+            Console.WriteLine("SCL dispatcher: " + (sclDispatcher == null ? "(none)" : sclDispatcher.GetType().FullName));
+            IApplication application = Application(host, objectType, nso);
+            if (application == null) return;
             ConfigurationDataServer cds = (ConfigurationDataServer)host.Kernel.GetServiceTool("ConfigurationDataServer");
             foreach (IFunctionBlock fb in cds.GetRootIEDObject(nso).GetFunctions(application))
             {
@@ -285,8 +294,6 @@ namespace Pcm600Host
                 foreach (ISignal signal in fb.GetSignals(Direction.Output))
                     Console.WriteLine("    " + signal.Name + " internal address " + typeData.GetInternalAddress(nso, signal, ""));
             }
-            ISCLDispatcher dispatcher = ((ISCLDispatcherBroker)objectType).GetDispatcher();
-            Console.WriteLine("SCL dispatcher: " + (dispatcher == null ? "(none)" : dispatcher.GetType().FullName));
         }
 
         /// <summary>Job 14: the time synchronisation verb writes the relay's clock registers and reads them back.</summary>
@@ -313,7 +320,7 @@ namespace Pcm600Host
             foreach (PCMCultureInfo culture in localization.GetSupportedCultures(nso))
                 Console.WriteLine("supported culture of " + nso.Caption + ": " + culture.Culture.Name + " " + culture.Terminology);
             CultureInfo en = CultureInfo.GetCultureInfo("en-US");
-            foreach (string name in new string[] { "REM601", "PHLPTOC1", "Setting Group" })
+            foreach (string name in new string[] { "PHLPTOC", "TRP_Name", "Setting Group" })
             {
                 Console.WriteLine("string " + name + " -> '" + localization.GetString(name, en, Terminology.IEC) + "' / IED: '" + localization.GetString(name, en, Terminology.IEC, nso) + "'");
             }

@@ -2,7 +2,7 @@
 // object type factory (009) from the built package, creates a project with an IED of the loaded object type and
 // runs one job a command through the object type's own broker methods, printing what comes back.
 //   mono Pcm600Host.exe <job> [--port <device>] [--baud <rate>] [--parity <None|Even|Odd>] [--address <n>]
-//                             [--ied <file of key=value lines>] [--file <input file>] [--auto]
+//                             [--ied <file of key=value lines>] [--file <input file>] [--auto [--cancel]]
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -29,12 +29,14 @@ namespace Pcm600Host
     public class Host
     {
         public const string PackageKey = @"HKEY_LOCAL_MACHINE\SOFTWARE\DRAVEVIO\Products\SA Connectivity Packages\REx601\1.1";
+        public const string DocumentationKey = @"HKEY_LOCAL_MACHINE\SOFTWARE\DRAVEVIO\Products\Connpack Documentation\REx601\1.1";
         public const string FactoryAssembly = "DRAVEVIO.PCM.COUGAR.ObjectTypesFactory.dll";
         public const string FactoryType = "DRAVEVIO.PCM.COUGAR.ObjectTypesFactory.COUGARObjectTypeFactory";
 
         private readonly Dictionary<string, string> iedProperties;
         private string binDirectory;
         private string packageRoot;
+        private string factoryLocation;
         private PCMKernel kernel;
         private ProjectDataServer projectDataServer;
         private PCMUserManagement userManagement;
@@ -49,23 +51,27 @@ namespace Pcm600Host
         }
 
         public string PackageRoot { get { return packageRoot; } }
+        public string FactoryLocation { get { return factoryLocation; } }
         public PCMKernel Kernel { get { return kernel; } }
         public IPCMObjectType[] ObjectTypes { get { return objectTypes; } }
         public PCMNavigatorStructureObject IedNso { get { return iedNso; } }
         public PCMUserManagement UserManagement { get { return userManagement; } }
 
-        /// <summary>The package's assemblies are in binDirectory (PCMFrame/Bin); its root is two folders above.</summary>
+        /// <summary>The package's assemblies are in binDirectory (PCMFrame/Bin); its root, two folders above, is registered
+        /// as the package path and as the path of its documents, as the installer does.</summary>
         public void RegisterPackage(string binDirectory)
         {
             this.binDirectory = binDirectory;
             packageRoot = Path.GetDirectoryName(Path.GetDirectoryName(binDirectory.TrimEnd(Path.DirectorySeparatorChar)));
             Registry.SetValue(PackageKey, "Path", packageRoot);
+            Registry.SetValue(DocumentationKey, "DocumentPath", packageRoot);
         }
 
         /// <summary>Loads the factory from the package and asks it for the object types.</summary>
         public IPCMObjectType[] LoadPackage()
         {
-            Assembly factoryAssembly = Assembly.LoadFrom(Path.Combine(binDirectory, FactoryAssembly));
+            Assembly factoryAssembly = Assembly.LoadFile(Path.Combine(binDirectory, FactoryAssembly));
+            factoryLocation = factoryAssembly.Location;
             IPCMObjectTypeFactory factory = (IPCMObjectTypeFactory)factoryAssembly.CreateInstance(FactoryType);
             objectTypes = factory.GetObjectTypes();
             return objectTypes;
@@ -162,7 +168,15 @@ namespace Pcm600Host
             {
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(50);
-            } while (Application.OpenForms.Count > 0 && DateTime.Now < end);
+            } while (VisibleForms() > 0 && DateTime.Now < end);
+        }
+
+        private static int VisibleForms()
+        {
+            int visible = 0;
+            foreach (Form form in Application.OpenForms)
+                if (form.Visible) visible++;
+            return visible;
         }
     }
 
@@ -202,7 +216,7 @@ namespace Pcm600Host
         {
             if (args.Length == 0)
             {
-                Console.WriteLine("usage: Pcm600Host <job> [--port <device>] [--baud <rate>] [--parity <None|Even|Odd>] [--address <n>] [--ied <file>] [--file <input>] [--auto]");
+                Console.WriteLine("usage: Pcm600Host <job> [--port <device>] [--baud <rate>] [--parity <None|Even|Odd>] [--address <n>] [--ied <file>] [--file <input>] [--auto [--cancel]]");
                 Console.WriteLine("jobs: load wizard import cds application parameters parameter-read parameter-write events records monitor smt crw scl timesync documents hooks");
                 return 1;
             }
@@ -214,6 +228,7 @@ namespace Pcm600Host
             {
                 string a = args[i];
                 if (a == "--auto") { auto = true; continue; }
+                if (a == "--cancel") { DialogAnswerer.FinishWizard = false; continue; }
                 if (i + 1 >= args.Length) break;
                 string v = args[++i];
                 if (a == "--port") ied["Communication_Port"] = v;
@@ -224,7 +239,12 @@ namespace Pcm600Host
                 else if (a == "--ied")
                     foreach (string line in File.ReadAllLines(v))
                         if (line.Contains("=") && !line.StartsWith("#"))
-                            ied[line.Substring(0, line.IndexOf('=')).Trim()] = line.Substring(line.IndexOf('=') + 1).Trim();
+                        {
+                            string key = line.Substring(0, line.IndexOf('=')).Trim();
+                            string value = line.Substring(line.IndexOf('=') + 1).Trim();
+                            if (key.StartsWith("wizard.")) DialogAnswerer.Inputs[key.Substring(7)] = value;
+                            else ied[key] = value;
+                        }
             }
             if (auto) DialogAnswerer.Start();
 
@@ -232,6 +252,7 @@ namespace Pcm600Host
             host.RegisterPackage(AppDomain.CurrentDomain.BaseDirectory);
             Console.WriteLine("package root: " + host.PackageRoot);
             host.LoadPackage();
+            Console.WriteLine("factory: " + host.FactoryLocation);
             if (host.ObjectTypes.Length == 0)
             {
                 Console.WriteLine("the factory loaded no object type");
@@ -241,11 +262,23 @@ namespace Pcm600Host
             host.StartKernel(Path.Combine(Path.GetTempPath(), "Pcm600Host"));
             host.OpenProject("Project1");
             IPCMObjectType objectType = host.ObjectTypes[0];
-            host.UserManagement.ShowWizards = job == "wizard";
+            // the tools that work on the IED's configuration need it configured: the wizard runs on creation
+            host.UserManagement.ShowWizards = Array.IndexOf(new string[] { "wizard", "application", "parameters", "parameter-read", "parameter-write", "crw", "scl", "monitor" }, job) >= 0;
             PCMNavigatorStructureObject nso = host.CreateIed(objectType, objectType.Name + "_1");
             Console.WriteLine("IED: " + nso.Caption + " (" + objectType.Name + ")");
+            if (host.UserManagement.ShowWizards)
+                Host.PumpUntilClosed(10 * 60 * 1000);
 
-            int result = Jobs.Run(job, host, objectType, nso, inputFile);
+            int result;
+            try
+            {
+                result = Jobs.Run(job, host, objectType, nso, inputFile);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("job " + job + " failed: " + ex);
+                result = 3;
+            }
             PrintLog();
             return result;
         }
@@ -259,20 +292,58 @@ namespace Pcm600Host
         }
     }
 
-    /// <summary>With --auto, the host answers the package's message boxes and closes its windows, printing what they said.</summary>
+    /// <summary>With --auto, the host plays the user: it takes the wizard's defaults, answers message boxes and closes the
+    /// other windows that stay open, printing what they said.</summary>
     public static class DialogAnswerer
     {
         private static Timer timer;
+        private static bool busy;
+
+        /// <summary>Whether the user finishes the wizard (else cancels it).</summary>
+        public static bool FinishWizard = true;
+
+        /// <summary>What the user types into the wizard's fields (field name, text): the "wizard." lines of --ied.</summary>
+        public static readonly Dictionary<string, string> Inputs = new Dictionary<string, string>();
+
+        /// <summary>The texts of the windows answered or closed so far, and the wizard buttons pressed.</summary>
+        public static readonly List<string> Seen = new List<string>();
 
         public static void Start()
         {
+            if (timer != null) return;
             timer = new Timer();
             timer.Interval = 500;
             timer.Tick += delegate(object sender, EventArgs e)
             {
                 foreach (Form form in new ArrayList(Application.OpenForms))
                 {
-                    if (!form.Visible || !form.Modal) continue;
+                    if (form is DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard)
+                    {
+                        if (busy) continue;
+                        // the user takes the wizard's defaults: Next while it can, then Finish
+                        Crownwood.DotNetMagic.Controls.WizardControl wizard = ((DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard)form).GetWizardControl();
+                        if (wizard == null || !form.Visible) continue;
+                        bool typed = false;
+                        foreach (KeyValuePair<string, string> input in Inputs)
+                            foreach (Control field in form.Controls.Find(input.Key, true))
+                                if (field.Visible && field.Text != input.Value)
+                                {
+                                    Console.WriteLine("  [wizard] " + input.Key + " = " + input.Value);
+                                    field.Text = input.Value;
+                                    typed = true;
+                                }
+                        if (typed) continue;
+                        Button button = wizard.NextButton.Visible && wizard.NextButton.Enabled ? wizard.NextButton : wizard.FinishButton;
+                        if (!button.Visible || !button.Enabled || !FinishWizard) button = wizard.CancelButton;
+                        Seen.Add(wizard.Title + ": " + button.Text);
+                        Console.WriteLine("  [wizard] " + wizard.Title + ": " + button.Text);
+                        busy = true;
+                        try { button.PerformClick(); }
+                        finally { busy = false; }
+                        continue;
+                    }
+                    if (!form.Visible) continue;
+                    Seen.Add(Texts(form));
                     Console.WriteLine("  [window] " + form.Text + ": " + Texts(form));
                     form.DialogResult = DialogResult.OK;
                     form.Close();

@@ -157,14 +157,13 @@ namespace Crownwood.DotNetMagic.Controls
             {
                 buttons[i].Text = texts[i];
                 buttons[i].Size = new Size(75, 23);
-                buttons[i].Anchor = AnchorStyles.Right | AnchorStyles.Bottom;
                 trailerPanel.Controls.Add(buttons[i]);
             }
             backButton.Click += delegate { OnBackClick(); };
             nextButton.Click += delegate { OnNextClick(); };
             finishButton.Click += delegate { if (FinishClick != null) FinishClick(this, EventArgs.Empty); };
             cancelButton.Click += delegate { if (CancelClick != null) CancelClick(this, EventArgs.Empty); };
-            trailerPanel.Resize += delegate { LayoutButtons(); };
+            trailerPanel.Layout += delegate { LayoutButtons(); };
 
             pagePanel.Dock = DockStyle.Fill;
             Controls.Add(pagePanel);
@@ -218,6 +217,13 @@ namespace Crownwood.DotNetMagic.Controls
         public Status EnableNextButton { get { return enableNextButton; } set { enableNextButton = value; UpdateButtons(); } }
         public Status EnableFinishButton { get { return enableFinishButton; } set { enableFinishButton = value; UpdateButtons(); } }
         public Status EnableCancelButton { get { return enableCancelButton; } set { enableCancelButton = value; UpdateButtons(); } }
+
+        /// <summary>When the wizard is shown, the selected page is the one shown.</summary>
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            if (Visible && SelectedPage != null) SelectedPage.Visible = true;
+        }
 
         internal void PageAdded(WizardPage page)
         {

@@ -342,7 +342,12 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData
         private readonly List<CDSWorksheet> worksheets = new List<CDSWorksheet>();
         private readonly Dictionary<IFunctionBlock, CDSWorksheet> placement = new Dictionary<IFunctionBlock, CDSWorksheet>();
 
-        public CDSApplication(CDSIED ied, string name) : base(name) { this.ied = ied; }
+        /// <summary>A new application holds one worksheet, on which function blocks without a worksheet of their own go.</summary>
+        public CDSApplication(CDSIED ied, string name) : base(name)
+        {
+            this.ied = ied;
+            worksheets.Add(new CDSWorksheet(this, "Worksheet1"));
+        }
 
         internal override CDSIED OwnerIED { get { return ied; } }
         public IIED IED { get { return ied; } }

@@ -54,7 +54,7 @@ namespace DRAVEVIO.PCM.Data.EnumTypes
         FUNCTIONGROUP = 502,
         NestedSgcmFunctionNso = 503,
         LogicFunction = 504,
-        Activity = 505,
+        Activity = Project,
         PDv = 506,
         SignalCfg = 507,
         AppIDReference = 1030,

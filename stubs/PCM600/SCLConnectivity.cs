@@ -123,11 +123,12 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
 {
     public partial interface ISignalType_v3
     {
-        /// <summary>Grid visibility of a signal type; SCL_OnlyInput: an input that only SCL (GOOSE) connects.</summary>
+        /// <summary>Grid visibility of a signal type. SCL_OnlyInput: an input that only SCL (GOOSE) connects, shown in the
+        /// GOOSE grid alone (the value that the CDS type data gives GOOSE signals).</summary>
         enum E_GridVisibility
         {
             None = 0,
-            SCL_OnlyInput = 64
+            SCL_OnlyInput = 8
         }
     }
 }

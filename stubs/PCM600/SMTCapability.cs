@@ -1,7 +1,7 @@
 // Stand-in for PCM600's signal matrix (SMT) and graphical display editor (GDE) capability API
 // (DRAVEVIO.PCM.PCMInterfaces.Tools.SMTInterfaces.SMTCapability, ...Tools.GDEInterfaces.GDECapability): the
 // capability objects that an object type hands to the host's SMT and GDE tools, the grid and GUI settings they
-// give, and the brokers through which the object type hands them out.
+// give, the brokers through which the object type hands them out, and the GOOSE receive logical device (a module kind).
 using System;
 using System.Collections.Generic;
 using DRAVEVIO.PCM.PCMInterfaces.IEC61850Interfaces;
@@ -99,5 +99,13 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Tools.GDEInterfaces.GDECapability
     public partial interface IPCMGDECapabilityBroker
     {
         IPCMGDECapability GetPCMGDECapability();
+    }
+}
+
+namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData
+{
+    /// <summary>A GOOSE receive logical device of an IED (a source module kind of the signal matrix).</summary>
+    public partial interface IGooseReceiveLogicalDevice : ICDSObject
+    {
     }
 }

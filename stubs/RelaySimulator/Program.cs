@@ -24,6 +24,8 @@ namespace RelaySimulator
         private readonly List<int[]> doublePoints = new List<int[]>();
         private readonly List<int[]> measurands = new List<int[]>();
         private readonly Queue<byte[]> class1 = new Queue<byte[]>();
+        // IEC 103 settings (answer to the settings request, information number 83): CT/Io secondary and primary, frequency, sensor, scale.
+        private int[] settings;
         private int nextMeasurand;
         private byte station = 1;
         private bool iec103;
@@ -76,6 +78,7 @@ namespace RelaySimulator
                 }
                 if (parts[0] == "dp") doublePoints.Add(numbers);
                 else if (parts[0] == "meas") measurands.Add(numbers);
+                else if (parts[0] == "settings") settings = numbers;
                 else
                 {
                     for (int i = 1; i < numbers.Length; i++)
@@ -272,6 +275,14 @@ namespace RelaySimulator
                         class1.Enqueue(new byte[] { 1, 0x81, 9, station, (byte)dp[0], (byte)dp[1], (byte)dp[2], 0, 0, 0, 0, f[12] });
                     }
                     class1.Enqueue(new byte[] { 8, 0x81, 10, station, 0xFF, 0, f[12] });
+                }
+                if (address == station && f[6] == 0xFD && f[10] == 83 && settings != null)
+                {
+                    // Settings request (private ASDU 0xFD): four 16-bit ratings (LSB first), then frequency, sensor, scale.
+                    List<byte> data = new List<byte>(new byte[] { 0xFD, 0x81, 5, station });
+                    for (int i = 0; i < 4; i++) { data.Add((byte)settings[i]); data.Add((byte)(settings[i] >> 8)); }
+                    for (int i = 4; i < 7; i++) data.Add((byte)settings[i]);
+                    return Variable(data.ToArray());
                 }
             }
             else

@@ -26,30 +26,31 @@ namespace COUGAR.Tests
 
         public IPropertyDescriptor GetDescriptor() { return descriptor; }
         public virtual string Name { get { return descriptor.IedTypeName; } }
-        public virtual string get_Name() { return Name; }
+        public virtual string Description { get { return descriptor.IedTypeName; } }
+        public virtual DataStructureObjectType Type { get { return DataStructureObjectType.IED; } }
 
-        private static Type emitted;
+        private static System.Type emitted;
 
         public static IPCMObjectType Create(IPropertyDescriptor descriptor)
         {
             if (emitted == null)
             {
                 ModuleBuilder mb = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("ConPackTestObjectTypes"), AssemblyBuilderAccess.Run).DefineDynamicModule("ConPackTestObjectTypes");
-                TypeBuilder tb = mb.DefineType("Test.DescriptorObjectType", TypeAttributes.Public | TypeAttributes.Class, typeof(DescriptorObjectType), new Type[] { typeof(IPCMObjectType) });
-                Type[] ctorArgs = new Type[] { typeof(IPropertyDescriptor) };
+                TypeBuilder tb = mb.DefineType("Test.DescriptorObjectType", TypeAttributes.Public | TypeAttributes.Class, typeof(DescriptorObjectType), new System.Type[] { typeof(IPCMObjectType) });
+                System.Type[] ctorArgs = new System.Type[] { typeof(IPropertyDescriptor) };
                 ILGenerator il = tb.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, ctorArgs).GetILGenerator();
                 il.Emit(OpCodes.Ldarg_0);
                 il.Emit(OpCodes.Ldarg_1);
                 il.Emit(OpCodes.Call, typeof(DescriptorObjectType).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, ctorArgs, null));
                 il.Emit(OpCodes.Ret);
 
-                List<Type> interfaces = new List<Type>(typeof(IPCMObjectType).GetInterfaces());
+                List<System.Type> interfaces = new List<System.Type>(typeof(IPCMObjectType).GetInterfaces());
                 interfaces.Add(typeof(IPCMObjectType));
-                foreach (Type itf in interfaces)
+                foreach (System.Type itf in interfaces)
                     foreach (MethodInfo m in itf.GetMethods())
                     {
                         ParameterInfo[] ps = m.GetParameters();
-                        Type[] types = new Type[ps.Length];
+                        System.Type[] types = new System.Type[ps.Length];
                         for (int i = 0; i < ps.Length; i++) types[i] = ps[i].ParameterType;
                         MethodBuilder impl = tb.DefineMethod(itf.Name + "." + m.Name, MethodAttributes.Private | MethodAttributes.Virtual | MethodAttributes.Final | MethodAttributes.HideBySig | MethodAttributes.NewSlot, m.ReturnType, types);
                         ILGenerator mil = impl.GetILGenerator();
@@ -61,7 +62,7 @@ namespace COUGAR.Tests
                         }
                         else
                         {
-                            mil.Emit(OpCodes.Newobj, typeof(NotSupportedException).GetConstructor(Type.EmptyTypes));
+                            mil.Emit(OpCodes.Newobj, typeof(NotSupportedException).GetConstructor(System.Type.EmptyTypes));
                             mil.Emit(OpCodes.Throw);
                         }
                         mil.Emit(OpCodes.Ret);
@@ -115,8 +116,63 @@ namespace COUGAR.Tests
     }
 
     /// <summary>003: order codes, their versions, the sub-variant application description, and the relay's order code.</summary>
+    [Collection("Relay")]
     public class ConPackUtilitiesTests
     {
+        /// <summary>The relay stand-in's register map with the given lines added (later lines win).</summary>
+        private static string MapWith(params string[] lines)
+        {
+            string map = Path.Combine(Path.GetTempPath(), "relay-" + Guid.NewGuid().ToString("N") + ".map");
+            File.WriteAllText(map, File.ReadAllText(RelayFixture.DefaultMap) + Environment.NewLine + string.Join(Environment.NewLine, lines) + Environment.NewLine);
+            return map;
+        }
+
+        [Fact]
+        public void DeviceIsOnlineWhileTheRelayAnswersModbus()
+        {
+            using (RelayFixture relay = new RelayFixture())
+            {
+                PCMNavigatorStructureObject ied = relay.CreateIed();
+                CommunicationHelper helper = new CommunicationHelper();
+                Assert.True(helper.IsDeviceOnline(ied, ConPackUtilities.ConnPackDispatcher.Any) == true);
+                Assert.True(helper.ModbusSession);
+
+                relay.Stop();
+                Assert.False(helper.IsDeviceOnline(ied, ConPackUtilities.ConnPackDispatcher.Any) == true);
+            }
+        }
+
+        [Fact]
+        public void RelayAnsweringIec103IsOnlineWithoutModbusSession()
+        {
+            using (RelayFixture relay = new RelayFixture("-iec103"))
+            {
+                ConPackProject project = new ConPackProject(new PropertyDescriptorsREM601(), "REM601BAA46AA1NH");
+                relay.Configure(project.Ied);
+                CommunicationHelper helper = new CommunicationHelper();
+                Assert.True(helper.IsDeviceOnline(project.Ied, ConPackUtilities.ConnPackDispatcher.Any) == true);
+                Assert.False(helper.ModbusSession);
+                Assert.Equal("IEC103_Configured", ConPackUtilities.GetOrderCodeFromIED(project.Ied));
+            }
+        }
+
+        [Fact]
+        public void OrderCodeIsAssembledFromTheRelaysRegisters()
+        {
+            ConPackProject project = new ConPackProject(new PropertyDescriptorsREM601(), "REM601BAA46AA1NH");
+            // 44 standard C, 33 analog I/O F4, 35 protocol Modbus, 40 software 02.20 with 4873 variant 5: version NH
+            using (RelayFixture relay = new RelayFixture("", MapWith("holding 34 2", "holding 44 2", "holding 33 3", "holding 35 0", "holding 40 0x0214", "holding 4873 5")))
+            {
+                relay.Configure(project.Ied);
+                Assert.Equal("REM601CF446CA1NH", ConPackUtilities.GetOrderCodeFromIED(project.Ied));
+            }
+            using (RelayFixture relay = new RelayFixture("", MapWith("holding 34 0")))
+            {
+                relay.Configure(project.Ied);
+                Assert.Equal("Ied_Type_Mismatch", ConPackUtilities.GetOrderCodeFromIED(project.Ied));
+            }
+        }
+
         [Fact]
         public void OrderCodeIsSplitIntoFieldsAndCheckedAgainstTheProductRules()
         {
@@ -132,7 +188,7 @@ namespace COUGAR.Tests
             Assert.True(on.IsValidStandard("CF446ANH"));
             Assert.False(on.IsValidStandard("BF446ANH"));
             Assert.Equal("CF446ANH", on.GetClosestValidStandardRule(1, 2, "BF446ANH"));
-            Assert.Equal("", on.GetClosestValidStandardRule(1, 2, "BF4"));
+            Assert.Equal("", on.GetClosestValidStandardRule(1, 2, "BF"));
 
             on.Set("REM601BAA");
             on.Set("");
@@ -188,9 +244,10 @@ namespace COUGAR.Tests
             ns.AddNamespace("tACT", "tACT.dravevio.com");
             List<string> fds = new List<string>();
             foreach (XmlNode fb in doc.SelectNodes("/scl:SCL/scl:IED/scl:Private[@type='tACT']/tACT:FB/@FD", ns)) fds.Add(fb.Value);
-            Assert.Equal(new string[] { "LD0.PHLPTOC1", "LD0.PHIPTOC1" }, fds.ToArray());
+            Assert.Equal(new string[] { "LD0.PHLPTOC1", "LD0.PHIPTOC1", "LD0.XGGIO1", "LD0.XGGIO2", "LD0.LEDGGIO1" }, fds.ToArray());
             Assert.Null(doc.SelectSingleNode("//scl:LN[@lnClass='EFLPTOC']", ns));
             Assert.NotNull(doc.SelectSingleNode("//scl:LN[@lnClass='PHIPTOC']", ns));
+            Assert.Equal(new string[] { "LD0.PHLPTOC1" }, ConPackUtilities.GetMandatoryFunctionsFromPDS(project.Ied).ToArray());
         }
     }
 }

@@ -143,7 +143,8 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
         private IntPtr _hwnd;
         public WindowWrapper(IntPtr handle)
         {
-            this._hwnd = handle;
+            // Mono gives no process main window handle (always zero): the host's first open form is its main window.
+            this._hwnd = handle == IntPtr.Zero && System.Windows.Forms.Application.OpenForms.Count > 0 ? System.Windows.Forms.Application.OpenForms[0].Handle : handle;
         }
 
         #region IWin32Window Members

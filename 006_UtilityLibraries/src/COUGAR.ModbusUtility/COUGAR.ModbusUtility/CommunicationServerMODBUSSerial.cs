@@ -2862,7 +2862,7 @@ namespace DRAVEVIO.PCM.COUGAR.ModbusUtilities
                 {
                     sp.DiscardOutBuffer();
                     sp.DiscardInBuffer();
-                    IIEC103FrameRequest user_SpecificRequest = IEC103FrameHelper.GetIEC103FrameRequestHelper(FrameTypes.VariableLength, RequestTypes.FaultRecord, (byte)stationID, (byte)3, controlCounter, new byte[] { 83 });
+                    IIEC103FrameRequest user_SpecificRequest = IEC103FrameHelper.GetIEC103FrameRequestHelper(FrameTypes.VariableLength, RequestTypes.Settings, (byte)stationID, (byte)3, controlCounter, new byte[] { 83 });
                     byte[] rawRequestObject = user_SpecificRequest.ConvertToByteArray();
                     new PCMToolMessage("Request Master ---> Slave : " + BitConverter.ToString(rawRequestObject), Category.Trace);
                     sp.Write(rawRequestObject, 0, rawRequestObject.Length);

@@ -1,5 +1,4 @@
 using DRAVEVIO.PCM.PCMInterfaces.Tools.MonitoringInterfaces;
-using DRAVEVIO.PCM.ProjectDataServer;
 
 namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
 {

@@ -537,7 +537,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
 
             foreach (IHardwareModule module in modules)
             {
-                foreach (IChannel obj in module.GetChannels(Direction.Input))
+                foreach (IChannel obj in module.GetChannels(Direction.OUT))
                 {
                     if (!oMappingHWandFU.ContainsKey(((ICDSTypeDescriptor)obj.GetTypeDescriptor()).InternalTypeName))
                         oMappingHWandFU.Add(((ICDSTypeDescriptor)obj.GetTypeDescriptor()).InternalTypeName, obj as IConnectableObject);

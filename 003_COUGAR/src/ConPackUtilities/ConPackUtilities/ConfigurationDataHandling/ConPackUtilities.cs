@@ -576,7 +576,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
         public static List<string> GetMandatoryFunctionsFromPDS(IPCMNavigatorStructureObject nso)
         {
 
-            const string TigerOrdeOptions = "TigerOrderOptions";
+            const string TigerOrdeOptions = "REF601OrderOptions";
             const string MandatoryFDs = "MandatoryFDs";
 
             const string SEMI_COLON = "~";

@@ -144,7 +144,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
                         {
                             if (verbs[i].Tag.ToString().StartsWith("WizardImport"))
                             {
-                                (verbs[i] as DefaultPCMVerb).PerformClick(nso);
+                                (verbs[i] as PCMVerb).PerformClick(nso);
                             }
                         }
                     }

@@ -10,6 +10,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.Data.EnumTypes;
 using Microsoft.Win32;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
 using DRAVEVIO.PCM.Utility.Exceptions;

@@ -38,7 +38,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
         
         #region variables
         private static string SIGNAL_DESC_PATH = @"Signals";
-        private static string LANGUAGE_FILES_PATH = @"Language support";
+        private static string LANGUAGE_FILES_PATH = @"Language Support";
         private static string SIGNAL_FILE_NAME = @"SignalMonitoring.xml";
         private static string RESOURCE_FILE_NAME = @"ad.resources";
         private static ResourceManager resourceManager = new ResourceManager("SignalMonitoringDispatcher.Dyn_SignalMonitoringDispatcher", Assembly.GetExecutingAssembly());
@@ -2558,7 +2558,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                         }
                         try
                         {
-                            if ((signal.Parent.Type == ChannelType.Input) || (signal.Parent.Type == ChannelType.Output))
+                            if ((signal.Parent.Type == ChannelType.Input) || (signal.Parent.Type == ChannelType.Output) || (signal.Parent.Type == ChannelType.OutputBinary))
                             {
                                 int actVal = -1;
                                 try
