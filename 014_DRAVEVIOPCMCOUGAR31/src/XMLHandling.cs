@@ -1265,7 +1265,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                             }
                             if (node.Attributes != null && node.Attributes["forceable"] != null && bool.TryParse(node.Attributes["forceable"].Value, out parsedForceable))
                             {
-                                forceDictionary.Add(node.InnerText, parsedForceable);
+                                forceDictionary[node.InnerText] = parsedForceable;
                             }
 							if (node.Attributes != null && node.Attributes["objectType"] != null && node.Attributes["informationNumber"] != null)
 							{

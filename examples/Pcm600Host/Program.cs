@@ -18,6 +18,7 @@ using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.PCMInterfaces.Tools;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
@@ -111,7 +112,8 @@ namespace Pcm600Host
         }
 
         /// <summary>Creates an IED of the object type under the project, as the project explorer does: the Dso gets the
-        /// object type's properties, the IED properties of the command line override them, then the structure hooks run.</summary>
+        /// object type's properties, the IED properties of the command line override them, the CDS gets the IED, then the
+        /// structure hooks run.</summary>
         public PCMNavigatorStructureObject CreateIed(IPCMObjectType objectType, string caption)
         {
             DataStructureObject dso = new DataStructureObject(objectType.Type);
@@ -133,6 +135,20 @@ namespace Pcm600Host
             }
             if (objectType is IPCMObjectType_v2)
                 ((IPCMObjectType_v2)objectType).InitializePropertyAttributes(dso, objectType);
+            if (objectType is IPCMCDSTypeDataBroker)
+            {
+                // the IED's configuration data server object, from the CDS type data that its object type hands out
+                try
+                {
+                    IPCMCDSTypeData typeData = ((IPCMCDSTypeDataBroker)objectType).GetCDSTypeData(iedNso);
+                    if (typeData.InitializeTypeData(iedNso))
+                        ((ConfigurationDataServer)kernel.GetServiceTool("ConfigurationDataServer")).CreateIED(iedNso, typeData);
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("no CDS for " + caption + " (no order code yet?): " + ex.Message);
+                }
+            }
             if (objectType is IPCMStructureHooks)
             {
                 ((IPCMStructureHooks)objectType).ObjectCreate(projectNso, iedNso, HookPhase.AfterCommit);
@@ -326,10 +342,9 @@ namespace Pcm600Host
                         bool typed = false;
                         foreach (KeyValuePair<string, string> input in Inputs)
                             foreach (Control field in form.Controls.Find(input.Key, true))
-                                if (field.Visible && field.Text != input.Value)
+                                if (field.Visible && field.Enabled && Enter(field, input.Value))
                                 {
                                     Console.WriteLine("  [wizard] " + input.Key + " = " + input.Value);
-                                    field.Text = input.Value;
                                     typed = true;
                                 }
                         if (typed) continue;
@@ -350,6 +365,28 @@ namespace Pcm600Host
                 }
             };
             timer.Start();
+        }
+
+        /// <summary>The user enters a value into a field (checks a radio button, picks an item); false when it is there already.</summary>
+        private static bool Enter(Control field, string value)
+        {
+            if (field is RadioButton)
+            {
+                if (((RadioButton)field).Checked == (value == "true")) return false;
+                ((RadioButton)field).Checked = value == "true";
+                return true;
+            }
+            if (field is ComboBox)
+            {
+                ComboBox list = (ComboBox)field;
+                if (list.SelectedItem != null && list.SelectedItem.ToString() == value) return false;
+                if (!list.Items.Contains(value)) list.Items.Add(value);
+                list.SelectedItem = value;
+                return true;
+            }
+            if (field.Text == value) return false;
+            field.Text = value;
+            return true;
         }
 
         private static string Texts(Control control)

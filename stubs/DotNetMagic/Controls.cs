@@ -99,10 +99,10 @@ namespace Crownwood.DotNetMagic.Controls
         public int IndexOf(WizardPage page) { return List.IndexOf(page); }
 
         protected override void OnInsertComplete(int index, object value) { owner.PageAdded((WizardPage)value); }
-        protected override void OnRemoveComplete(int index, object value) { owner.PageRemoved((WizardPage)value); }
+        protected override void OnRemoveComplete(int index, object value) { owner.PageRemoved((WizardPage)value, index); }
         protected override void OnClear()
         {
-            foreach (WizardPage page in InnerList) owner.PageRemoved(page);
+            foreach (WizardPage page in InnerList) owner.PageRemoved(page, -1);
         }
         protected override void OnClearComplete() { owner.PagesCleared(); }
     }
@@ -241,11 +241,12 @@ namespace Crownwood.DotNetMagic.Controls
             UpdateButtons();
         }
 
-        internal void PageRemoved(WizardPage page)
+        internal void PageRemoved(WizardPage page, int index)
         {
             if (page.Owner == this) page.Owner = null;
             if (page.Parent == pagePanel) pagePanel.Controls.Remove(page);
-            if (page == SelectedPage) selectedIndex = -1;
+            if (index >= 0 && index == selectedIndex) selectedIndex = -1;
+            else if (index >= 0 && index < selectedIndex) selectedIndex--;
         }
 
         internal void PagesCleared() { selectedIndex = -1; }

@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.Objects;
 
 namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData
 {
@@ -173,53 +174,11 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData
         public IConnectableObject[] GetTargetObjects() { return targets.ToArray(); }
     }
 
-    public partial class CDSSignal : CDSConnectableObject, ISignal_v3
-    {
-        private readonly CDSFunctionBlock fblock;
-        private readonly ISignalType type;
-        private string comment = "";
-        private string description;
-        private PCMDataVisibility visibility;
-        private bool isInverted;
-
-        public CDSSignal(CDSFunctionBlock fblock, ISignalType type) : base(type.Name)
-        {
-            this.fblock = fblock;
-            this.type = type;
-            description = type.Description;
-            visibility = type.Visibility;
-        }
-
-        internal override CDSIED OwnerIED { get { return fblock.OwnerIED; } }
-        public IFunctionBlock FBlock { get { return fblock; } }
-        public string Comment { get { return comment; } set { comment = value; } }
-        public string Description { get { return description; } set { description = value; } }
-        public PCMDataVisibility Visibility { get { return visibility; } set { visibility = value; } }
-        public bool IsInverted { get { return isInverted; } set { isInverted = value; } }
-        public ISignalType GetTypeDescriptor() { return type; }
-    }
-
-    public partial class CDSChannel : CDSConnectableObject, IChannel
-    {
-        private readonly CDSHardwareModule module;
-        private readonly IChannelType type;
-
-        public CDSChannel(CDSHardwareModule module, IChannelType type) : base(type.Name)
-        {
-            this.module = module;
-            this.type = type;
-        }
-
-        internal override CDSIED OwnerIED { get { return module.OwnerIED; } }
-        public IHardwareModule HWModule { get { return module; } }
-        public IChannelType GetTypeDescriptor() { return type; }
-    }
-
     public partial class CDSFunctionBlock : CDSObject, IFunctionBlock
     {
         private readonly CDSProgramOrganizationalUnit pou;
         private readonly IFunctionBlockType type;
-        private readonly List<CDSSignal> signals = new List<CDSSignal>();
+        private readonly List<Signal> signals = new List<Signal>();
         private int instanceNumber = 1;
         private int executionOrder;
         private PCMDataVisibility visibility;
@@ -234,9 +193,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData
         }
 
         /// <summary>Adds a signal of the given type (the host creates them from the type's signal descriptors).</summary>
-        public CDSSignal AddSignal(ISignalType signalType)
+        public Signal AddSignal(ISignalType signalType)
         {
-            CDSSignal s = new CDSSignal(this, signalType);
+            Signal s = new Signal(this, signalType);
             signals.Add(s);
             return s;
         }
@@ -252,7 +211,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData
         public ISignal[] GetSignals(Direction direction)
         {
             List<ISignal> result = new List<ISignal>();
-            foreach (CDSSignal s in signals)
+            foreach (Signal s in signals)
             {
                 Direction d = s.GetTypeDescriptor().Direction;
                 if (direction == Direction.INPUT_OUTPUT || d == direction || d == Direction.INPUT_OUTPUT) result.Add(s);
@@ -399,7 +358,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData
     {
         private readonly CDSHousing housing;
         private readonly IHardwareModuleType type;
-        private readonly List<CDSChannel> channels = new List<CDSChannel>();
+        private readonly List<Channel> channels = new List<Channel>();
         private int slotIdentifier;
 
         public CDSHardwareModule(CDSHousing housing, IHardwareModuleType type) : base(type.Name)
@@ -409,9 +368,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData
         }
 
         /// <summary>Adds a channel of the given type (the host creates them from the module type).</summary>
-        public CDSChannel AddChannel(IChannelType channelType)
+        public Channel AddChannel(IChannelType channelType)
         {
-            CDSChannel c = new CDSChannel(this, channelType);
+            Channel c = new Channel(this, channelType);
             channels.Add(c);
             return c;
         }
@@ -422,7 +381,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData
         public IChannel[] GetChannels(Direction direction)
         {
             List<IChannel> result = new List<IChannel>();
-            foreach (CDSChannel c in channels)
+            foreach (Channel c in channels)
             {
                 Direction d = c.GetTypeDescriptor().Direction;
                 if (direction == Direction.INPUT_OUTPUT || d == direction || d == Direction.INPUT_OUTPUT) result.Add(c);
@@ -539,5 +498,51 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData
         }
 
         public ICDSTypeDescriptor GetTypeDescriptor() { return typeDescriptor; }
+    }
+}
+
+// The host's own classes of signals and channels: 013 tells them apart by their class names, Signal and Channel.
+namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.Objects
+{
+    public partial class Signal : CDSConnectableObject, ISignal_v3
+    {
+        private readonly CDSFunctionBlock fblock;
+        private readonly ISignalType type;
+        private string comment = "";
+        private string description;
+        private PCMDataVisibility visibility;
+        private bool isInverted;
+
+        public Signal(CDSFunctionBlock fblock, ISignalType type) : base(type.Name)
+        {
+            this.fblock = fblock;
+            this.type = type;
+            description = type.Description;
+            visibility = type.Visibility;
+        }
+
+        internal override CDSIED OwnerIED { get { return fblock.OwnerIED; } }
+        public IFunctionBlock FBlock { get { return fblock; } }
+        public string Comment { get { return comment; } set { comment = value; } }
+        public string Description { get { return description; } set { description = value; } }
+        public PCMDataVisibility Visibility { get { return visibility; } set { visibility = value; } }
+        public bool IsInverted { get { return isInverted; } set { isInverted = value; } }
+        public ISignalType GetTypeDescriptor() { return type; }
+    }
+
+    public partial class Channel : CDSConnectableObject, IChannel
+    {
+        private readonly CDSHardwareModule module;
+        private readonly IChannelType type;
+
+        public Channel(CDSHardwareModule module, IChannelType type) : base(type.Name)
+        {
+            this.module = module;
+            this.type = type;
+        }
+
+        internal override CDSIED OwnerIED { get { return module.OwnerIED; } }
+        public IHardwareModule HWModule { get { return module; } }
+        public IChannelType GetTypeDescriptor() { return type; }
     }
 }

@@ -55,7 +55,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer
     {
         Setting,
         SettingGroup,
-        SettingGroupSettings,
+        SettingGroupSettings = SettingGroup,
         IOData,
         Recorded,
         Disturbance_Recorder

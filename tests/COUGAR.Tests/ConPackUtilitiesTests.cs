@@ -9,6 +9,7 @@ using DRAVEVIO.PCM.COUGAR.ObjectTypes;
 using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using Microsoft.Win32;
 using Xunit;
 
@@ -139,6 +140,26 @@ namespace COUGAR.Tests
 
                 relay.Stop();
                 Assert.False(helper.IsDeviceOnline(ied, ConPackUtilities.ConnPackDispatcher.Any) == true);
+            }
+        }
+
+        [Fact]
+        public void ParametersAreWrittenToAndReadFromTheRelayByName()
+        {
+            using (RelayFixture relay = new RelayFixture())
+            {
+                PCMNavigatorStructureObject ied = relay.CreateIed();
+                CommunicationHelper helper = new CommunicationHelper();
+                Assert.True(helper.IsDeviceOnline(ied, ConPackUtilities.ConnPackDispatcher.MON) == true);
+                helper.BeginSession(ied);
+                // 44140 operation, 44142 operate delay of PHHPTOC1 (holding registers 4140, 4142)
+                Assert.True(helper.WriteParameter(ied, new List<PCMParameterDescription> { new PCMParameterDescription("0,0,44142,0,0,1,44142,1,44142", "40", ParameterJobStatus.Ready) }, 1));
+                PCMParameterDescription[] read = helper.ReadParameter(ied, new List<string> { "0,0,44140,0,0,1,44140,1,44140", "0,0,44142,0,0,1,44142,1,44142" }, 1);
+                Assert.Equal(new object[] { "1", "40" }, new object[] { read[0].Value, read[1].Value });
+
+                // a register that the relay lacks: the job ends failed
+                Assert.ThrowsAny<Exception>(delegate { helper.WriteParameter(ied, new List<PCMParameterDescription> { new PCMParameterDescription("0,0,44999,0,0,1,44999,1,44999", "1", ParameterJobStatus.Ready) }, 0); });
+                helper.EndSession();
             }
         }
 

@@ -118,7 +118,8 @@ namespace COUGAR.Tests
                 project.Set("OrderCode", ConPackUtilities.GetOrderCodeFromIED(project.Ied));
                 ITransactionDispatcher dispatcher = ((IPCMTransactionDispatcherBroker)Rem601Type.Create(project)).GetTransactionDispatcher(project.Ied);
 
-                Assert.Equal(new ConfigurationDataType[] { ConfigurationDataType.HWW200, ConfigurationDataType.SCL }, dispatcher.BeginReadTransaction(project.Ied));
+                using (new MessageBoxAnswer(DialogResult.No))   // an unexpected order code prompt fails the test instead of hanging it
+                    Assert.Equal(new ConfigurationDataType[] { ConfigurationDataType.HWW200, ConfigurationDataType.SCL }, dispatcher.BeginReadTransaction(project.Ied));
                 Assert.Equal("True", CrwOngoing(project));
                 Assert.True(dispatcher.Commit(project.Ied));
                 Assert.Equal("False", CrwOngoing(project));
@@ -127,7 +128,8 @@ namespace COUGAR.Tests
             {
                 ConPackProject project = Project(relay, RelayOrderCode);
                 project.Set("OrderCode", ConPackUtilities.GetOrderCodeFromIED(project.Ied));
-                Assert.Equal(new ConfigurationDataType[] { ConfigurationDataType.HWW200 }, new TransactionDispatcher().BeginReadTransaction(project.Ied));
+                using (new MessageBoxAnswer(DialogResult.No))
+                    Assert.Equal(new ConfigurationDataType[] { ConfigurationDataType.HWW200 }, new TransactionDispatcher().BeginReadTransaction(project.Ied));
             }
         }
 
@@ -171,7 +173,8 @@ namespace COUGAR.Tests
                 ConPackProject project = Project(relay, RelayOrderCode);
                 AddWriteChecks(project);
 
-                Assert.Equal(new ConfigurationDataType[] { ConfigurationDataType.HWW200, ConfigurationDataType.SCL }, new TransactionDispatcher().BeginWriteTransaction(project.Ied));
+                using (new MessageBoxAnswer(DialogResult.No))
+                    Assert.Equal(new ConfigurationDataType[] { ConfigurationDataType.HWW200, ConfigurationDataType.SCL }, new TransactionDispatcher().BeginWriteTransaction(project.Ied));
                 Assert.Equal(true, project.Ied.Dso.GetPropertyValue("isCRWGoingOn"));
                 Assert.Equal(true, project.Ied.Dso.GetPropertyValue("IsLrSupported"));
             }
@@ -180,7 +183,9 @@ namespace COUGAR.Tests
                 ConPackProject project = Project(relay, RelayOrderCode);
                 AddWriteChecks(project);
 
-                CommonReadWriteException e = Assert.Throws<CommonReadWriteException>(() => new TransactionDispatcher().BeginWriteTransaction(project.Ied));
+                CommonReadWriteException e;
+                using (new MessageBoxAnswer(DialogResult.No))
+                    e = Assert.Throws<CommonReadWriteException>(() => new TransactionDispatcher().BeginWriteTransaction(project.Ied));
                 Assert.StartsWith("IED is in Local mode, cannot proceed to Write.", e.Message);
             }
         }

@@ -654,15 +654,17 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
 
             readMre.Reset();
             //start job
+            OpenConnection(iedNavigatorStructureObject);
             communicationWrapper.StartParameterReadJob(iPCMparameterDescriptionList.ToArray(), ParameterJobControl.Continue);
 
             waitOk = readMre.WaitOne();
+            CloseConnection();
 
             if (waitOk)
             {
                 ParameterJobStatus readJobstate = readJobStatus;
 
-                if (readJobstate == ParameterJobStatus.Ready)
+                if (readJobstate == ParameterJobStatus.Finished)
                 {
                     string s = iedNavigatorStructureObject.Caption;
                     new Utility.Exceptions.PCMToolMessage("Parameter reading succeeded.", LogCategory.Debug);
@@ -701,6 +703,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
             {
                 case ParameterJobStatus.NotUsed:
                 case ParameterJobStatus.Ready:
+                case ParameterJobStatus.Finished:
                 case ParameterJobStatus.Reading:
                     //Do Nothing
                     break;
@@ -767,15 +770,17 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
             }
             
             //start job
+            OpenConnection(iedNavigatorStructureObject);
             communicationWrapper.StartParameterWriteJob(iPCMparameterDescriptionList.ToArray(), ParameterJobControl.Continue);
             
             waitOk = writeMre.WaitOne();
+            CloseConnection();
 
             if (waitOk)
             {
                 ParameterJobStatus readJobstate = writeJobStatus;
 
-                if (readJobstate == ParameterJobStatus.Ready)
+                if (readJobstate == ParameterJobStatus.Finished)
                 {
                     new Utility.Exceptions.PCMToolMessage("Parameter writing succeeded.", LogCategory.Debug);
                     return true;
@@ -813,6 +818,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
             {
                 case ParameterJobStatus.NotUsed:
                 case ParameterJobStatus.Ready:
+                case ParameterJobStatus.Finished:
                 case ParameterJobStatus.Reading:
                     //Do Nothing
                     break;

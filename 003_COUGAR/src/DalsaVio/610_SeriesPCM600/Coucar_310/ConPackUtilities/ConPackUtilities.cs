@@ -169,6 +169,12 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
                 return _specialParameterFunctionalConstraints[parameterName];
             }
 
+            // A Modbus register name ("0,0,44140,0,0,1,44140,1,44140") names no data attribute of the templates: a setting
+            if (bits.Length == 1)
+            {
+                return "SP";
+            }
+
             DataTypeTemplates.Load(GetADFilePath(nso), nso);
 
             return DataTypeTemplates.GetFC(parameterName, nso);

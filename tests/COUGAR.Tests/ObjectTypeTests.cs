@@ -1,0 +1,89 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace COUGAR.Tests
+{
+    /// <summary>
+    /// 008 through the factory (009): the example host (PCM600's part) runs one job in its own process, as it loads the
+    /// package from its output folder (the package root two folders above it, ConnPack.targets). Run under xvfb-run.
+    /// </summary>
+    [Collection("Relay")]
+    public class ObjectTypeTests
+    {
+        private static readonly string HostExe = new Uri(typeof(Pcm600Host.Host).Assembly.CodeBase).LocalPath;
+
+        /// <summary>What the host printed for the job.</summary>
+        private static string Run(string job, RelayFixture relay, string options)
+        {
+            string ied = relay == null ? "" : " --port " + relay.Port + " --baud 19200 --parity None --address 1";
+            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + HostExe + "\" " + job + ied + " --auto " + options);
+            info.UseShellExecute = false;
+            info.RedirectStandardOutput = true;
+            info.RedirectStandardError = true;
+            info.WorkingDirectory = Path.GetDirectoryName(HostExe);
+            using (Process host = Process.Start(info))
+            {
+                System.Threading.Tasks.Task<string> errors = host.StandardError.ReadToEndAsync();
+                string output = host.StandardOutput.ReadToEnd();
+                host.WaitForExit();
+                Assert.True(host.ExitCode == 0, output + errors.Result);
+                return output;
+            }
+        }
+
+        [Fact]
+        public void FactoryLoadsTheREM601ObjectTypeWithItsToolsParentsGridAndDescriptor()
+        {
+            string output = Run("load", null, "");
+            Assert.Contains("object type REM601: caption 'REM601', description 'REM601 motor protection and control relay', group REx601", output);
+            Assert.Contains("object tools: ACT, PST, SMT, EVT, DRT, MON", output);
+            Assert.Contains("parents by name (Communication): Modbus Serial Subnetwork 4.0, Modbus Serial Subnetwork 3.5, Modbus Serial Subnetwork 3.4", output);
+            Assert.Contains("[Communication] Parity_ = Odd", output);
+            Assert.Contains("product descriptor: REM601, order code REM601BAA46AA1XH, revision A, version 1.0", output);
+        }
+
+        [Fact]
+        public void TimeSyncVerbWritesTheRelayClockAndReadsItBack()
+        {
+            using (RelayFixture relay = new RelayFixture())
+            {
+                Assert.Contains("[window] REM601_1: The time of the IED was synchronized with the PC.", Run("timesync", relay, ""));
+                relay.Stop();
+                Assert.Contains("The IED is offline.", Run("timesync", relay, ""));
+            }
+        }
+
+        [Fact]
+        public void DocumentsTemplatesAndStringsComeFromTheInstalledPackage()
+        {
+            string output = Run("documents", null, "");
+            Assert.Contains("document: Application Manual -> ", output);
+            Assert.Contains("601_modbusprot_1MDU072231-YN_ENa.pdf" + Environment.NewLine, output);
+            Assert.DoesNotContain("(missing)", output);
+            Assert.Contains("Input Files" + Path.DirectorySeparatorChar + "Template", output);
+            Assert.Contains("string TRP_Name -> 'Master trip' / IED: 'Master trip'", output);
+            Assert.Contains("supported culture of REM601_1: en-US IEC", output);
+        }
+
+        [Fact]
+        public void ConnectionStatusFollowsTheRelay()
+        {
+            using (RelayFixture relay = new RelayFixture())
+            {
+                Assert.Contains("connection status: online, health Good", Run("hooks", relay, ""));
+                relay.Stop();
+                Assert.Contains("connection status: offline", Run("hooks", relay, ""));
+            }
+        }
+
+        [Fact]
+        public void NewIedOpensTheWizardAndIsDeletedWhenTheWizardIsNotFinished()
+        {
+            string output = Run("wizard", null, "--cancel");
+            Assert.Contains("[wizard] REM601 Configuration Wizard: Cancel", output);
+            Assert.Contains("wizard closed; IED deleted (the wizard was not finished)", output);
+        }
+    }
+}
