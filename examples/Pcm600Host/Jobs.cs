@@ -38,7 +38,7 @@ namespace Pcm600Host
             {
                 case "load": Load(host, objectType, nso); return 0;
                 case "wizard": Wizard(host, nso); return 0;
-                case "import": Import(objectType, nso, inputFile); return 0;
+                case "import": Import(host, objectType, nso, inputFile); return 0;
                 case "cds": Cds(host, objectType, nso); return 0;
                 case "application": Application(host, objectType, nso); return 0;
                 case "parameters": Parameters(host, objectType, nso); return 0;
@@ -86,14 +86,26 @@ namespace Pcm600Host
             IPCMNavigatorStructureObject still = host.Kernel.Navigator.ActiveStructure.GetObject(nso.GuidValue);
             Console.WriteLine("wizard closed; IED " + (still != null ? "kept" : "deleted (the wizard was not finished)"));
             PrintProperties(nso);
+            IIED ied = ((ConfigurationDataServer)host.Kernel.GetServiceTool("ConfigurationDataServer")).GetRootIEDObject(nso);
+            if (ied != null)
+                foreach (IApplication application in ied.Applications)
+                    foreach (IFunctionBlock fb in ied.GetFunctions(application))
+                        Console.WriteLine("  configuration: " + application.Name + " " + fb.Name + " (" + fb.GetTypeDescriptor().Name + ")");
         }
 
-        /// <summary>Job 3: import of a configuration file into the IED.</summary>
-        public static void Import(IPCMObjectType objectType, PCMNavigatorStructureObject nso, string file)
+        /// <summary>Job 3: import of a configuration file into the IED, as it stands in the system structure below the
+        /// serial subnetwork of its protocol (where the SCL import tool of PCM600 works on it).</summary>
+        public static void Import(Host host, IPCMObjectType objectType, PCMNavigatorStructureObject nso, string file)
         {
-            ((IPCMConfigurationWizardBroker)objectType).ImportConfigurationFromWizard(nso, file);
+            PCMNavigatorStructure system = (PCMNavigatorStructure)host.Kernel.Navigator.GetStructure(DataStructureType.System);
+            PCMNavigatorStructureObject project = system.Add(host.Kernel, null, ((PCMNavigatorStructureObject)nso.GetParent()).Dso, nso.GetParent().Caption, null);
+            PCMNavigatorStructureObject subnetwork = project.AddChild(DataStructureObjectType.ModbusSerialSubnetwork, "Modbus Serial Subnetwork 4.0", null);
+            subnetwork.Dso.CreatePropertySpec(new PropertySpec("ProtocolName", typeof(string)));
+            subnetwork.Dso.SetPropertyValue("ProtocolName", "Modbus");
+            PCMNavigatorStructureObject ied = system.Add(host.Kernel, subnetwork, nso.Dso, nso.Caption, objectType);
+            ((IPCMConfigurationWizardBroker)objectType).ImportConfigurationFromWizard(ied, file);
             Console.WriteLine("imported " + file);
-            PrintProperties(nso);
+            PrintProperties(ied);
         }
 
         /// <summary>Job 4: the CDS type data of the IED: IED type, function block, hardware module, housing types and enums.</summary>
@@ -152,6 +164,7 @@ namespace Pcm600Host
             {
                 PCMNavigatorStructureObject function = host.CreateFunction(nso, fb);
                 IParameterTypeData[] parameters = broker.GetParameters(function);
+                Console.WriteLine("DEBUG FunctionID " + function.Dso.GetPropertyValue("FunctionID") + " guidPairs " + (nso.Dso.HasProperty("guidPairs") ? nso.Dso.GetPropertyValue("guidPairs") : "(none)") + " NameGuidPairs " + (nso.Dso.HasProperty("NameGuidPairs") ? nso.Dso.GetPropertyValue("NameGuidPairs") : "(none)"));
                 Console.WriteLine("function " + function.Caption + ": " + (parameters == null ? 0 : parameters.Length) + " parameters");
                 if (parameters == null) continue;
                 foreach (IParameterTypeData p in parameters)
@@ -159,8 +172,9 @@ namespace Pcm600Host
                     Console.WriteLine("  " + p.NativeName + " '" + p.Caption + "' " + p.Type + " default " + p.DefaultValue + " [" + p.MinimumValue + ".." + p.MaximumValue + "] " + p.Unit);
                     all.Add(p);
                 }
+                // PST shows the parameter menu of each function
+                PrintMenu(broker.GetMenu(function), "  ");
             }
-            PrintMenu(broker.GetMenu(nso), "");
             return all;
         }
 
@@ -179,7 +193,9 @@ namespace Pcm600Host
                 ready = true;
             };
             dispatcher.BeginSession(nso);
-            Console.WriteLine("setting groups: " + dispatcher.HasSettingGroups(nso) + ", active " + dispatcher.GetActiveSettingGroup(nso) + ", in use " + dispatcher.SettingGroupsInUse());
+            Console.WriteLine("setting groups: active " + dispatcher.GetActiveSettingGroup(nso) + ", in use " + dispatcher.SettingGroupsInUse());
+            foreach (IPCMNavigatorStructureObject function in nso.GetAllNodesOnObject())
+                Console.WriteLine("  " + function.Caption + " has setting groups: " + dispatcher.HasSettingGroups(function));
             if (writeFile != null)
             {
                 List<PCMParameterDescription> writes = new List<PCMParameterDescription>();
@@ -237,8 +253,45 @@ namespace Pcm600Host
         /// <summary>Job 10: signal monitoring and forcing through the object type's dispatcher.</summary>
         public static void Monitor(IPCMObjectType objectType, PCMNavigatorStructureObject nso)
         {
-            IPCMSignalMonitoringDispatcher dispatcher = ((IPCMSignalMonitoringDispatcherBroker)objectType).GetSignalMonitoringDispatcher();
-            Console.WriteLine("signal monitoring dispatcher: " + dispatcher.GetType().FullName);
+            IPCMSignalMonitoringDispatcher_v15 dispatcher = (IPCMSignalMonitoringDispatcher_v15)((IPCMSignalMonitoringDispatcherBroker)objectType).GetSignalMonitoringDispatcher();
+            Console.WriteLine("init: " + dispatcher.InitSignalMonitoringHandling(nso));
+            new System.Threading.Thread(delegate() { System.Threading.Thread.Sleep(25000); Program.PrintLog(); Environment.Exit(9); }).Start(); // HJ912DEBUG
+            Page[] pages = null;
+            ValueMode mode = ValueMode.basic;
+            int capability = 0;
+            bool online = false;
+            Console.WriteLine("pages: " + dispatcher.GetPagesAndDefaultConfiguration(nso, ref pages, ref mode, ref capability, ref online) + ", online " + online + ", mode " + mode);
+            Signal forceable = null;
+            Module[] forceableModules = null;
+            foreach (Page page in pages ?? new Page[0])
+                foreach (Module module in page.Modules)
+                    foreach (Channel channel in module.Channels)
+                        foreach (Signal signal in channel.Signals)
+                        {
+                            Console.WriteLine("  " + page.Name + " / " + channel.Name + " / " + signal.Name + " = " + signal.Value + " " + signal.Unit + (signal.IsForcingPossible ? " (forceable)" : ""));
+                            if (forceable == null && signal.IsForcingPossible) { forceable = signal; forceableModules = page.Modules; }
+                        }
+            if (forceable != null)
+            {
+                // the user forces the output to its other state; the next poll shows it
+                bool polled = false;
+                dispatcher.OnNewValuesAvailable += delegate(UpdatedValuesEventArgs e)
+                {
+                    foreach (Module module in e.Modules)
+                        foreach (Channel channel in module.Channels)
+                            foreach (Signal signal in channel.Signals)
+                                Console.WriteLine("  polled " + signal.Name + " = " + signal.Value + (signal.IsForced ? " (forced)" : ""));
+                    polled = true;
+                };
+                Console.WriteLine("begin forcing: " + dispatcher.BeginForcingTransaction(nso));
+                forceable.CurrentSignalState = forceable.SignalPredefinedStates[Convert.ToDouble(forceable.Value) == 0 ? 1 : 0];
+                Signal[] forced = new Signal[] { forceable };
+                Console.WriteLine("force " + forceable.Name + " " + forceable.CurrentSignalState.Description + ": " + dispatcher.ForceMultipleSignalValue(ref forced));
+                dispatcher.SetValuesToBeMonitored(forceableModules);
+                WaitFor(ref polled);
+                Console.WriteLine("end forcing: " + dispatcher.EndForcingTransaction(nso));
+            }
+            dispatcher.StopSignalMonitoringHandling(nso);
         }
 
         /// <summary>Job 11: signal matrix grid settings and GDE settings of the IED.</summary>

@@ -91,6 +91,8 @@ namespace Pcm600Host
             userManagement.ShowWizards = false;
             kernel.RegisterToolDescriptor("UMS", userManagement);
             kernel.RegisterToolDescriptor("Localizer", new IEDConfigurationLocalization());
+            kernel.RegisterToolDescriptor("PST", new DRAVEVIO.PCM.PCMInterfaces.Tools.PST.ParameterSettingTool());
+            kernel.RegisterToolDescriptor("SCLImport", new SCLImport());
             foreach (IPCMObjectType objectType in objectTypes)
             {
                 objectType.Initialize(kernel);
@@ -112,13 +114,19 @@ namespace Pcm600Host
         }
 
         /// <summary>Creates an IED of the object type under the project, as the project explorer does: the Dso gets the
-        /// object type's properties, the IED properties of the command line override them, the CDS gets the IED, then the
-        /// structure hooks run.</summary>
+        /// object type's properties, the IED properties of the command line override them, then the structure hooks run.
+        /// The configuration data server loads the IED's CDS on first use, once it has its order code.</summary>
         public PCMNavigatorStructureObject CreateIed(IPCMObjectType objectType, string caption)
         {
             DataStructureObject dso = new DataStructureObject(objectType.Type);
             iedNso = projectNso.Structure.Add(kernel, projectNso, dso, caption, objectType);
             ((PCMNavigatorStructure)kernel.Navigator.GetStructure(DataStructureType.PwstNavigatorTree)).Add(kernel, kernel.Navigator.GetStructure(DataStructureType.PwstNavigatorTree).GetRoot(), dso, caption, objectType);
+            // PCM600's own properties of an IED: its name, description and SCL technical key
+            foreach (string property in new string[] { "Name", "Description", "SCLTechnicalKey" })
+            {
+                dso.CreatePropertySpec(new PropertySpec(property, typeof(string)));
+                dso.SetPropertyValue(property, property == "Description" ? objectType.Description : caption);
+            }
             if (objectType is IPCMObjectType_v2)
             {
                 object properties = ((IPCMObjectType_v2)objectType).GetProperties(iedNso);
@@ -135,20 +143,6 @@ namespace Pcm600Host
             }
             if (objectType is IPCMObjectType_v2)
                 ((IPCMObjectType_v2)objectType).InitializePropertyAttributes(dso, objectType);
-            if (objectType is IPCMCDSTypeDataBroker)
-            {
-                // the IED's configuration data server object, from the CDS type data that its object type hands out
-                try
-                {
-                    IPCMCDSTypeData typeData = ((IPCMCDSTypeDataBroker)objectType).GetCDSTypeData(iedNso);
-                    if (typeData.InitializeTypeData(iedNso))
-                        ((ConfigurationDataServer)kernel.GetServiceTool("ConfigurationDataServer")).CreateIED(iedNso, typeData);
-                }
-                catch (Exception ex)
-                {
-                    Console.WriteLine("no CDS for " + caption + " (no order code yet?): " + ex.Message);
-                }
-            }
             if (objectType is IPCMStructureHooks)
             {
                 ((IPCMStructureHooks)objectType).ObjectCreate(projectNso, iedNso, HookPhase.AfterCommit);

@@ -1,10 +1,12 @@
 // Stand-in for PCM600's configuration data server (DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.IPCMConfigurationDataServer):
 // the service tool "ConfigurationDataServer" that holds, per IED, the CDS root object and the CDS type system.
-// A plain in-memory implementation; Store counts the stores so that a run can see that the package stored.
+// A plain in-memory implementation; Store counts the stores so that a run can see that the package stored. An IED's
+// CDS is set up on first use from the CDS type data of its object type, as PCM600 loads it.
 using System;
 using System.Collections.Generic;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 
 namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces
 {
@@ -32,7 +34,21 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces
         public IIED GetRootIEDObject(IPCMNavigatorStructureObject nso)
         {
             CDSIED ied;
-            return nso != null && ieds.TryGetValue(nso.GuidValue, out ied) ? ied : null;
+            if (nso == null) return null;
+            if (!ieds.TryGetValue(nso.GuidValue, out ied) && nso.PCMObjectType is IPCMCDSTypeDataBroker)
+            {
+                // first use: the CDS of the IED from its object type's type data (once the IED has an order code)
+                try
+                {
+                    IPCMCDSTypeData typeData = ((IPCMCDSTypeDataBroker)nso.PCMObjectType).GetCDSTypeData(nso);
+                    if (typeData.InitializeTypeData(nso)) ied = CreateIED(nso, typeData);
+                }
+                catch (Exception)
+                {
+                    ied = null;
+                }
+            }
+            return ied;
         }
 
         public ICDSTypeSystem GetCDSTypeSystem(IPCMNavigatorStructureObject nso)

@@ -85,5 +85,37 @@ namespace COUGAR.Tests
             Assert.Contains("[wizard] REM601 Configuration Wizard: Cancel", output);
             Assert.Contains("wizard closed; IED deleted (the wizard was not finished)", output);
         }
+
+        [Fact]
+        public void OnlineWizardReadsTheOrderCodeFromTheRelayAndGeneratesTheConfiguration()
+        {
+            using (RelayFixture relay = new RelayFixture())
+            {
+                string inputs = Path.GetTempFileName();
+                File.WriteAllText(inputs, "wizard.OnlineRadioButton=true\nwizard.cmbCommPortCommProtocolPage=" + relay.Port + "\nwizard.cmbBaudRate=19200\nwizard.cmbParity=None\n");
+                string output = Run("wizard", relay, "--ied " + inputs);
+                File.Delete(inputs);
+                Assert.Contains("[wizard] REM601 Configuration Wizard: Finish", output);
+                Assert.DoesNotContain("Failed", output);
+                Assert.Contains("ProductTypeCode = REM601BAA46CA1NH", output);
+                // the relay's code has current transformer inputs (AA): its configuration has no earth-fault protection
+                Assert.Contains("configuration: REM601 PHIPTOC (PHIPTOC)", output);
+                Assert.DoesNotContain("EFLPTOC (EFLPTOC)", output);
+            }
+        }
+
+        [Fact]
+        public void ImportSetsTheIedTypeOnlyFromAFileOfThisType()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".cid");
+            string scl = "<SCL xmlns=\"http://www.iec.ch/61850/2003/SCL\"><IED name=\"REM601_1\" type=\"{0}\" /></SCL>";
+            File.WriteAllText(file, string.Format(scl, "REM601"));
+            string output = Run("import", null, "--file " + file);
+            Assert.Contains("SCLIedType = REM601", output);
+            Assert.DoesNotContain("not valid", output);
+            File.WriteAllText(file, string.Format(scl, "REF601"));
+            Assert.Contains("The IED type in the file is not valid for this IED: REF601", Run("import", null, "--file " + file));
+            File.Delete(file);
+        }
     }
 }

@@ -327,6 +327,10 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                 new DRAVEVIO.PCM.Utility.Exceptions.PCMToolMessage(pcme.Message, Utility.Logging.Category.Debug);
                 return true;
             }
+            finally
+            {
+                ReadingOngoing = false;
+            }
         }
 
         public bool GetPagesAndDefaultConfiguration(IPCMNavigatorStructureObject nso, ref Page[] Pages, ref ValueMode defaultValueMode, ref int monitoringCapability, ref bool isDeviceOnline)
