@@ -48,7 +48,7 @@ namespace Pcm600Host
                 case "records": Records(host, objectType, nso); return 0;
                 case "monitor": Monitor(objectType, nso); return 0;
                 case "smt": Smt(objectType, nso); return 0;
-                case "crw": Crw(objectType, nso); return 0;
+                case "crw": Crw(host, objectType, nso); return 0;
                 case "scl": Scl(host, objectType, nso); return 0;
                 case "timesync": TimeSync(objectType, nso); return 0;
                 case "documents": Documents(objectType, nso); return 0;
@@ -164,7 +164,6 @@ namespace Pcm600Host
             {
                 PCMNavigatorStructureObject function = host.CreateFunction(nso, fb);
                 IParameterTypeData[] parameters = broker.GetParameters(function);
-                Console.WriteLine("DEBUG FunctionID " + function.Dso.GetPropertyValue("FunctionID") + " guidPairs " + (nso.Dso.HasProperty("guidPairs") ? nso.Dso.GetPropertyValue("guidPairs") : "(none)") + " NameGuidPairs " + (nso.Dso.HasProperty("NameGuidPairs") ? nso.Dso.GetPropertyValue("NameGuidPairs") : "(none)"));
                 Console.WriteLine("function " + function.Caption + ": " + (parameters == null ? 0 : parameters.Length) + " parameters");
                 if (parameters == null) continue;
                 foreach (IParameterTypeData p in parameters)
@@ -192,8 +191,13 @@ namespace Pcm600Host
                         Console.WriteLine("  " + d.Name + " = " + d.Value + " (" + d.Status + ")");
                 ready = true;
             };
+            // PST follows the job's progress
+            dispatcher.ParameterJobStatusEvent += delegate(ParameterJobStatus status, PCMParameterDescription[] description, int index, int count)
+            {
+                Console.WriteLine("  progress " + (index + 1) + "/" + count + ": " + status);
+            };
             dispatcher.BeginSession(nso);
-            Console.WriteLine("setting groups: active " + dispatcher.GetActiveSettingGroup(nso) + ", in use " + dispatcher.SettingGroupsInUse());
+            Console.WriteLine("setting groups in use: " + dispatcher.SettingGroupsInUse());
             foreach (IPCMNavigatorStructureObject function in nso.GetAllNodesOnObject())
                 Console.WriteLine("  " + function.Caption + " has setting groups: " + dispatcher.HasSettingGroups(function));
             if (writeFile != null)
@@ -212,6 +216,7 @@ namespace Pcm600Host
             ready = false;
             dispatcher.StartParameterReadJob(reads.ToArray(), ParameterJobControl.Default);
             WaitFor(ref ready);
+            Console.WriteLine("active setting group: " + dispatcher.GetActiveSettingGroup(nso));
             dispatcher.EndSession();
         }
 
@@ -243,7 +248,7 @@ namespace Pcm600Host
             if (table != null)
                 foreach (DataRow row in table.Rows)
                     Console.WriteLine("  " + string.Join(" | ", Array.ConvertAll(row.ItemArray, delegate(object o) { return Convert.ToString(o); })));
-            string folder = Path.Combine(host.Kernel.PCMDataLocation, "DR");
+            string folder = Path.Combine(Path.Combine(host.Kernel.PCMDataLocation, "DR"), nso.GuidValue.ToString());
             Directory.CreateDirectory(folder);
             dispatcher.UploadIEDRecordings(nso, folder);
             foreach (string file in Directory.GetFiles(folder))
@@ -255,7 +260,6 @@ namespace Pcm600Host
         {
             IPCMSignalMonitoringDispatcher_v15 dispatcher = (IPCMSignalMonitoringDispatcher_v15)((IPCMSignalMonitoringDispatcherBroker)objectType).GetSignalMonitoringDispatcher();
             Console.WriteLine("init: " + dispatcher.InitSignalMonitoringHandling(nso));
-            new System.Threading.Thread(delegate() { System.Threading.Thread.Sleep(25000); Program.PrintLog(); Environment.Exit(9); }).Start(); // HJ912DEBUG
             Page[] pages = null;
             ValueMode mode = ValueMode.basic;
             int capability = 0;
@@ -308,8 +312,13 @@ namespace Pcm600Host
         }
 
         /// <summary>Job 12: common read and common write transactions.</summary>
-        public static void Crw(IPCMObjectType objectType, PCMNavigatorStructureObject nso)
+        public static void Crw(Host host, IPCMObjectType objectType, PCMNavigatorStructureObject nso)
         {
+            IApplication application = Application(host, objectType, nso);
+            if (application != null)
+                foreach (IFunctionBlock fb in ((ConfigurationDataServer)host.Kernel.GetServiceTool("ConfigurationDataServer")).GetRootIEDObject(nso).GetFunctions(application))
+                { PCMNavigatorStructureObject f = host.CreateFunction(nso, fb); Console.WriteLine("DBG " + f.Caption + " " + f.Dso.GetPropertyValue("FunctionID") + " " + fb.GetTypeDescriptor().InternalTypeName); }
+            PrintProperties(nso);
             ITransactionDispatcher dispatcher = ((IPCMTransactionDispatcherBroker)objectType).GetTransactionDispatcher(nso);
             foreach (bool write in new bool[] { false, true })
             {
@@ -339,13 +348,34 @@ namespace Pcm600Host
             IApplication application = Application(host, objectType, nso);
             if (application == null) return;
             ConfigurationDataServer cds = (ConfigurationDataServer)host.Kernel.GetServiceTool("ConfigurationDataServer");
+            List<string> lnTypes = new List<string>();
             foreach (IFunctionBlock fb in cds.GetRootIEDObject(nso).GetFunctions(application))
             {
-                List<IAccessPointDefinition> lns = typeData.GetLNDefinitions(nso, fb);
-                List<IAccessPointDefinition> dataSets = typeData.GetDataSetLNDefinitions(nso, fb);
-                Console.WriteLine("  " + fb.Name + ": " + (lns == null ? 0 : lns.Count) + " access points with LNs, " + (dataSets == null ? 0 : dataSets.Count) + " with data sets");
-                foreach (ISignal signal in fb.GetSignals(Direction.Output))
-                    Console.WriteLine("    " + signal.Name + " internal address " + typeData.GetInternalAddress(nso, signal, ""));
+                // the IEC 61850 tools: the logical nodes of each function block with their data sets
+                foreach (IAccessPointDefinition accessPoint in typeData.GetDataSetLNDefinitions(nso, fb) ?? new List<IAccessPointDefinition>())
+                    if (accessPoint is IAccessPointServerDefinition)
+                        foreach (ILDeviceDefinition lDevice in ((IAccessPointServerDefinition)accessPoint).LDevices)
+                            foreach (ILNDefinition ln in lDevice.LogicalNodes)
+                            {
+                                List<string> dataSets = new List<string>();
+                                foreach (IDataSetDefinition dataSet in ln.DataSets)
+                                    dataSets.Add(dataSet.Name + "(" + dataSet.Entries.Count + ")");
+                                Console.WriteLine("  " + fb.Name + ": " + accessPoint.Name + "/" + lDevice.Inst + " LN " + ln.TypeID + " " + ln.Instance + (dataSets.Count > 0 ? ", data sets " + string.Join(" ", dataSets.ToArray()) : ""));
+                                if (!lnTypes.Contains(ln.TypeID)) lnTypes.Add(ln.TypeID);
+                            }
+                // an ExtRef of the IED's SCL names an input by its internal address; the IEC 61850 tools resolve it
+                if (typeData is ISCLTypeData_v4)
+                    foreach (ISignal signal in fb.GetSignals(Direction.SIGNAL_INPUT))
+                    {
+                        string intAddr = "LD0,GoCB1,0001," + signal.GetTypeDescriptor().InternalTypeName + ",stVal,0,OR,Dynamic";
+                        IConnectableObject input = ((ISCLTypeData_v4)typeData).GetConnectableObject(nso, intAddr, application);
+                        Console.WriteLine("    internal address " + intAddr + " -> " + (input == null ? "(none)" : fb.Name + " " + input.Name));
+                    }
+            }
+            foreach (string lnType in lnTypes)
+            {
+                FileInfo type = typeData.GetLNTypeSCL(nso, lnType);
+                Console.WriteLine("LN type " + lnType + ": " + (type == null ? "(none)" : type.Name + " (" + type.Length + " bytes)"));
             }
         }
 

@@ -107,6 +107,7 @@ namespace Pcm600Host
             projectNso = tool.Add(kernel, null, new DataStructureObject(DataStructureObjectType.Project), projectName, null);
             PCMNavigatorStructure tree = (PCMNavigatorStructure)kernel.Navigator.GetStructure(DataStructureType.PwstNavigatorTree);
             tree.Add(kernel, null, projectNso.Dso, projectName, null);
+            ((PCMNavigatorStructure)kernel.Navigator.GetStructure(DataStructureType.Substation)).Add(kernel, null, projectNso.Dso, projectName, null);
             projectDataServer.OpenProject(projectName);
             foreach (IPCMObjectType objectType in objectTypes)
                 if (objectType is IPCMProjectHooks)
@@ -121,6 +122,8 @@ namespace Pcm600Host
             DataStructureObject dso = new DataStructureObject(objectType.Type);
             iedNso = projectNso.Structure.Add(kernel, projectNso, dso, caption, objectType);
             ((PCMNavigatorStructure)kernel.Navigator.GetStructure(DataStructureType.PwstNavigatorTree)).Add(kernel, kernel.Navigator.GetStructure(DataStructureType.PwstNavigatorTree).GetRoot(), dso, caption, objectType);
+            // the plant structure, where the communication of the package finds the IED
+            ((PCMNavigatorStructure)kernel.Navigator.GetStructure(DataStructureType.Substation)).Add(kernel, kernel.Navigator.GetStructure(DataStructureType.Substation).GetRoot(), dso, caption, objectType);
             // PCM600's own properties of an IED: its name, description and SCL technical key
             foreach (string property in new string[] { "Name", "Description", "SCLTechnicalKey" })
             {
@@ -152,13 +155,18 @@ namespace Pcm600Host
         }
 
         /// <summary>The plant structure object of a function of the IED's application, as PCM600 creates it from the CDS:
-        /// a Function object whose FunctionID is the guid of the function block type.</summary>
+        /// a Function object whose FunctionID is the guid of the function block type, with its parameters in the
+        /// parameter data server.</summary>
         public PCMNavigatorStructureObject CreateFunction(PCMNavigatorStructureObject ied, DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.IFunctionBlock functionBlock)
         {
             PCMNavigatorStructureObject function = ied.AddChild(DataStructureObjectType.Function, functionBlock.Name, functionObjectType);
             function.Dso.CreatePropertySpec(new PropertySpec("FunctionID", typeof(string)));
             function.Dso.SetPropertyValue("FunctionID", functionBlock.GetTypeDescriptor().TypeObjectId.ToString());
             ((ConfigurationDataServer)kernel.GetServiceTool("ConfigurationDataServer")).AddCDSObject(ied, function.GuidValue, functionBlock);
+            // the function's parameters with their default values, which the parameter tools and the checks of the package read
+            IParameterTypeData[] parameters = ((IPCMParameterTypeDataBroker)ied.PCMObjectType).GetParameters(function);
+            foreach (IParameterTypeData parameter in parameters ?? new IParameterTypeData[0])
+                ((ParameterDataServer)kernel.GetServiceTool("ParameterDataServer")).AddParameter(function, parameter, parameter.DefaultValue);
             return function;
         }
 

@@ -26,8 +26,13 @@ namespace COUGAR.Tests
             using (Process host = Process.Start(info))
             {
                 System.Threading.Tasks.Task<string> errors = host.StandardError.ReadToEndAsync();
-                string output = host.StandardOutput.ReadToEnd();
-                host.WaitForExit();
+                System.Threading.Tasks.Task<string> printed = host.StandardOutput.ReadToEndAsync();
+                if (!host.WaitForExit(180000))
+                {
+                    host.Kill();
+                    Assert.True(false, job + " did not end within 3 minutes");
+                }
+                string output = printed.Result;
                 Assert.True(host.ExitCode == 0, output + errors.Result);
                 return output;
             }
@@ -116,6 +121,98 @@ namespace COUGAR.Tests
             File.WriteAllText(file, string.Format(scl, "REF601"));
             Assert.Contains("The IED type in the file is not valid for this IED: REF601", Run("import", null, "--file " + file));
             File.Delete(file);
+        }
+
+        /// <summary>The --ied file of an IED with these key=value lines.</summary>
+        private static string IedFile(params string[] lines)
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllLines(file, lines);
+            return file;
+        }
+
+        [Fact]
+        public void ParameterTypeDataAndMenuOfAFunctionComeFromTheApplicationDescription()
+        {
+            using (RelayFixture relay = new RelayFixture())
+            {
+                string inputs = IedFile("wizard.OnlineRadioButton=true", "wizard.cmbCommPortCommProtocolPage=" + relay.Port, "wizard.cmbBaudRate=19200", "wizard.cmbParity=None");
+                string output = Run("parameters", relay, "--ied " + inputs);
+                File.Delete(inputs);
+                // the function block's type guid reaches its settings in the AD through the IED's guidPairs
+                Assert.Contains("function Three-phase non-directional overcurrent protection, low stage: 2 parameters", output);
+                Assert.Contains("0,0,44151,0,0,1,44151,1,44151 'OpDlyTm' Numerical default 40 [40..2000] ms", output);
+                Assert.Contains("menu OpDlyTm 'Operate delay time' -> 0,0,44151,0,0,1,44151,1,44151", output);
+            }
+        }
+
+        [Fact]
+        public void ParametersAreWrittenToTheRelayAndReadBackWithTheirSettingGroups()
+        {
+            using (RelayFixture relay = new RelayFixture())
+            {
+                string inputs = IedFile("wizard.OnlineRadioButton=true", "wizard.cmbCommPortCommProtocolPage=" + relay.Port, "wizard.cmbBaudRate=19200", "wizard.cmbParity=None");
+                string values = IedFile("0,0,44150,0,0,1,44150,1,44150=135");
+                string output = Run("parameter-write", relay, "--ied " + inputs + " --file " + values);
+                File.Delete(inputs);
+                File.Delete(values);
+                Assert.Contains("Three-phase non-directional overcurrent protection, low stage has setting groups: True", output);
+                Assert.Contains("PHIPTOC has setting groups: False", output);
+                Assert.Contains("job ready: Finished" + Environment.NewLine + "  0,0,44150,0,0,1,44150,1,44150 = 135 (Finished)" + Environment.NewLine + "  0,0,44151,0,0,1,44151,1,44151 = 40 (Finished)", output);
+            }
+        }
+
+        [Fact]
+        public void DisturbanceRecordsOfTheRelayAreListedAndUploadedAsComtrade()
+        {
+            using (RelayFixture relay = new RelayFixture())
+            {
+                string output = Run("records", relay, "");
+                Assert.Contains("recordings: 2", output);
+                Assert.Contains("| 2026-12-10 13:00:10.100 | No-value | 2 | 550 | 100 | 450 | No-value | No-value | REM601_1 | REM601_1 |", output);
+                Assert.Contains("2026_12_10_13_00_10_100.CFG (", output);
+                Assert.Contains("2026_12_10_14_30_05_020.DAT (", output);
+            }
+        }
+
+        [Fact]
+        public void MonitoringShowsTheRelaysValuesAndAForcedOutput()
+        {
+            using (RelayFixture relay = new RelayFixture())
+            {
+                string inputs = IedFile("wizard.OnlineRadioButton=true", "wizard.cmbCommPortCommProtocolPage=" + relay.Port, "wizard.cmbBaudRate=19200", "wizard.cmbParity=None");
+                string output = Run("monitor", relay, "--ied " + inputs);
+                File.Delete(inputs);
+                Assert.Contains("pages: True, online True, mode primary", output);
+                Assert.Contains("/ Phase currents / IL2 = 29.5 A", output);
+                Assert.Contains("force BO1 On: True", output);
+                Assert.Contains("polled BO1 = 1 (forced)", output);
+            }
+        }
+
+        [Fact]
+        public void SclTypeDataGivesTheLogicalNodesAndDataSetsOfTheConfiguredFunctions()
+        {
+            using (RelayFixture relay = new RelayFixture())
+            {
+                // the wizard keeps the IED's LN-FD mapping of its order code, through which 013 finds each function's LNs
+                string inputs = IedFile("wizard.OnlineRadioButton=true", "wizard.cmbCommPortCommProtocolPage=" + relay.Port, "wizard.cmbBaudRate=19200", "wizard.cmbParity=None");
+                string output = Run("scl", relay, "--ied " + inputs);
+                File.Delete(inputs);
+                Assert.Contains("SCL dispatcher: DRAVEVIO.PCM.COUGAR.SCLDispatcher.SCLDispatcher", output);
+                Assert.Contains("PHIPTOC: S1/LD0 LN LLN0_601 -1, data sets StatNrml(1)" + Environment.NewLine + "  PHIPTOC: S1/LD0 LN PTOC_601 1", output);
+                Assert.Contains("LN type PTOC_601: GetLNTypeSCL.PTOC_601.xml", output);
+            }
+        }
+
+        [Fact]
+        public void SignalMatrixGridsAndDisplayEditorSettingsComeFromTheObjectType()
+        {
+            string ied = IedFile("OrderCode=REM601BAA46CA1NH");
+            string output = Run("smt", null, "--ied " + ied);
+            File.Delete(ied);
+            Assert.Contains("grid 10 Binary_Inputs: BinaryInput", output);
+            Assert.Contains("GDE: line width 2, symbols IEC, pages 2", output);
         }
     }
 }
