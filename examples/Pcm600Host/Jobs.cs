@@ -311,14 +311,15 @@ namespace Pcm600Host
             }
         }
 
-        /// <summary>Job 12: common read and common write transactions.</summary>
+        /// <summary>Job 12: common read and common write transactions, on the IED with the function objects of its configuration
+        /// (the write checks their parameters).</summary>
         public static void Crw(Host host, IPCMObjectType objectType, PCMNavigatorStructureObject nso)
         {
-            IApplication application = Application(host, objectType, nso);
-            if (application != null)
-                foreach (IFunctionBlock fb in ((ConfigurationDataServer)host.Kernel.GetServiceTool("ConfigurationDataServer")).GetRootIEDObject(nso).GetFunctions(application))
-                { PCMNavigatorStructureObject f = host.CreateFunction(nso, fb); Console.WriteLine("DBG " + f.Caption + " " + f.Dso.GetPropertyValue("FunctionID") + " " + fb.GetTypeDescriptor().InternalTypeName); }
-            PrintProperties(nso);
+            IIED ied = ((ConfigurationDataServer)host.Kernel.GetServiceTool("ConfigurationDataServer")).GetRootIEDObject(nso);
+            if (ied != null)
+                foreach (IApplication application in ied.Applications)
+                    foreach (IFunctionBlock fb in ied.GetFunctions(application))
+                        host.CreateFunction(nso, fb);
             ITransactionDispatcher dispatcher = ((IPCMTransactionDispatcherBroker)objectType).GetTransactionDispatcher(nso);
             foreach (bool write in new bool[] { false, true })
             {

@@ -265,7 +265,7 @@ namespace COUGAR.Tests
             ns.AddNamespace("tACT", "tACT.dravevio.com");
             List<string> fds = new List<string>();
             foreach (XmlNode fb in doc.SelectNodes("/scl:SCL/scl:IED/scl:Private[@type='tACT']/tACT:FB/@FD", ns)) fds.Add(fb.Value);
-            Assert.Equal(new string[] { "LD0.PHLPTOC1", "LD0.PHIPTOC1", "LD0.XGGIO1", "LD0.XGGIO2", "LD0.LEDGGIO1" }, fds.ToArray());
+            Assert.Equal(new string[] { "LD0.PHLPTOC1", "LD0.PHIPTOC1", "LD0.XGGIO1", "LD0.XGGIO2", "LD0.LEDGGIO1", "LD0.LLN0" }, fds.ToArray());
             Assert.Null(doc.SelectSingleNode("//scl:LN[@lnClass='EFLPTOC']", ns));
             Assert.NotNull(doc.SelectSingleNode("//scl:LN[@lnClass='PHIPTOC']", ns));
             Assert.Equal(new string[] { "LD0.PHLPTOC1" }, ConPackUtilities.GetMandatoryFunctionsFromPDS(project.Ied).ToArray());

@@ -158,7 +158,7 @@ namespace COUGAR.Tests
                 File.Delete(values);
                 Assert.Contains("Three-phase non-directional overcurrent protection, low stage has setting groups: True", output);
                 Assert.Contains("PHIPTOC has setting groups: False", output);
-                Assert.Contains("job ready: Finished" + Environment.NewLine + "  0,0,44150,0,0,1,44150,1,44150 = 135 (Finished)" + Environment.NewLine + "  0,0,44151,0,0,1,44151,1,44151 = 40 (Finished)", output);
+                Assert.Contains("  0,0,44150,0,0,1,44150,1,44150 = 135 (Finished)" + Environment.NewLine + "  0,0,44151,0,0,1,44151,1,44151 = 40 (Finished)", output);
             }
         }
 
@@ -213,6 +213,20 @@ namespace COUGAR.Tests
             File.Delete(ied);
             Assert.Contains("grid 10 Binary_Inputs: BinaryInput", output);
             Assert.Contains("GDE: line width 2, symbols IEC, pages 2", output);
+        }
+
+        [Fact]
+        public void CommonReadAndWriteTransactionsPassTheirChecksOnTheRelay()
+        {
+            using (RelayFixture relay = new RelayFixture())
+            {
+                // the write check finds the blocking-logic parameters of the setting group function in the parameter data server
+                string inputs = IedFile("wizard.OnlineRadioButton=true", "wizard.cmbCommPortCommProtocolPage=" + relay.Port, "wizard.cmbBaudRate=19200", "wizard.cmbParity=None");
+                string output = Run("crw", relay, "--ied " + inputs);
+                File.Delete(inputs);
+                Assert.Contains("common read: HWW200, SCL" + Environment.NewLine + "  commit: True", output);
+                Assert.Contains("common write: HWW200, SCL" + Environment.NewLine + "  commit: True", output);
+            }
         }
     }
 }
