@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
-using System.Reflection.Emit;
 using System.Xml;
 using DRAVEVIO.PCM.COUGAR.ConPackUtilities;
 using DRAVEVIO.PCM.COUGAR.ObjectTypes;
@@ -30,48 +28,9 @@ namespace COUGAR.Tests
         public virtual string Description { get { return descriptor.IedTypeName; } }
         public virtual DataStructureObjectType Type { get { return DataStructureObjectType.IED; } }
 
-        private static System.Type emitted;
-
         public static IPCMObjectType Create(IPropertyDescriptor descriptor)
         {
-            if (emitted == null)
-            {
-                ModuleBuilder mb = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("ConPackTestObjectTypes"), AssemblyBuilderAccess.Run).DefineDynamicModule("ConPackTestObjectTypes");
-                TypeBuilder tb = mb.DefineType("Test.DescriptorObjectType", TypeAttributes.Public | TypeAttributes.Class, typeof(DescriptorObjectType), new System.Type[] { typeof(IPCMObjectType) });
-                System.Type[] ctorArgs = new System.Type[] { typeof(IPropertyDescriptor) };
-                ILGenerator il = tb.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, ctorArgs).GetILGenerator();
-                il.Emit(OpCodes.Ldarg_0);
-                il.Emit(OpCodes.Ldarg_1);
-                il.Emit(OpCodes.Call, typeof(DescriptorObjectType).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, ctorArgs, null));
-                il.Emit(OpCodes.Ret);
-
-                List<System.Type> interfaces = new List<System.Type>(typeof(IPCMObjectType).GetInterfaces());
-                interfaces.Add(typeof(IPCMObjectType));
-                foreach (System.Type itf in interfaces)
-                    foreach (MethodInfo m in itf.GetMethods())
-                    {
-                        ParameterInfo[] ps = m.GetParameters();
-                        System.Type[] types = new System.Type[ps.Length];
-                        for (int i = 0; i < ps.Length; i++) types[i] = ps[i].ParameterType;
-                        MethodBuilder impl = tb.DefineMethod(itf.Name + "." + m.Name, MethodAttributes.Private | MethodAttributes.Virtual | MethodAttributes.Final | MethodAttributes.HideBySig | MethodAttributes.NewSlot, m.ReturnType, types);
-                        ILGenerator mil = impl.GetILGenerator();
-                        MethodInfo own = typeof(DescriptorObjectType).GetMethod(m.Name, types);
-                        if (own != null && own.ReturnType == m.ReturnType)
-                        {
-                            for (short i = 0; i <= types.Length; i++) mil.Emit(OpCodes.Ldarg, i);
-                            mil.Emit(OpCodes.Callvirt, own);
-                        }
-                        else
-                        {
-                            mil.Emit(OpCodes.Newobj, typeof(NotSupportedException).GetConstructor(System.Type.EmptyTypes));
-                            mil.Emit(OpCodes.Throw);
-                        }
-                        mil.Emit(OpCodes.Ret);
-                        tb.DefineMethodOverride(impl, m);
-                    }
-                emitted = tb.CreateType();
-            }
-            return (IPCMObjectType)Activator.CreateInstance(emitted, descriptor);
+            return (IPCMObjectType)Activator.CreateInstance(EmittedObjectType.Implement(typeof(DescriptorObjectType), new System.Type[] { typeof(IPropertyDescriptor) }), descriptor);
         }
     }
 

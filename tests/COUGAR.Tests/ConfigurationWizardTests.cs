@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
-using System.Reflection.Emit;
 using System.Windows.Forms;
 using Crownwood.DotNetMagic.Controls;
 using DRAVEVIO.PCM.COUGAR.CDSDispatcher;
@@ -33,47 +32,9 @@ namespace COUGAR.Tests
 
         public void ImportConfigurationFromWizard(IPCMNavigatorStructureObject nso, string fileName) { throw new NotSupportedException(); }
 
-        private static Type emitted;
-
         public static new IPCMObjectType Create(IPropertyDescriptor descriptor)
         {
-            if (emitted == null)
-            {
-                ModuleBuilder mb = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("WizardTestObjectTypes"), AssemblyBuilderAccess.Run).DefineDynamicModule("WizardTestObjectTypes");
-                TypeBuilder tb = mb.DefineType("Test.WizardObjectType", TypeAttributes.Public | TypeAttributes.Class, typeof(WizardObjectType), new Type[] { typeof(IPCMObjectType) });
-                Type[] ctorArgs = new Type[] { typeof(IPropertyDescriptor) };
-                ILGenerator il = tb.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, ctorArgs).GetILGenerator();
-                il.Emit(OpCodes.Ldarg_0);
-                il.Emit(OpCodes.Ldarg_1);
-                il.Emit(OpCodes.Call, typeof(WizardObjectType).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, ctorArgs, null));
-                il.Emit(OpCodes.Ret);
-                List<Type> interfaces = new List<Type>(typeof(IPCMObjectType).GetInterfaces());
-                interfaces.Add(typeof(IPCMObjectType));
-                foreach (Type itf in interfaces)
-                    foreach (MethodInfo m in itf.GetMethods())
-                    {
-                        ParameterInfo[] ps = m.GetParameters();
-                        Type[] types = new Type[ps.Length];
-                        for (int i = 0; i < ps.Length; i++) types[i] = ps[i].ParameterType;
-                        MethodBuilder impl = tb.DefineMethod(itf.Name + "." + m.Name, MethodAttributes.Private | MethodAttributes.Virtual | MethodAttributes.Final | MethodAttributes.HideBySig | MethodAttributes.NewSlot, m.ReturnType, types);
-                        ILGenerator mil = impl.GetILGenerator();
-                        MethodInfo own = typeof(WizardObjectType).GetMethod(m.Name, types);
-                        if (own != null && own.ReturnType == m.ReturnType)
-                        {
-                            for (short i = 0; i <= types.Length; i++) mil.Emit(OpCodes.Ldarg, i);
-                            mil.Emit(OpCodes.Callvirt, own);
-                        }
-                        else
-                        {
-                            mil.Emit(OpCodes.Newobj, typeof(NotSupportedException).GetConstructor(System.Type.EmptyTypes));
-                            mil.Emit(OpCodes.Throw);
-                        }
-                        mil.Emit(OpCodes.Ret);
-                        tb.DefineMethodOverride(impl, m);
-                    }
-                emitted = tb.CreateType();
-            }
-            return (IPCMObjectType)Activator.CreateInstance(emitted, descriptor);
+            return (IPCMObjectType)Activator.CreateInstance(EmittedObjectType.Implement(typeof(WizardObjectType), new Type[] { typeof(IPropertyDescriptor) }), descriptor);
         }
     }
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Reflection;
-using System.Reflection.Emit;
 using System.Threading;
 using System.Xml;
 using DRAVEVIO.PCM.COUGAR.ConPackUtilities;
@@ -36,21 +34,7 @@ namespace COUGAR.Tests
 
         public static SettingGroupObjectType Create()
         {
-            TypeBuilder tb = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PDTestObjectType"), AssemblyBuilderAccess.Run)
-                .DefineDynamicModule("PDTestObjectType").DefineType("Test.SettingGroupObjectType", TypeAttributes.Public, typeof(SettingGroupObjectType), new Type[] { typeof(IPCMObjectType) });
-            List<Type> interfaces = new List<Type>(typeof(IPCMObjectType).GetInterfaces());
-            interfaces.Add(typeof(IPCMObjectType));
-            foreach (Type itf in interfaces)
-                foreach (MethodInfo m in itf.GetMethods())
-                {
-                    ParameterInfo[] ps = m.GetParameters();
-                    Type[] types = new Type[ps.Length];
-                    for (int i = 0; i < ps.Length; i++) types[i] = ps[i].ParameterType;
-                    MethodBuilder impl = tb.DefineMethod(itf.Name + "." + m.Name, MethodAttributes.Private | MethodAttributes.Virtual | MethodAttributes.Final | MethodAttributes.HideBySig | MethodAttributes.NewSlot, m.ReturnType, types);
-                    impl.GetILGenerator().ThrowException(typeof(NotSupportedException));
-                    tb.DefineMethodOverride(impl, m);
-                }
-            return (SettingGroupObjectType)Activator.CreateInstance(tb.CreateType());
+            return (SettingGroupObjectType)Activator.CreateInstance(EmittedObjectType.Implement(typeof(SettingGroupObjectType), Type.EmptyTypes));
         }
     }
 
