@@ -96,8 +96,7 @@ namespace COUGAR.Tests
         {
             using (RelayFixture relay = new RelayFixture())
             {
-                string inputs = Path.GetTempFileName();
-                File.WriteAllText(inputs, "wizard.OnlineRadioButton=true\nwizard.cmbCommPortCommProtocolPage=" + relay.Port + "\nwizard.cmbBaudRate=19200\nwizard.cmbParity=None\n");
+                string inputs = OnlineWizardInputs(relay);
                 string output = Run("wizard", relay, "--ied " + inputs);
                 File.Delete(inputs);
                 Assert.Contains("[wizard] REM601 Configuration Wizard: Finish", output);
@@ -131,12 +130,18 @@ namespace COUGAR.Tests
             return file;
         }
 
+        /// <summary>The --ied file of what the user enters in the wizard: online, on the relay stand-in's serial line.</summary>
+        private static string OnlineWizardInputs(RelayFixture relay)
+        {
+            return IedFile("wizard.OnlineRadioButton=true", "wizard.cmbCommPortCommProtocolPage=" + relay.Port, "wizard.cmbBaudRate=19200", "wizard.cmbParity=None");
+        }
+
         [Fact]
         public void ParameterTypeDataAndMenuOfAFunctionComeFromTheApplicationDescription()
         {
             using (RelayFixture relay = new RelayFixture())
             {
-                string inputs = IedFile("wizard.OnlineRadioButton=true", "wizard.cmbCommPortCommProtocolPage=" + relay.Port, "wizard.cmbBaudRate=19200", "wizard.cmbParity=None");
+                string inputs = OnlineWizardInputs(relay);
                 string output = Run("parameters", relay, "--ied " + inputs);
                 File.Delete(inputs);
                 // the function block's type guid reaches its settings in the AD through the IED's guidPairs
@@ -151,7 +156,7 @@ namespace COUGAR.Tests
         {
             using (RelayFixture relay = new RelayFixture())
             {
-                string inputs = IedFile("wizard.OnlineRadioButton=true", "wizard.cmbCommPortCommProtocolPage=" + relay.Port, "wizard.cmbBaudRate=19200", "wizard.cmbParity=None");
+                string inputs = OnlineWizardInputs(relay);
                 string values = IedFile("0,0,44150,0,0,1,44150,1,44150=135");
                 string output = Run("parameter-write", relay, "--ied " + inputs + " --file " + values);
                 File.Delete(inputs);
@@ -180,7 +185,7 @@ namespace COUGAR.Tests
         {
             using (RelayFixture relay = new RelayFixture())
             {
-                string inputs = IedFile("wizard.OnlineRadioButton=true", "wizard.cmbCommPortCommProtocolPage=" + relay.Port, "wizard.cmbBaudRate=19200", "wizard.cmbParity=None");
+                string inputs = OnlineWizardInputs(relay);
                 string output = Run("monitor", relay, "--ied " + inputs);
                 File.Delete(inputs);
                 Assert.Contains("pages: True, online True, mode primary", output);
@@ -196,7 +201,7 @@ namespace COUGAR.Tests
             using (RelayFixture relay = new RelayFixture())
             {
                 // the wizard keeps the IED's LN-FD mapping of its order code, through which 013 finds each function's LNs
-                string inputs = IedFile("wizard.OnlineRadioButton=true", "wizard.cmbCommPortCommProtocolPage=" + relay.Port, "wizard.cmbBaudRate=19200", "wizard.cmbParity=None");
+                string inputs = OnlineWizardInputs(relay);
                 string output = Run("scl", relay, "--ied " + inputs);
                 File.Delete(inputs);
                 Assert.Contains("SCL dispatcher: DRAVEVIO.PCM.COUGAR.SCLDispatcher.SCLDispatcher", output);
@@ -221,7 +226,7 @@ namespace COUGAR.Tests
             using (RelayFixture relay = new RelayFixture())
             {
                 // the write check finds the blocking-logic parameters of the setting group function in the parameter data server
-                string inputs = IedFile("wizard.OnlineRadioButton=true", "wizard.cmbCommPortCommProtocolPage=" + relay.Port, "wizard.cmbBaudRate=19200", "wizard.cmbParity=None");
+                string inputs = OnlineWizardInputs(relay);
                 string output = Run("crw", relay, "--ied " + inputs);
                 File.Delete(inputs);
                 Assert.Contains("common read: HWW200, SCL" + Environment.NewLine + "  commit: True", output);
