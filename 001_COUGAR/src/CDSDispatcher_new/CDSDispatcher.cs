@@ -90,7 +90,12 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
 
             try
             {
-                online = comHelper.IsDeviceOnline(IEDnso, ConPackUtilities.ConPackUtilities.ConnPackDispatcher.SMT).Value;
+                try
+                {
+                    online = comHelper.IsDeviceOnline(IEDnso, ConPackUtilities.ConPackUtilities.ConnPackDispatcher.SMT).Value;
+                }
+                catch
+                { }
 
                 if (File.Exists(configurationFile))                                     // File exists
                 {
@@ -122,8 +127,10 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                     PCMToolMessage msg = new PCMToolMessage("TIME CONSUMPTION: SMT will now store CDS data. Next job ready message signals when store is ready.", DRAVEVIO.PCM.Utility.Logging.Category.Trace);
                 }
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                PCMToolMessage errMsg = new PCMToolMessage("ReadApplicationFromIED failed: " + ex.Message, DRAVEVIO.PCM.Utility.Logging.Category.Trace);
+            }
 
             return result;
         }
