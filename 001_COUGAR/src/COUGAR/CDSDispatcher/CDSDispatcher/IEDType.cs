@@ -2,6 +2,7 @@ using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using System;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using System.Drawing;
+using System.IO;
 
 namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
 {
@@ -31,7 +32,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
 			_iedBitmapPath = iedBitmapPath;
             _internalTypeName = internalTypeName;
             _isNameEditable = isNameEditable;
-            _bitmap = new Bitmap(iedBitmapPath);
+            _bitmap = File.Exists(iedBitmapPath) ? new Bitmap(iedBitmapPath) : new Bitmap(1, 1);
 		}
 
 		#region IIEDType Members
