@@ -207,7 +207,12 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                         _visibility = 1;
 
                         _type = type;
-                        _defaultValue = signalNode.Attributes["Default"].Value;
+                        _defaultValue = "0";
+
+                        if (signalNode.Attributes["Default"] != null)
+                        {
+                            _defaultValue = signalNode.Attributes["Default"].Value;
+                        }
                         _isConnectionMandatory = false;
                         String datatype = signalNode.Attributes["Type"].Value;
 
@@ -605,7 +610,12 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                         _visibility = 1;
 
                         _type = type;
-                        _defaultValue = signalNode.Attributes["Default"].Value;
+                        _defaultValue = "0";
+
+                        if (signalNode.Attributes["Default"] != null)
+                        {
+                            _defaultValue = signalNode.Attributes["Default"].Value;
+                        }
                         _isConnectionMandatory = false;
 
                         if (signalNode.Attributes["mandatory"] != null)
@@ -814,7 +824,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
         {
             foreach (XmlNode signalInsideMenu in parentNode.ChildNodes)
             {
-                if (signalInsideMenu.HasChildNodes)
+                if (signalInsideMenu.HasChildNodes && signalInsideMenu.SelectSingleNode("*") != null)
                 {
                     FindSignalsFromMenus(signalInsideMenu, ref tempSignals);
                 }
