@@ -27,7 +27,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes
             _lnType = prefix + lnClass + lnInst;
             _doName = doName;
             _daName = daName;
-            _intAddr = (",,," + ldInst + "." + prefix + lnClass + lnInst + "." + doName + "." + daName + "CONFREV,0," + _logicalCondition + ",Dynamic");
+            _intAddr = (",,," + ldInst + "." + prefix + lnClass + lnInst + "." + doName + "." + daName + ",CONFREV,0," + _logicalCondition + ",Dynamic");
         }
 
         public ExtRefSignal(string intAddr, string iedName)
