@@ -255,6 +255,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                             //Fix for 12100 : Added one more check so that a function is picked up only once though multiple BRs have the same IED
                             try
                             {
+                                nodeDetais = null;
                                 if (node.NextSibling != null && node.NextSibling.NextSibling != null)
                                     nodeDetais = node.NextSibling.NextSibling.NextSibling;
                             }
