@@ -128,6 +128,16 @@ namespace COUGAR.Tests
         }
 
         [Fact]
+        public void ATypeGuidKeptForAnotherSignalWhoseNameHoldsThisOneIsNotTaken()
+        {
+            ConPackProject project = Project();
+            Guid xorInput = Guid.NewGuid();
+            project.Set("CMTGuids", "XOR.IN1--" + Direction.Input + "," + xorInput);
+
+            Assert.NotEqual(xorInput, FunctionType(TypeData(project), "OR").SignalTypeDescriptors[0].TypeObjectId);
+        }
+
+        [Fact]
         public void ReadApplicationFromTheRelayConnectsTheSignalMatrix()
         {
             using (RelayFixture relay = new RelayFixture())

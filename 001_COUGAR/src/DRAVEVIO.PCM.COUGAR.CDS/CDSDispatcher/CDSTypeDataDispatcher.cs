@@ -780,7 +780,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                         string[] funcs = val.Split(':');
                         for (int i = 0; i < funcs.Length; i++)
                         {
-                            if (funcs[i].Contains(hdrName))
+                            if (funcs[i].Split(',')[0] == hdrName)
                             {
                                 guid = new Guid(funcs[i].Split(',')[1]);
                                 break;
@@ -881,7 +881,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                     string[] funcs = val.Split(':');
                     for (int i = 0; i < funcs.Length; i++)
                     {
-                        if (funcs[i].Contains(hdrName))
+                        if (funcs[i].Split(',')[0] == hdrName)
                         {
                             guid = new Guid(funcs[i].Split(',')[1]);
                             break;
