@@ -15,12 +15,18 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes
 
 		public ExtRefObject(System.Xml.XmlNode extRefNode)
         {
-            _sourceSignal = new ExtRefSignal(extRefNode.Attributes["iedName"].Value, extRefNode.Attributes["ldInst"].Value,
-                extRefNode.Attributes["prefix"].Value, extRefNode.Attributes["lnClass"].Value, extRefNode.Attributes["lnInst"].Value,
-                extRefNode.Attributes["doName"].Value, extRefNode.Attributes["daName"].Value);
+            _sourceSignal = new ExtRefSignal(GetAttributeValue(extRefNode, "iedName"), GetAttributeValue(extRefNode, "ldInst"),
+                GetAttributeValue(extRefNode, "prefix"), GetAttributeValue(extRefNode, "lnClass"), GetAttributeValue(extRefNode, "lnInst"),
+                GetAttributeValue(extRefNode, "doName"), GetAttributeValue(extRefNode, "daName"));
 
             _targetSignal = new ExtRefSignal(extRefNode.Attributes["intAddr"].Value, 
                 extRefNode.ParentNode.ParentNode.ParentNode.ParentNode.ParentNode.ParentNode.Attributes["name"].Value);
+        }
+
+        private static string GetAttributeValue(System.Xml.XmlNode node, string name)
+        {
+            System.Xml.XmlAttribute attribute = node.Attributes[name];
+            return attribute == null ? String.Empty : attribute.Value;
         }
 
         public ExtRefObject(ExtRefSignal sourceSignal, ExtRefSignal targetSignal)
