@@ -486,7 +486,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                 XmlNode doiNodeLoc = null;
                 XmlNode signalNodeLoc = null;
 
-                string name = signalNode.InnerText.Split(new char[] { '.' })[2];
+                string name = signalNode.InnerText.Split(new char[] { '.' }).Length > 2 ? signalNode.InnerText.Split(new char[] { '.' })[2] : string.Empty;
                 bool found = false;
 
 
@@ -518,7 +518,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                     }
 
                     _description = signalNode.InnerText;
-                    if (detailedSignalDescMappings.ContainsKey(signalNode.InnerText) && !string.IsNullOrEmpty(detailedSignalNameMappings[signalNode.InnerText]))
+                    if (detailedSignalDescMappings.ContainsKey(signalNode.InnerText) && !string.IsNullOrEmpty(detailedSignalDescMappings[signalNode.InnerText]))
                     {
                         _description = detailedSignalDescMappings[signalNode.InnerText];
                     }
@@ -583,7 +583,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                     }
 
                     _description = signalNode.InnerText;
-                    if (detailedSignalDescMappings.ContainsKey(signalNode.InnerText) && !string.IsNullOrEmpty(detailedSignalNameMappings[signalNode.InnerText]))
+                    if (detailedSignalDescMappings.ContainsKey(signalNode.InnerText) && !string.IsNullOrEmpty(detailedSignalDescMappings[signalNode.InnerText]))
                     {
                         _description = detailedSignalDescMappings[signalNode.InnerText];
                     }
@@ -694,7 +694,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                     _defaultValue = "1";
                 }
 
-                _signalObjOid = StoreGuid(signalNode, signalText + "--" + _signalDirection.ToString() + "HW", false);
+                _signalObjOid = StoreGuid(signalNode, signalText + "--" + (_type == 0 ? Direction.OUTGOING : Direction.INCOMING).ToString() + "HW", false);
 
                 if (_type == 0)
                 {
