@@ -76,6 +76,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
 			//Create function block type for each function and fill with all default signals
 			foreach (string _fnBlockName2 in funcBlsDictionary.Keys)
 			{
+				singleLNNode = null;
 				if(lnHash[_fnBlockName2]!=null)
 				{
 					singleLNNode = (XmlNode)lnHash[_fnBlockName2];
@@ -126,14 +127,17 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
 					}
 					catch { }
 					#region Add attributes to metadata class
-					if (!String.IsNullOrEmpty(singleLNNode.Attributes["desc"].Value))
+					if (singleLNNode.Attributes["desc"] != null)
 					{
-						_fnBlockDescription = resManager.GetString(singleLNNode.Attributes["desc"].Value);
+						if (!String.IsNullOrEmpty(resManager.GetString(singleLNNode.Attributes["desc"].Value)))
+						{
+							_fnBlockDescription = resManager.GetString(singleLNNode.Attributes["desc"].Value);
+						}
+						else if (!String.IsNullOrEmpty(resManager.GetString(singleLNNode.Attributes["desc"].Value.ToLowerInvariant())))
+							_fnBlockDescription = resManager.GetString(singleLNNode.Attributes["desc"].Value.ToLowerInvariant());
+						else
+							_fnBlockDescription = singleLNNode.Attributes["desc"].Value;
 					}
-					else if (!String.IsNullOrEmpty(singleLNNode.Attributes["desc"].Value.ToLowerInvariant()))
-						_fnBlockDescription = resManager.GetString(singleLNNode.Attributes["desc"].Value.ToLowerInvariant());
-					else
-						_fnBlockDescription = singleLNNode.Attributes["desc"].Value;
 					#endregion
 				}
 				_funcOID = this.StoreGuid(tempNode, _fnBlockName, true);
@@ -259,7 +263,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
 							if (singleLNNode != null)
 							{
 								XmlNode DOINode = singleLNNode.SelectSingleNode(xPath, nsMgr);
-								if (DOINode != null && DOINode.Attributes["desc"] != null)
+								if (DOINode != null && DOINode.Attributes != null && DOINode.Attributes["desc"] != null)
 								{
 									doiDesc = DOINode.Attributes["desc"].Value;
 								}
