@@ -426,7 +426,16 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
                 }
                 else
                 {
-                    t_Options.Add(l_Verified_Options[p]);
+                    string t_Option = "";
+                    foreach (OptionCode optCode in optCodeGroup.OptionCodes)
+                    {
+                        foreach (string t in splitted)
+                        {
+                            if (optCode.OptionCodeName == t.Trim().ToUpper())
+                                t_Option = optCode.OptionCodeName;
+                        }
+                    }
+                    t_Options.Add(t_Option);
                 }
                 ++p;
             }
