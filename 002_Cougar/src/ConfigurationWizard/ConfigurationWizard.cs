@@ -384,6 +384,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
             nso = null;
             communicationWizard = null;
             parentWizard = null;
+            base.Dispose();
         }
 
         bool NoInvalidEntryInComposition()
@@ -574,9 +575,16 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
                         this._isScanGenClick = false;
                     }
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    this._isScanGenClick = false;
+                    MessageBox.Show(e.Message, DEFAULT_IED_NAME, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
+            }
+            if (bValue != true)
+            {
+                CompositionSelectionPage.Enabled = true;
+                parentWizard.EnableCancelButton = Status.Yes;
             }
         }
         void AddCommunicationStructure(IPCMNavigatorStructureObject nso)
