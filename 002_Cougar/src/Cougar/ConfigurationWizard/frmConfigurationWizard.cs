@@ -702,7 +702,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
                 else
                 {
 
-                    ConPackUtilities.ConPackUtilities.OrderNumber.GetConfiguration_of_OrderCode(nso,ConPackUtilities.ConPackUtilities.OrderNumber.Get(), this.ConnectivityPackagePath);
+                    osc = ConPackUtilities.ConPackUtilities.OrderNumber.GetConfiguration_of_OrderCode(nso,ConPackUtilities.ConPackUtilities.OrderNumber.Get(), this.ConnectivityPackagePath);
                 }
                 if (osc != null)
                 {
