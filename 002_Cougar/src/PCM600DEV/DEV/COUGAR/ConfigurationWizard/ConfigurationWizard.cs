@@ -145,6 +145,8 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
         #region Version IED Combo Box
         private void cmbVersion_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (cmbVersion.SelectedItem == null)
+                return;
             string str = cmbVersion.SelectedItem.ToString();
             #region Onboard communications - not selectable
             /* Revision XF, XE, XG communication option is disabled */
@@ -358,7 +360,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
         private void cmbAnalogInputOutput_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (CheckFieldValidity(OrderNumber.FieldType.AnalogInputsOutputs, cmbAnalogInputOutput.Text))
-                CheckRuleValidity(OrderNumber.FieldType.AnalogInputsOutputs, ref this.cmbAnalogInputOutput, ref this.txtBinaryInputOutput);
+                CheckRuleValidity(OrderNumber.FieldType.AnalogInputsOutputs, ref this.cmbAnalogInputOutput, ref this.txtAnalogInputOutput);
             /* Call the OrderNumber.SetIdentityStrings()  function */
             ConPackUtilities.ConPackUtilities.OrderNumber.SetIdentityStrings(asIED_arr, asStandard_arr, asAnalogInputsOutputs_arr, asBinaryInputsOutputs_arr, asSerialComm_arr, asCommProtocol_arr, asPowerSupply_arr, asVersion_arr);
             if (string.Compare(cmbAnalogInputOutput.SelectedItem.ToString(), "invalid", 
