@@ -257,6 +257,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
             catch (System.IO.FileNotFoundException ex)
             {
                 new PCMToolMessage(ex.Message, Category.Error);
+                throw new PCMToolException("Available version information is not available.");
             }
             catch (Exception) 
             {
