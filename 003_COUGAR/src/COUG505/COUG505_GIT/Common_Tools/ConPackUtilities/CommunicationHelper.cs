@@ -1781,7 +1781,6 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
                 readMre = null;
                 writeMre.Close();
                 writeMre = null;
-                resourceManager = null;
                 
             }
             catch
