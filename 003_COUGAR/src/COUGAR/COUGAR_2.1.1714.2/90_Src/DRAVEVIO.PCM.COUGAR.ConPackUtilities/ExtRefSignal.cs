@@ -29,7 +29,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
             _lnType = prefix + lnClass + lnInst;
             _doName = doName;
             _daName = daName;
-            _intAddr = "FF-FF-FF-FF-FF-FF,0,0," + ldInst + "." + prefix + lnClass + lnInst + "." + doName + "." + daName + "CONFREV,0," + _logicalCondition + ",Dynamic";
+            _intAddr = "FF-FF-FF-FF-FF-FF,0,0," + ldInst + "." + prefix + lnClass + lnInst + "." + doName + "." + daName + ",CONFREV,0," + _logicalCondition + ",Dynamic";
         }
 
         public ExtRefSignal(string intAddr, string iedName)
