@@ -173,6 +173,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
                             int executionOrder = 0;
                             signalpath = string.Empty;
                             src = null;
+                            logic = "OR";
                             signalpath = ch.GetTypeDescriptor().InternalTypeName;
                             if (String.Compare(t.GetType().Name, "Signal", StringComparison.InvariantCultureIgnoreCase) == 0)
                             {
