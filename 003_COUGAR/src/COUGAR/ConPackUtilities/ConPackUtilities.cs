@@ -63,6 +63,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
                                     string key = boInputPrefix + (6 - pos);
                                     if (myIoSignals.ContainsKey(key))
                                     {
+                                        signalsOfNewFB = null;
                                         foreach (IConnectableObject o in myIoSignals[key].GetSourceObjects())
                                         {
                                             signalsOfNewFB = (o as ISignal).FBlock.GetSignals(Direction.Sink);
@@ -266,6 +267,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
                                     string key = ledInputPrefix + (5 - pos);
                                     if (myIoSignals.ContainsKey(key))
                                     {
+                                        signalsOfNewFB = null;
                                         foreach (IConnectableObject o in myIoSignals[key].GetSourceObjects())
                                         {
                                             signalsOfNewFB = (o as ISignal).FBlock.GetSignals(Direction.Sink);
