@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Xml.XPath;
 using System.Xml;
 using System.IO;
+using System.Text.RegularExpressions;
 
 namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
 {
@@ -40,6 +41,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
 
              if (path.Length == 1)
              {
+                 xReader.MoveToContent();
                  attributeValue = xReader.GetAttribute (attributeName);
                  xReader.Close();
                  return attributeValue;
@@ -98,7 +100,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
                 {
                     if (path.Length == 1)
                     {
-                        elementValue = xReader.Value ;
+                        elementValue = xReader.ReadString();
                         break;
                     }
                     else
@@ -159,7 +161,8 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
             
             xNode = xDoc.SelectSingleNode(xPath);
 
-            strValue = xNode.Value;
+            if (xNode != null)
+                strValue = xNode.Value;
 
             xNode = null;
             xDoc = null;
@@ -344,7 +347,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
 
                 if(protobaseXML.Contains("!"))
                 {
-                    protobaseXML = protobaseXML.Replace("!", "NOT");
+                    protobaseXML = Regex.Replace(protobaseXML, "!(?!=)", "NOT");
 
                 }
 
@@ -430,7 +433,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
 
                 if (protobaseXML.Contains("!"))
                 {
-                    protobaseXML = protobaseXML.Replace("!", "NOT");
+                    protobaseXML = Regex.Replace(protobaseXML, "!(?!=)", "NOT");
 
                 } 
 
