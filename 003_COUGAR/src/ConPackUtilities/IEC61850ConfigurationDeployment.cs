@@ -507,6 +507,13 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
                             }
                         }
                     }
+                    if (node.Attributes != null && node.Attributes["iedName"] != null &&
+                        (string.Compare(node.Attributes["iedName"].Value, tmpIEDName, StringComparison.InvariantCultureIgnoreCase) == 0 ||
+                        string.Compare(node.Attributes["iedName"].Value, localizationResourceManager.GetString("str_defIEDName").ToString(), StringComparison.InvariantCultureIgnoreCase) == 0))
+                    {
+                        REF615Subnetwork = node;
+                        removeSubNetwork = true;
+                    }
                     if (!removeSubNetwork)
                     {
                         refsToRemove.Add(node);
