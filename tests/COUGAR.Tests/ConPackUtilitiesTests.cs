@@ -229,5 +229,13 @@ namespace COUGAR.Tests
             Assert.NotNull(doc.SelectSingleNode("//scl:LN[@lnClass='PHIPTOC']", ns));
             Assert.Equal(new string[] { "LD0.PHLPTOC1" }, ConPackUtilities.GetMandatoryFunctionsFromPDS(project.Ied).ToArray());
         }
+
+        [Fact]
+        public void OrderCodeWithAPartOutsideTheProductIsKeptAsItIs()
+        {
+            ConPackProject project = new ConPackProject(new PropertyDescriptorsREM601(), "REM601BZZ46AA1NH");
+            OrderNumber on = project.LoadOrderNumber();
+            Assert.Equal("REM601BZZ46AA1NH", on.Get());
+        }
     }
 }

@@ -25,6 +25,8 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
         public string Get()
         {
             //	Create Order Code Header
+            if (_standard < 0 || _analogInputsOutputs < 0 || _binaryInputsOutputs < 0 || _serialComm < 0 || _commProtocol < 0 || _powerSupply < 0 || _version < 0)
+                return _OrderNumber;
             _OrderNumber = parse();
 
             return _OrderNumber;
@@ -2285,6 +2287,11 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
             string configFileName = ConPackUtilities.GetADFilePath(nso, false);
 
             FileInfo ff = new FileInfo(configFileName);
+            if (osc == null)
+            {
+                new PCMToolMessage("No configuration found for the order code", Category.GeneralTraceError);
+                return configFileName;
+            }
             FileInfo subConfFilename = new FileInfo(Path.Combine(ff.DirectoryName, osc.ConfigFile));
             if (subConfFilename.Exists)
             {
