@@ -169,6 +169,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
         private Dictionary<string, string> _daToDesc;
         private string _loadedName = string.Empty;
         private Guid _loadedId = Guid.Empty;
+        private bool _loadedFC;
 
         /// <summary>
         /// Constructor for DataTypeTemplatesManager
@@ -441,7 +442,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
         private void LoadCache(string name, IPCMNavigatorStructureObject nso, bool loadFC)
         {
             string doName = string.Join(".", name.Split('.'), 0, 2);
-            if (_loadedName != doName || nso.GuidValue != _loadedId)
+            if (_loadedName != doName || nso.GuidValue != _loadedId || _loadedFC != loadFC)
             {
                 string cachePath = Path.Combine(Path.Combine(Path.Combine(Path.Combine(nso.Kernel.PCMDataLocation, "FIConPackImportedCID"), nso.PCMObjectType.Name), "Application Designs"), string.Format("{0}{1}{2}.xml", nso.GuidValue.ToString() + '_' + ConPackUtilities.GetParentNso(nso, DataStructureObjectType.FunctionInstance).Caption, Path.DirectorySeparatorChar, doName));
                 if (!File.Exists(cachePath))
@@ -484,6 +485,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
 
                 _loadedId = nso.GuidValue;
                 _loadedName = doName;
+                _loadedFC = loadFC;
             }
         }
     }
