@@ -218,6 +218,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
                                                     {
                                                         
                                                         new PCMToolMessage("Wrong guid: " + s + " : " + functionType.CategoryName + ": " + functionType.TypeObjectId, Category.Event);
+                                                        continue;
                                                     }
                                                     if (fbInstNo > -1)
                                                     {
