@@ -280,7 +280,16 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
         {
             string SCLFileLocation = "";
             
-            SCLFileLocation = ((object)nso.Dso.GetPropertyValue("SclFilePath")).ToString();
+            string REX601Table = "REF601_CONF";
+            IPCMNavigatorStructureObject IED_nso = GetParentIEDNso(nso);
+            if (IED_nso != null && IED_nso.Dso.HasPropertyTable(REX601Table) && IED_nso.Dso.HasProperty("SCLFileLocation", REX601Table) && !(IED_nso.Dso.GetPropertyValue("SCLFileLocation", REX601Table) == null))
+            {
+                SCLFileLocation = IED_nso.Dso.GetPropertyValue("SCLFileLocation", REX601Table).ToString();
+            }
+            else
+            {
+                SCLFileLocation = ((object)nso.Dso.GetPropertyValue("SclFilePath")).ToString();
+            }
 
             return SCLFileLocation;
         }
