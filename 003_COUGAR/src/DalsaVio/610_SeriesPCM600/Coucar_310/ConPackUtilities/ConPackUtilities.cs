@@ -434,7 +434,10 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
                 {
                     // Pick the mappings from File and refresh the propertyvalue
                     FetchLNFDMappingsFromFile(nso);
-                    l_ln_fd_mappings = GetLNFDMappingsFromPDS(nso);
+                    if (nso.Dso.HasPropertyTable(propertyTable) && nso.Dso.HasProperty(property, propertyTable))
+                    {
+                        l_ln_fd_mappings = GetLNFDMappingsFromPDS(nso);
+                    }
                 }
             }
             catch
