@@ -36,6 +36,10 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
             xpath = xpath + "[@Version=" + "'" + OrderInfo.IED_Version + "'" + "]";
             xDoc.Load(filePath);
             searchNode = xDoc.SelectSingleNode(xpath);
+            if (searchNode == null)
+            {
+                return;
+            }
             searchNodes = searchNode.ChildNodes;
 
             foreach (XmlNode node in searchNodes)
@@ -321,7 +325,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
                         {
                             extRefDesAddr = "";
                             srcRefSig = null;
-                            targets = new List<IConnectableObject>();
+                            targets = new List<IConnectableObject> { target };
                             isInv = false;
                             isInvSrc = false;
                             targetMappings.Clear();
@@ -419,7 +423,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
                                         desRefSig = new ExtRefSignal("FF-FF-FF-FF-FF-FF,0,0," + intType + ",A,0," + dOutValue.ToUpperInvariant() + "," + refType, variantData);
                                     }
                                     ExtRefObject extRef = new ExtRefObject(srcRefSig, desRefSig);
-                                    if (isConvertionFunc)
+                                    if (!isConvertionFunc)
                                     {
                                         if (!internalTypeNames.ContainsKey(extRefDesAddr))
                                         {
