@@ -439,6 +439,10 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
                     foreach (IConnectableObject targetObj in uiConnListChannel[key].GetTargetObjects())
                     {
                         ISignal targetSig = targetObj as ISignal;
+                        if (targetSig == null)
+                        {
+                            continue;
+                        }
                         sourceName = targetSig.GetTypeDescriptor().InternalTypeName;
                         string targetName = (targetSig.FBlock as ICDSObject).Name;
                         if (!signalNameList.ContainsKey(sourceName))
