@@ -237,5 +237,24 @@ namespace COUGAR.Tests
             OrderNumber on = project.LoadOrderNumber();
             Assert.Equal("REM601BZZ46AA1NH", on.Get());
         }
+
+        [Fact]
+        public void ClientReferencesAddNoSecondModOrCtlModelTypeToAFileThatHasThem()
+        {
+            ConPackProject project = new ConPackProject(new PropertyDescriptorsREM601(), "REM601BAA46AA1NH");
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml("<SCL xmlns='http://www.iec.ch/61850/2003/SCL'><Communication><SubNetwork name='W1' type='8-MMS'>"
+                + "<ConnectedAP iedName='REM601' apName='S1'><Address><P type='IP'>192.168.2.10</P></Address></ConnectedAP></SubNetwork></Communication>"
+                + "<IED name='REM601' /><DataTypeTemplates><LNodeType id='LLN0_601' lnClass='LLN0'><DO name='Mod' type='INC_Mod_On' /></LNodeType>"
+                + "<DOType id='INC_Mod_On' cdc='INC'><DA name='stVal' fc='ST' bType='Enum' type='Mod' /></DOType>"
+                + "<EnumType id='ctlModel_Status'><EnumVal ord='0'>status-only</EnumVal></EnumType></DataTypeTemplates></SCL>");
+
+            Assert.True(new ConPackUtilities().AddClientReferencesToFile(ref doc, project.Ied));
+
+            XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
+            ns.AddNamespace("scl", "http://www.iec.ch/61850/2003/SCL");
+            Assert.Equal(1, doc.SelectNodes("/scl:SCL/scl:DataTypeTemplates/scl:DOType[@id='INC_Mod_On']", ns).Count);
+            Assert.Equal(1, doc.SelectNodes("/scl:SCL/scl:DataTypeTemplates/scl:EnumType[@id='ctlModel_Status']", ns).Count);
+        }
     }
 }

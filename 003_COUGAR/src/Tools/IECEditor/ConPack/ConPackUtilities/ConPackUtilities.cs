@@ -189,7 +189,7 @@ using System.Xml;
           int lnCount = XMLHandler.GetXPathNodes(xDoc, xPath).Count;
 
           //Verify id='INC_Mod_On'
-          xPath = "/SCL/DataTypeTemplates/DOType[id = 'INC_Mod_On']";
+          xPath = "/SCL/DataTypeTemplates/DOType[@id = 'INC_Mod_On']";
           if (XMLHandler.GetXPathNodes(xDoc, xPath) == null || XMLHandler.GetXPathNodes(xDoc, xPath).Count == 0)
           {
             XmlElement xDONode = xDoc.CreateElement("DOType", xNode.NamespaceURI);
@@ -266,7 +266,7 @@ using System.Xml;
             xNode.InsertAfter(xDONode, xNode.ChildNodes[lnCount]);
 
             //Verify that id='ctlModel_Status'
-            xPath = "/SCL/DataTypeTemplates/EnumType[id = 'ctlModel_Status']";
+            xPath = "/SCL/DataTypeTemplates/EnumType[@id = 'ctlModel_Status']";
             if (XMLHandler.GetXPathNodes(xDoc, xPath) == null || XMLHandler.GetXPathNodes(xDoc, xPath).Count == 0)
             {
               XmlElement xEnumNode = xDoc.CreateElement("EnumType", xNode.NamespaceURI);
@@ -565,9 +565,9 @@ using System.Xml;
                 }
               }
             }
-            if (newPou.Name.Equals(MAGIC_LOGIC_POU_NUMBER, StringComparison.InvariantCultureIgnoreCase))
+            if (newPou == null)
             {
-              //This is a lethal no-op rule.
+              //No unit available for this block.
               continue;
             }
             newFb = newPou.CreateFunctionBlock(fb.GetTypeDescriptor());
