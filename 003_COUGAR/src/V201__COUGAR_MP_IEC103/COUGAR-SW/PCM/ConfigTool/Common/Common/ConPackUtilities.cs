@@ -481,6 +481,7 @@
                 }
                 catch (Exception ex)
                 {
+                    strOrderCodeFromIED = string.Empty;
                     new PCMToolMessage("Exception:" + ex.Message);
                 }
 
