@@ -583,7 +583,10 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
                     }
                 }
             }
-            catch { }
+            catch (Exception exp)
+            {
+                new PCMUtilityException.PCMToolMessage("Error in creating pre configurations for SMT. " + exp, Utility.Logging.Category.ErrorMessage);
+            }
         }
 
         /// <summary>
