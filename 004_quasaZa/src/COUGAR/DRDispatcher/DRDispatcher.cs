@@ -763,7 +763,7 @@ namespace DRAVEVIO.PCM.COUGAR.DRDispatcher
             try
             {
                 Thread.Sleep(200);
-                ReadIEDParameters(stationId, funcCode, parmAddr, noOfRegs, ref values);
+                retVal = ReadIEDParameters(stationId, funcCode, parmAddr, noOfRegs, ref values);
             }
             catch
             {
@@ -1225,13 +1225,13 @@ namespace DRAVEVIO.PCM.COUGAR.DRDispatcher
             int mintus = 0;
             int seconds = 0;
 
-            mintus = tripTime.Minutes - startTime.Minutes;
+            mintus = (tripTime.Hour - startTime.Hour) * 60 + (tripTime.Minutes - startTime.Minutes);
 
             if (mintus != 0)
-                mintus = mintus * 60 * 1000000;
+                mintus = mintus * 60 * 1000;
 
-            seconds = (int)((tripTime.Seconds - startTime.Seconds) * 1000000);
-            return ((mintus + seconds) / 1000);
+            seconds = (int)((tripTime.Seconds - startTime.Seconds) * 1000);
+            return (mintus + seconds);
         }
 
         private int[] SplitSeconds(decimal seconds)
