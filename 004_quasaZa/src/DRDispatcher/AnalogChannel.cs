@@ -160,7 +160,7 @@ namespace DRAVEVIO.PCM.COUGAR.DRDispatcher
                                 unit + "," +
                                 channelMultiplier.ToString(CultureInfo.InvariantCulture.NumberFormat) + "," +
                                 channelOffset.ToString(CultureInfo.InvariantCulture.NumberFormat) + "," +
-                                timeSkew.ToString() + "," +
+                                timeSkew.ToString(CultureInfo.InvariantCulture.NumberFormat) + "," +
                                 minValue.ToString() + "," +
                                 maxValue.ToString() + "," +
                                 primaryFactor.ToString(CultureInfo.InvariantCulture.NumberFormat) + "," +

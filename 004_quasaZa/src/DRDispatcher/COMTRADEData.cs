@@ -283,13 +283,13 @@ namespace DRAVEVIO.PCM.COUGAR.DRDispatcher
             {
                 for (i = 0; i < sampleRates.Count; i++)
                 {
-                    txt = sampleRates[i].ToString() + "," + endSamples[i].ToString() + "\r\n";
+                    txt = Convert.ToString(sampleRates[i], CultureInfo.InvariantCulture) + "," + endSamples[i].ToString() + "\r\n";
                     configFile.Append(txt);
                 }
             }
             else
             {
-                txt = sampleRates[0].ToString() + "," + ((AnalogChannel)analogChannels[0]).Samples.Count + "\r\n";
+                txt = Convert.ToString(sampleRates[0], CultureInfo.InvariantCulture) + "," + ((AnalogChannel)analogChannels[0]).Samples.Count + "\r\n";
                 configFile.Append(txt);
             }
             // timestamps
@@ -316,7 +316,7 @@ namespace DRAVEVIO.PCM.COUGAR.DRDispatcher
                     break;
             }
             // time multiplier
-            txt = timeMultiplication.ToString() + "\r\n";
+            txt = timeMultiplication.ToString(CultureInfo.InvariantCulture.NumberFormat) + "\r\n";
             configFile.Append(txt);
 
             return configFile;
