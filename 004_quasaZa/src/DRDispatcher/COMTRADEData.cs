@@ -381,7 +381,7 @@ namespace DRAVEVIO.PCM.COUGAR.DRDispatcher
                     break;
                 case DataFileType.BinaryFile:
                     DataFile = new PCMFileDescription(FileType.IndexFile);
-                    BufSize = ((AnalogChannel)analogChannels[0]).Samples.Count * (analogChannels.Count * 2 + 12);
+                    BufSize = ((AnalogChannel)analogChannels[0]).Samples.Count * (analogChannels.Count * 2 + 8 + ((digitalChannels.Count + 15) / 16) * 2);
                     next_period = 0;
                     byte[] bytes = new byte[BufSize];
 
@@ -389,16 +389,29 @@ namespace DRAVEVIO.PCM.COUGAR.DRDispatcher
                     w = new BinaryWriter(mem);
                     for (i = 0; i < ((AnalogChannel)analogChannels[0]).Samples.Count; i++)
                     {
-                        w.Write(i);
+                        w.Write(i + 1);
+
+                        w.Write((int)(next_period + 0.5));
 
                         next_period += DataStep;
-
-                        w.Write(next_period);
 
                         for (j = 0; j < analogChannels.Count; j++)
                         {
                             CurrentChannel = (AnalogChannel)analogChannels[j];
                             w.Write(System.Convert.ToInt16(CurrentChannel.Samples[i]));
+                        }
+
+                        for (j = 0; j < digitalChannels.Count; j += 16)
+                        {
+                            ushort word = 0;
+                            for (int k = j; k < j + 16 && k < digitalChannels.Count; k++)
+                            {
+                                if (System.Convert.ToInt32(((DigitalChannel)digitalChannels[k]).Samples[i]) != 0)
+                                {
+                                    word |= (ushort)(1 << (k - j));
+                                }
+                            }
+                            w.Write(word);
                         }
 
                     }
