@@ -158,7 +158,7 @@ namespace DRAVEVIO.PCM.COUGAR.DRDispatcher
                 //get sampling rate line
                 line = Mystream.ReadLine();
                 tempSeparatorChar = new char[] { ',' };
-                SamplingRate = Convert.ToDecimal(line.Split(tempSeparatorChar)[0]);
+                SamplingRate = Convert.ToDecimal(line.Split(tempSeparatorChar)[0], CultureInfo.InvariantCulture);
                 SampleCount = Convert.ToInt32(line.Split(tempSeparatorChar)[1]);
 
                 //get rec & trigger timestamp
@@ -188,7 +188,7 @@ namespace DRAVEVIO.PCM.COUGAR.DRDispatcher
                 substrings = substrings[2].Split(tempSeparatorChar);
                 sec = Convert.ToInt32(substrings[0]);
                 microSec = Convert.ToInt32(substrings[1]);
-                if (microSec > 999)
+                if (substrings[1].Length > 3)
                     microSec = Convert.ToInt32(substrings[1].Substring(0, 3));
                 recordingStartTimeStamp = new DateTime(year, month, day, hour, min, sec, microSec);
 
@@ -216,7 +216,7 @@ namespace DRAVEVIO.PCM.COUGAR.DRDispatcher
                 substrings = substrings[2].Split(tempSeparatorChar);
                 sec = Convert.ToInt32(substrings[0]);
                 microSec = Convert.ToInt32(substrings[1]);
-                if (microSec > 999)
+                if (substrings[1].Length > 3)
                     microSec = Convert.ToInt32(substrings[1].Substring(0, 3));
                 TriggeringTimeStamp = new DateTime(year, month, day, hour, min, sec, microSec);
 
