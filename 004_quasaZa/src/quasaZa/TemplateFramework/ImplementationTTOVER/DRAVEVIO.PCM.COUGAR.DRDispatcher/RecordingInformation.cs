@@ -296,7 +296,7 @@ namespace DRAVEVIO.PCM.COUGAR.DRDispatcher
             if (StationId.Length > 0)
                 myDataRow["StationId"] = StationId;
 
-            if (IEDNumber.Length > 0)
+            if (IEDNumber.Length > 0 && dataTable.Columns.Contains("IEDnumber"))
                 myDataRow["IEDnumber"] = IEDNumber;
 
             if (IEDName.Length > 0)
