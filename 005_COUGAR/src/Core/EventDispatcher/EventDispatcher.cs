@@ -251,6 +251,7 @@ namespace DRAVEVIO.PCM.COUGAR.EventDispatcher
             }
             catch (System.Exception ex)
             {
+                EventsHandling_ongoing = false;
                 if (nso == null)
                     return false;
                 throw new PCMToolException(resourceManager.GetString("errorGettingEventsAfterTime"), Category.information);
@@ -309,6 +310,7 @@ namespace DRAVEVIO.PCM.COUGAR.EventDispatcher
             }
             catch (Exception)
             {
+                EventsHandling_ongoing = false;
                 if (nso == null)
                     return false;
                 throw new PCMToolException(resourceManager.GetString("errorGettingEventsAfterTime"), Category.information);
@@ -659,6 +661,7 @@ namespace DRAVEVIO.PCM.COUGAR.EventDispatcher
                     new PCMToolMessage(resourceManager.GetString("noLanguageMapping"), Category.none, "", refNso.Caption);
                 }
                 // The file wasn't found
+                mappedEvents = (PCMEventListEntry[])shortEvents.Clone();
                 typeData = null;
                 typeDataTexts = null;
                 return false;
