@@ -598,6 +598,7 @@ namespace DRAVEVIO.PCM.COUGAR.ModbusUtilities
             }
             catch (Exception ex)
             {
+                parameterJob.Status = ParameterJobStatus.Ready;
                 try
                 {
                     if (MODBUSSerialParameterJobReadyEventHandler != null)
@@ -1183,8 +1184,10 @@ namespace DRAVEVIO.PCM.COUGAR.ModbusUtilities
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                parameterJob.Status = ParameterJobStatus.Ready;
+                new PCMToolMessage(ex.Message, Category.Trace, "", iedNso.Caption, this);
                 try
                 {
                     if (MODBUSSerialParameterJobReadyEventHandler != null)
@@ -1747,6 +1750,10 @@ namespace DRAVEVIO.PCM.COUGAR.ModbusUtilities
                         else
                         {
                             new PCMToolMessage(modbusResources.GetString("excModbus").ToString(), Category.Trace);
+                            if (i == 2)
+                            {
+                                return false;
+                            }
                         }
                     }
                 }
@@ -2006,7 +2013,7 @@ namespace DRAVEVIO.PCM.COUGAR.ModbusUtilities
                             return false;
                         }
 
-                        BuildMessage(address, 0x06, Convert.ToUInt16(addr.Key), Convert.ToInt16(Convert.ToInt32(addr.Value, 2)), ref message);
+                        BuildMessage(address, 0x06, Convert.ToUInt16(addr.Key), Convert.ToInt32(addr.Value, 2), ref message);
 
                         for (int retry = 0; retry < 3; retry++)
                         {
@@ -2067,6 +2074,10 @@ namespace DRAVEVIO.PCM.COUGAR.ModbusUtilities
                                         new PCMToolMessage(resourceManager.GetString("iedInLocalMode"), Category.Warning);
                                         return false;
                                     }
+                                }
+                                if (doNotRetry || retry == 2)
+                                {
+                                    return false;
                                 }
                             }
                         }
