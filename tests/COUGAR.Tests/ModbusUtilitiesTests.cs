@@ -123,6 +123,27 @@ namespace COUGAR.Tests
         }
 
         [Fact]
+        public void ParameterReadJobRunsInASessionBegunBeforeTheConnectionIsOpened()
+        {
+            using (RelayFixture relay = new RelayFixture())
+            {
+                IPCMNavigatorStructureObject ied = relay.CreateIed();
+                MODBUSSerialCommunicationWrapper wrapper = new MODBUSSerialCommunicationWrapper();
+                wrapper.BeginSession(ied, "127.0.0.1", "ModbusUtilitiesTests", "user");
+                Assert.True(wrapper.OpenConnection(ied, (string)ied.Dso.GetPropertyValue("Communication_Port"),
+                    (string)ied.Dso.GetPropertyValue("Baud_Rate"), (string)ied.Dso.GetPropertyValue("Parity_")));
+                ManualResetEvent ready = new ManualResetEvent(false);
+                wrapper.MODBUSSerialParameterJobReadyEventHandler = delegate(ParameterJobStatus s, PCMParameterDescription[] d) { ready.Set(); };
+                PCMParameterDescription[] data = new PCMParameterDescription[] { new IEC61850ParameterDescription("0,0,44118,0,0,1,44118,1,44118", "SP") };
+
+                Assert.Equal(ParameterJobStatus.Started, wrapper.StartParameterReadJob(data, ParameterJobControl.Continue));
+                Assert.True(ready.WaitOne(30000));
+                Close(wrapper);
+                Assert.Equal("4", data[0].Value);
+            }
+        }
+
+        [Fact]
         public void ParameterWriteJobWritesTheRegister()
         {
             using (RelayFixture relay = new RelayFixture())

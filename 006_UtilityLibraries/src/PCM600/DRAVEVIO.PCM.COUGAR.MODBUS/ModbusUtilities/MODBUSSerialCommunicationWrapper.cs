@@ -109,6 +109,8 @@ namespace DRAVEVIO.PCM.COUGAR.ModbusUtilities
                 return this.reservation;
             }
 
+            MODBUSSerialCommunicationWrapper.cs = cs;
+
             // register events (to handle project close and parameter job communication status)
             ((IProjectManagement)iedNso.Kernel.ProjectDataServer).CloseProjectPreEvent += new ProjectClosedPreEventHandler(PCMCommunicationWrapper_CloseProjectPreEvent);
             cs.MODBUSSerialParameterJobReadyEventHandler += new MODBUSSerialParameterJobReadyEvent(this.ParameterJobReadyHandler);
