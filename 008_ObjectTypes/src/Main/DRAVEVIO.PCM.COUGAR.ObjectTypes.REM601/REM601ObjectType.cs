@@ -380,8 +380,9 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
                                     isDataFound = true;
                                     xReaderLNParameters = string.Empty;
                                     xReader.GetAttribute(0);//Init Param Index
+                                    string cases = xReader.GetAttribute("cases");
                                     xReaderLNParameters = xReader.ReadInnerXml();
-                                    parameterTypeData.Add(new PST.ParameterData(xReader.GetAttribute("cases"),
+                                    parameterTypeData.Add(new PST.ParameterData(cases,
                                                                               xReaderLNParameters,
                                                                               resManager,
                                                                               nso));

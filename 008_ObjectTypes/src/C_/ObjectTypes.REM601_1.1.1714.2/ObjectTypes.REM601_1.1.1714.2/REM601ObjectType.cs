@@ -222,9 +222,10 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
                                     break;
                                 if (reader.Prefix.Equals("commonSA") && reader.LocalName.Equals("Parameter") && reader.NodeType != XmlNodeType.EndElement)
                                 {
+                                    String cases = reader.GetAttribute("cases");
                                     String xml = reader.ReadOuterXml();
                                     continueFlag = true;
-                                    PST.ParameterData parData = new PST.ParameterData(reader.GetAttribute("cases"), xml, rm, nso);
+                                    PST.ParameterData parData = new PST.ParameterData(cases, xml, rm, nso);
                                     parData.IEC61850Name = parData.NativeName;
                                     if (IsIPAddress(parData.NativeName))
                                     {
