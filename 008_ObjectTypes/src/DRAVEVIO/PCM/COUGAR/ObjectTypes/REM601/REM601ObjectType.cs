@@ -245,7 +245,8 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
                                             originalValue = originalValue.Replace("unit=\"°C\"", "unit=\"°C\" unitConversion=\"absolutetemperature\"");
                                             if (originalValue.Contains("Parameter name"))
                                             {
-                                                multiplerNativeName = originalValue.Substring(26, 29);
+                                                int nameStart = originalValue.IndexOf('"', originalValue.IndexOf("Parameter name", StringComparison.Ordinal)) + 1;
+                                                multiplerNativeName = originalValue.Substring(nameStart, originalValue.IndexOf('"', nameStart) - nameStart);
                                                 foreach (XmlNode node in nodes)
                                                 {
                                                     foreach (XmlNode childNode in node.ChildNodes)
