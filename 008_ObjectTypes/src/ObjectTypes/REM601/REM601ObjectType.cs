@@ -357,9 +357,10 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
                 {
                   if (reader.Prefix.Equals("commonSA") && reader.LocalName.Equals("Parameter") && reader.NodeType != XmlNodeType.EndElement)
                   {
+                    String cases = reader.GetAttribute("cases");
                     String xmlRead = reader.ReadOuterXml();
                     inNode = true;
-                    global::PST.ParameterData paramdta = new global::PST.ParameterData(reader.GetAttribute("cases"), xmlRead, null, nso);
+                    global::PST.ParameterData paramdta = new global::PST.ParameterData(cases, xmlRead, null, nso);
 
                     paramdta.IEC61850Name = paramdta.NativeName; // in new pcds, native name is same as the IEC
 
