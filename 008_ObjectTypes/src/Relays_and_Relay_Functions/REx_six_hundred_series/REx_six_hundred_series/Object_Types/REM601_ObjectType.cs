@@ -127,7 +127,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
                         {
                             foreach (XmlNode sibling in secondLevelNode.ParentNode.ChildNodes)
                             {
-                                if (sibling != secondLevelNode && string.Compare(sibling.LocalName, "Menu", true, CultureInfo.InvariantCulture) == 0 && sibling.Attributes["id"].Value == secondLevelNode.Attributes["id"].Value && sibling.Attributes["name"].Value == secondLevelNode.Attributes["name"].Value)
+                                if (sibling != secondLevelNode && !alreadyAddedMenus.Contains(sibling) && !alreadyAddedMenus.Contains(secondLevelNode) && string.Compare(sibling.LocalName, "Menu", true, CultureInfo.InvariantCulture) == 0 && sibling.Attributes["id"].Value == secondLevelNode.Attributes["id"].Value && sibling.Attributes["name"].Value == secondLevelNode.Attributes["name"].Value)
                                 {
                                     foreach (XmlNode item in sibling.ChildNodes)
                                     {
@@ -212,32 +212,33 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
                                             menusToMove.Add(childMenu);
                                             alreadyAddedMenus.Add(childMenu);
                                         }
+                                        if (parentMenu != null && !string.IsNullOrEmpty(menuID) && !string.IsNullOrEmpty(menuName))
+                                        {
+                                            foreach (XmlNode node in alreadyAddedMenus)
+                                            {
+                                                node.ParentNode.RemoveChild(node);
+                                            }
+                                            XmlElement menuXmlElement = xmlDocument.CreateElement(parentMenu.Prefix, "Menu", parentMenu.NamespaceURI);
+                                            XmlAttribute idAttribute = xmlDocument.CreateAttribute("id");
+                                            idAttribute.Value = menuID;
+                                            XmlAttribute nameAttribute = xmlDocument.CreateAttribute("name");
+                                            nameAttribute.Value = menuName;
+                                            menuXmlElement.Attributes.Append(idAttribute);
+                                            menuXmlElement.Attributes.Append(nameAttribute);
+                                            foreach (XmlNode childMenu in menusToMove)
+                                            {
+                                                menuXmlElement.AppendChild(childMenu);
+                                            }
+                                            parentMenu.AppendChild(menuXmlElement);
+                                        }
+                                        menusToMove.Clear();
+                                        alreadyAddedMenus.Clear();
                                         break;
                                     }
                                 }
                             }
                         }
                     }
-                }
-
-                if (parentMenu != null && !string.IsNullOrEmpty(menuID) && !string.IsNullOrEmpty(menuName))
-                {
-                    foreach (XmlNode node in alreadyAddedMenus)
-                    {
-                        node.ParentNode.RemoveChild(node);
-                    }
-                    XmlElement menuXmlElement = xmlDocument.CreateElement(parentMenu.Prefix, "Menu", parentMenu.NamespaceURI);
-                    XmlAttribute idAttribute = xmlDocument.CreateAttribute("id");
-                    idAttribute.Value = menuID;
-                    XmlAttribute nameAttribute = xmlDocument.CreateAttribute("name");
-                    nameAttribute.Value = menuName;
-                    menuXmlElement.Attributes.Append(idAttribute);
-                    menuXmlElement.Attributes.Append(nameAttribute);
-                    foreach (XmlNode childMenu in menusToMove)
-                    {
-                        menuXmlElement.AppendChild(childMenu);
-                    }
-                    parentMenu.AppendChild(menuXmlElement);
                 }
             }
             catch (Exception ex)
