@@ -761,7 +761,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
 
             i = splitS[2].Length;
             done = true;
-            while (done)
+            while (done && i >= 0)
             {
                 i--;
                 if (i >= 0)
