@@ -321,11 +321,12 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
                         if (reader.Prefix.Equals("commonSA") && reader.LocalName.Equals("Parameter") && reader.NodeType != XmlNodeType.EndElement)
                         {
                             string xmlData = string.Empty;
+                            string cases = reader.GetAttribute("cases");
 
                             xmlData = reader.ReadOuterXml();
                             parameterStart = true;
 
-                            PST.ParameterData pDataType = new PST.ParameterData(reader.GetAttribute("cases"), xmlData, null, nso);
+                            PST.ParameterData pDataType = new PST.ParameterData(cases, xmlData, null, nso);
                             pDataType.IEC61850Name = pDataType.NativeName;
 
                             if (IsIPAddress(pDataType.NativeName))
