@@ -720,6 +720,12 @@ namespace ParameterDispatcher
                     {
                         jobStatus = status;
                         jobDesc = description;
+
+                        if (status == ParameterJobStatus.Ongoing)
+                        {
+                            break;
+                        }
+
                         mre.Set();
                         break;
                     }
