@@ -72,6 +72,28 @@ namespace COUGAR.Tests
         }
 
         [Fact]
+        public void ScaledDefaultValueIsReadWithTheFixedDecimalPointOnACommaLocale()
+        {
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                string frag = "<commonSA:Parameter name=\"OpDly\" " + Ns + "><commonSA:Value>0.5</commonSA:Value>" +
+                    "<commonSA:Values type=\"Numerical\"><commonSA:Min>0</commonSA:Min><commonSA:Max>10</commonSA:Max>" +
+                    "<commonSA:Formats use=\"primary\"><commonSA:Format id=\"primary\" format=\"0.00\"/></commonSA:Formats></commonSA:Values>" +
+                    "</commonSA:Parameter>";
+
+                PST.ParameterData p = new PST.ParameterData("0", frag, null, FunctionNso(), 0.1m);
+
+                Assert.Equal("0.05", p.DefaultValue);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void SingleChoiceParameterListsItsEnums()
         {
             string frag = "<commonSA:Parameter name=\"Mode\" " + Ns + "><commonSA:Value>1</commonSA:Value>" +

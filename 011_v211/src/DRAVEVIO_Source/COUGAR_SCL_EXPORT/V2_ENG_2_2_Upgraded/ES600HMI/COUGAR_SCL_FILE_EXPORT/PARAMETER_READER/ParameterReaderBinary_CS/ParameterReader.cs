@@ -123,7 +123,7 @@ namespace PST
                                             if (multiplierValue == 0)
                                                 defaultValue = getXMLValue(xReader);
                                             else
-                                                defaultValue = (Convert.ToDecimal(getXMLValue(xReader)) * multiplierValue).ToString(provider);
+                                                defaultValue = (Convert.ToDecimal(getXMLValue(xReader), provider) * multiplierValue).ToString(provider);
                                         }
                                         catch { }
 
@@ -400,7 +400,7 @@ namespace PST
                                             if (multiplierValue == 0)
                                                 defaultValue = getXMLValue(xReader);
                                             else
-                                                defaultValue = (Convert.ToDecimal(getXMLValue(xReader)) * multiplierValue).ToString(provider);
+                                                defaultValue = (Convert.ToDecimal(getXMLValue(xReader), provider) * multiplierValue).ToString(provider);
                                         }
                                         catch { }
 
