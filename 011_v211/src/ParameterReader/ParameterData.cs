@@ -154,7 +154,13 @@ namespace PST
                             {
                                 // lets find the first IED upper in the hierarchy than the out parameter owner and then 
                                 // start looking that IED for the parametre..
-                                editParam = this.GetDepencyEditedParameter(this.GetParentIEDNso(parameter.Owner), (string)keys);
+                                IPCMNavigatorStructureObject iedNso = this.GetParentIEDNso(parameter.Owner);
+                                editParam = iedNso != null ? this.GetDepencyEditedParameter(iedNso, (string)keys) : null;
+                            }
+
+                            if (editParam == null)
+                            {
+                                continue;
                             }
 
                             // subscribe to dependency change for value and typedata ...
@@ -192,8 +198,14 @@ namespace PST
                             {
                                 // lets find the first IED upper in the hierarchy than the out parameter owner and then 
                                 // start looking that IED for the parametre..
-                                valueParam = this.GetDepencyParameter(this.GetParentIEDNso(this.parameter.Owner), (string)keys);
+                                IPCMNavigatorStructureObject iedNso = this.GetParentIEDNso(this.parameter.Owner);
+                                valueParam = iedNso != null ? this.GetDepencyParameter(iedNso, (string)keys) : null;
 
+                            }
+
+                            if (valueParam == null)
+                            {
+                                continue;
                             }
 
                             // subscribe to dependency change for value and typedata ...
@@ -313,7 +325,7 @@ namespace PST
                     }
                 }
 
-                if (parameterReader.Type() != null && string.Compare(parameterReader.Type().ToUpperInvariant(), "NUMERICAL", true) == 0)
+                if (ret != null && parameterReader.Type() != null && string.Compare(parameterReader.Type().ToUpperInvariant(), "NUMERICAL", true) == 0)
                 {
                     try
                     {
