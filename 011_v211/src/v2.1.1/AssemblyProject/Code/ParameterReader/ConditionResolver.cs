@@ -116,7 +116,7 @@ namespace PST
                 double valueTest = 0;
                 try
                 {
-                    valueTest = Convert.ToDouble(val, provider);
+                    valueTest = double.Parse(val, provider);
                 }
                 catch
                 {
