@@ -304,6 +304,7 @@ namespace PST
             // Create the ParameterMenu instance
             ParameterMenu menu = new ParameterMenu(firstMenuID);
             menu.Caption = captionForFirstMenuItem;
+            if (menuRootNode != null)
             {
                 MenuBuilderForSCL(menuRootNode, menu, resourceManager);
                 menuRootNode = null;
