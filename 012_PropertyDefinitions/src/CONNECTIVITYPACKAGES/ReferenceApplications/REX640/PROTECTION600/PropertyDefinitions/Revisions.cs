@@ -103,6 +103,8 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes
 
             _defaultType = GetDefaultValue<REF601Type>();
             _iedName = _defaultType.ToString();
+            _defaultComPort = GetDefaultValue<REF601ComPort>();
+            _defaultParity = GetDefaultValue<REF601Parity>();
 
             #endregion
 
@@ -296,6 +298,8 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes
 
             _defaultType = GetDefaultValue<REJ601Type>();
             _iedName = _defaultType.ToString();
+            _defaultComPort = GetDefaultValue<REJ601ComPort>();
+            _defaultParity = GetDefaultValue<REJ601Parity>();
 
             #endregion
 
@@ -489,6 +493,8 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes
 
             _defaultType = GetDefaultValue<REM601Type>();
             _iedName = _defaultType.ToString();
+            _defaultComPort = GetDefaultValue<REM601ComPort>();
+            _defaultParity = GetDefaultValue<REM601Parity>();
 
             #endregion
 
