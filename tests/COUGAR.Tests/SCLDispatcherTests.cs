@@ -161,6 +161,21 @@ namespace COUGAR.Tests
         }
 
         [Fact]
+        public void FunctionSclWithoutTheFunctionsLDeviceIsLeftAsItIs()
+        {
+            Rem601 ied = new Rem601();
+            string file = Path.Combine(Path.GetTempPath(), "cougar-scl-" + Guid.NewGuid().ToString("N") + ".xml");
+            string content = "<?xml version=\"1.0\" encoding=\"utf-8\"?><SCL xmlns=\"http://www.iec.ch/61850/2003/SCL\"><IED name=\"REM601\"><AccessPoint name=\"S1\"><Server>"
+                + "<LDevice inst=\"LD1\"><LN0 lnClass=\"LLN0\" inst=\"\" lnType=\"LLN0_601\"/></LDevice></Server></AccessPoint></IED></SCL>";
+            File.WriteAllText(file, content);
+
+            FileInfo result = ied.TypeData().GetLNInstanceValSCL(ied.Project.Ied, ied.Phlptoc, new FileInfo(file));
+
+            Assert.Equal(file, result.FullName);
+            Assert.Equal(content, File.ReadAllText(file));
+        }
+
+        [Fact]
         public void InternalAddressesResolveToCdsObjectsAndGooseInputsGetOne()
         {
             Rem601 ied = new Rem601();

@@ -513,7 +513,8 @@ namespace DRAVEVIO.PCM.COUGAR.SCLDispatcher
 							}
 
 							List<IDataSetDefinition> dataSetList = new List<IDataSetDefinition>();
-							((LNDefinition)dLNode).Assign(dataSetList);
+							if (dLNode != null)
+								((LNDefinition)dLNode).Assign(dataSetList);
 
 							//Check Datasets in either LD0 or the ldInst of FB
 							xPath = @"/SCL/IED/AccessPoint/Server/LDevice[@inst = '" + RootDevice + @"']/LN0[@lnClass = 'LLN0']/DataSet/FCDA[@ldInst='" + FBNames[0] + @"' and concat(@prefix,@lnClass,@lnInst) = '";
@@ -911,6 +912,7 @@ namespace DRAVEVIO.PCM.COUGAR.SCLDispatcher
             {
                 TempFile = FunctionSCL.FullName;
                 IPCMMessage message = new DRAVEVIO.PCM.Utility.Exceptions.PCMToolMessage(resourceManager.GetString("missingLDevice"), DRAVEVIO.PCM.Utility.Logging.Category.ERROR);
+                return FunctionSCL;
             }
 
             xnl_SCL = null;
