@@ -86,7 +86,6 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
 					if(node.Attributes["type"].Value == iedType)
 					{
 						iedDescriptionGroup = node;
-						xDoc.LoadXml(node.InnerXml);
 						break;
 					}
 				}
@@ -98,7 +97,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
 				throw new Exception(resourceManager.GetString("unsupportedIEDType") + ": " + iedType);
 			}
 
-			XmlNodeList signals = xDoc.GetElementsByTagName("Signal");
+			XmlNodeList signals = ((XmlElement)iedDescriptionGroup).GetElementsByTagName("Signal");
 
 			Signal[] monitoringSignals = new Signal[signals.Count];
 			int i=0;
@@ -949,8 +948,13 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                             continue;
                         }
 
+                        caseID = string.Empty;
                         for (int cnt = 0; cnt < noOfCases; cnt++)
                         {
+                            if (!conditionCases.ContainsKey(cnt) || !operatorCases.ContainsKey(cnt) || !valueCases.ContainsKey(cnt))
+                            {
+                                continue;
+                            }
                             string value = string.Empty;
                             double convertedValue1 = 0;
                             double convertedValue2 = 0;
@@ -1032,6 +1036,10 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                         string tagFormatValueID = string.Empty;
 
                         XmlNode values = functions.SelectSingleNode("commonSA:Case[@id = '" + caseID + "']/commonSA:Values", nsmgr);
+                        if (values == null || values.Attributes["type"] == null)
+                        {
+                            continue;
+                        }
                         elementType = values.Attributes["type"].InnerText;
                         if (string.Compare(elementType, "numerical", StringComparison.InvariantCultureIgnoreCase) == 0)
                         {
