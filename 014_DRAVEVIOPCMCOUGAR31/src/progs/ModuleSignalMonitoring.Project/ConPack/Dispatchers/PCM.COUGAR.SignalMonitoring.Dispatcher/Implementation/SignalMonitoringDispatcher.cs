@@ -309,7 +309,11 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                 {
                     if (jobStatus == ParameterJobStatus.JobOk || jobStatus == ParameterJobStatus.JobFinished)
                     {
-                        ReadSignalValues((bool)commHelper.ModbusSession, true);
+                        lock (readLockObj)
+                        {
+                            signalsToBeRead = allSignalSupervised;
+                            ReadSignalValues((bool)commHelper.ModbusSession, true);
+                        }
                     }
                 }
                 allSignalSupervised = signalsToBeRead;
@@ -444,12 +448,18 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                             {
                                 if (!XMLHandling.forBinaryChannels.Contains(s.ConfigReference.ToString()))
                                 {
-                                    paramAddrs.Add(Convert.ToString(s.ConfigReference), (UInt16)0);
+                                    if (!paramAddrs.ContainsKey(Convert.ToString(s.ConfigReference)))
+                                    {
+                                        paramAddrs.Add(Convert.ToString(s.ConfigReference), (UInt16)0);
+                                    }
                                 }
                             }
                             else
                             {
-                                paramAddrs.Add(Convert.ToString(s.ConfigReference),0);
+                                if (!paramAddrs.ContainsKey(Convert.ToString(s.ConfigReference)))
+                                {
+                                    paramAddrs.Add(Convert.ToString(s.ConfigReference),0);
+                                }
                             }
                         }
                     }
@@ -742,7 +752,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                     }
 
                     uint[] commSettingValues = commHelper.ReadSettings(nso, stationId);
-                    if (commSettingValues != null && commSettingValues.Length >=6)
+                    if (commSettingValues != null && commSettingValues.Length >=7)
                     {
 
                         voltInputMultiplierForEF = commSettingValues[0];
@@ -805,7 +815,10 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                         }
                     }
                     connPackUtil.IsReadAvailable = false;
-                    moniteredValues = Hashtable.Synchronized(moniteredValues);
+                    if (!moniteredValues.IsSynchronized)
+                    {
+                        moniteredValues = Hashtable.Synchronized(moniteredValues);
+                    }
                     moniteredValues.Clear();
                     bool value = commHelper.MonitorSignalValuesFromIEDVia103(nso, stationId, ref signals, performGI);
                     if (value == true)
@@ -1022,7 +1035,10 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                            }
 
                            connPackUtil.IsReadAvailable = false;
-                           moniteredValues = Hashtable.Synchronized(moniteredValues);
+                           if (!moniteredValues.IsSynchronized)
+                           {
+                               moniteredValues = Hashtable.Synchronized(moniteredValues);
+                           }
                             moniteredValues.Clear();
                             foreach (string signalAddr in paramAddrs.Keys)
                             {
@@ -2654,8 +2670,11 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                 }
                 if (statusValue)
                 {
-                    signalsToBeRead = valuesToBeMonitored;
-                    ReadSignalValues(modbus, false);
+                    lock (readLockObj)
+                    {
+                        signalsToBeRead = valuesToBeMonitored;
+                        ReadSignalValues(modbus, false);
+                    }
 
                 }
                 else
@@ -2889,6 +2908,17 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                                         else if (String.Compare(((object)tmpSig.Value).ToString(), "true", StringComparison.InvariantCultureIgnoreCase) == 0)
                                         {
                                             tmpSig.Value = true;
+                                        }
+                                        object stateValue = tmpSig.Value;
+                                        if (stateValue is bool)
+                                        {
+                                            stateValue = (bool)stateValue ? 1 : 0;
+                                        }
+                                        if ((c.Type == ChannelType.Input || c.Type == ChannelType.Output) && (state.ID).ToString() == Convert.ToString(stateValue))
+                                        {
+                                            signal.CurrentSignalState = state;
+                                            signal.Value = state.Description;
+                                            break;
                                         }
                                     }
                                 }
