@@ -90,5 +90,27 @@ namespace COUGAR.Tests
             byte[] file = File.ReadAllBytes(bin);
             Assert.Equal(0xA55A5AA5u, BitConverter.ToUInt32(file, file.Length - 4));
         }
+
+        [Fact]
+        public void SldMeasurandWithoutAttributeGroupAndWithAReferenceOf200KeepsItsValues()
+        {
+            string dir = TempDir();
+            string sld = Path.Combine(dir, "sld.xml");
+            XmlDocument page = new XmlDocument();
+            page.Load(DataFile("sld.xml"));
+            XmlNode measurand = page.SelectSingleNode("//DATABASE/TABLE[@Name='MeasurandTab']/DATA");
+            measurand.SelectSingleNode("attributeIndex").Attributes["Value"].Value = "0";
+            measurand.SelectSingleNode("measRef").Attributes["Value"].Value = "200";
+            page.Save(sld);
+            string bin = Path.Combine(dir, "page.bin");
+            BinaryConverter converter = new BinaryConverter();
+
+            converter.ConvertXmlToBinary(sld, DataFile("sld_rule.xml"), bin);
+            converter.ConvertBinaryToXml(bin, DataFile("sld_rule.xml"));
+
+            XmlDocument back = new XmlDocument();
+            back.Load(Path.Combine(dir, "page.xml"));
+            Assert.Equal(Rows(page, "MeasurandTab"), Rows(back, "MeasurandTab"));
+        }
     }
 }

@@ -150,7 +150,14 @@ namespace DRAVEVIO.PCM.COUGAR.Utilities
                 foreach (XmlNode node in xEleMeasurandsTable.SelectNodes("//attributeIndex"))
                 {
                     int index = int.Parse(node.Attributes["Value"].Value);
-                    node.Attributes["Value"].Value = xEleAttGrpsTable.SelectNodes("//attrGrpId")[index].Attributes["Value"].Value;
+                    if (index == 65535)
+                    {
+                        node.Attributes["Value"].Value = 0.ToString();
+                    }
+                    else
+                    {
+                        node.Attributes["Value"].Value = xEleAttGrpsTable.SelectNodes("//attrGrpId")[index].Attributes["Value"].Value;
+                    }
                 }
 
                 foreach (XmlNode node in xEleSymTable.SelectNodes("//attributeIndex"))
@@ -346,7 +353,7 @@ namespace DRAVEVIO.PCM.COUGAR.Utilities
 
             for (int strIndex = 0; strIndex < strLen; strIndex++)
             {
-                strBuild.Append(binReader.ReadChar());
+                strBuild.Append((char)binReader.ReadByte());
             }
 
             return strBuild.ToString();
@@ -518,11 +525,11 @@ namespace DRAVEVIO.PCM.COUGAR.Utilities
                                     case "uint32":
                                         if (string.IsNullOrEmpty(xDatatNodeItem.Attributes["Value"].Value))
                                         {
-                                            binWriter.Write(Convert.ToUInt32(Int_little_To_BigEndian(int.Parse(xNColNode.Attributes["NotUsedValue"].Value))));
+                                            binWriter.Write(unchecked((uint)Int_little_To_BigEndian(int.Parse(xNColNode.Attributes["NotUsedValue"].Value))));
                                         }
                                         else
                                         {
-                                            binWriter.Write(Convert.ToUInt32(Int_little_To_BigEndian(int.Parse(xDatatNodeItem.Attributes["Value"].Value))));
+                                            binWriter.Write(unchecked((uint)Int_little_To_BigEndian(int.Parse(xDatatNodeItem.Attributes["Value"].Value))));
                                         }
 
                                         break;
@@ -611,7 +618,7 @@ namespace DRAVEVIO.PCM.COUGAR.Utilities
             int extraStrings = 0;
             XmlNodeList xNNode = xDoc.SelectNodes("//DATABASE/TABLE[@Name='" + tableName + "']/DATA");
 
-            if (xNNode.Count < 4)
+            if (xNNode.Count > 0 && xNNode.Count < 4)
             {
                 extraStrings = 4 - xNNode.Count;
             }
