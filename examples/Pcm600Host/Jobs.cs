@@ -58,7 +58,7 @@ namespace Pcm600Host
             return 1;
         }
 
-        /// <summary>Job 1: the loaded object types, their identity, icon, tools, parents, property grid and product descriptor.</summary>
+        /// <summary>the loaded object types, their identity, icon, tools, parents, property grid and product descriptor.</summary>
         public static void Load(Host host, IPCMObjectType objectType, PCMNavigatorStructureObject nso)
         {
             foreach (IPCMObjectType ot in host.ObjectTypes)
@@ -80,7 +80,7 @@ namespace Pcm600Host
             Console.WriteLine("product descriptor: " + descriptor.IedTypeName + ", order code " + descriptor.DefaultOrderCode + ", revision " + descriptor.GetDefaultRevision() + ", version " + descriptor.CurrentVersion + ", product types " + string.Join(", ", descriptor.ProductTypes));
         }
 
-        /// <summary>Job 2: the structure hook on IED creation has opened the host's wizard dialog; the user drives it.</summary>
+        /// <summary>the structure hook on IED creation has opened the host's wizard dialog; the user drives it.</summary>
         public static void Wizard(Host host, PCMNavigatorStructureObject nso)
         {
             IPCMNavigatorStructureObject still = host.Kernel.Navigator.ActiveStructure.GetObject(nso.GuidValue);
@@ -93,7 +93,7 @@ namespace Pcm600Host
                         Console.WriteLine("  configuration: " + application.Name + " " + fb.Name + " (" + fb.GetTypeDescriptor().Name + ")");
         }
 
-        /// <summary>Job 3: import of a configuration file into the IED, as it stands in the system structure below the
+        /// <summary>import of a configuration file into the IED, as it stands in the system structure below the
         /// serial subnetwork of its protocol (where the SCL import tool of PCM600 works on it).</summary>
         public static void Import(Host host, IPCMObjectType objectType, PCMNavigatorStructureObject nso, string file)
         {
@@ -108,7 +108,7 @@ namespace Pcm600Host
             PrintProperties(ied);
         }
 
-        /// <summary>Job 4: the CDS type data of the IED: IED type, function block, hardware module, housing types and enums.</summary>
+        /// <summary>the CDS type data of the IED: IED type, function block, hardware module, housing types and enums.</summary>
         public static IPCMCDSTypeData Cds(Host host, IPCMObjectType objectType, PCMNavigatorStructureObject nso)
         {
             IPCMCDSTypeData typeData = ((IPCMCDSTypeDataBroker)objectType).GetCDSTypeData(nso);
@@ -124,7 +124,7 @@ namespace Pcm600Host
             return typeData;
         }
 
-        /// <summary>Job 5: the application read from the relay into the CDS, then written back.</summary>
+        /// <summary>the application read from the relay into the CDS, then written back.</summary>
         public static IApplication Application(Host host, IPCMObjectType objectType, PCMNavigatorStructureObject nso)
         {
             ConfigurationDataServer cds = (ConfigurationDataServer)host.Kernel.GetServiceTool("ConfigurationDataServer");
@@ -152,7 +152,7 @@ namespace Pcm600Host
             return application;
         }
 
-        /// <summary>Job 6: parameter type data of each function and the parameter menu of the IED (PST).</summary>
+        /// <summary>parameter type data of each function and the parameter menu of the IED (PST).</summary>
         public static List<IParameterTypeData> Parameters(Host host, IPCMObjectType objectType, PCMNavigatorStructureObject nso)
         {
             IApplication application = Application(host, objectType, nso);
@@ -177,7 +177,7 @@ namespace Pcm600Host
             return all;
         }
 
-        /// <summary>Job 7: parameters read from the relay (and, with --file name=value lines, written first), setting groups.</summary>
+        /// <summary>parameters read from the relay (and, with --file name=value lines, written first), setting groups.</summary>
         public static void ParameterReadWrite(Host host, IPCMObjectType objectType, PCMNavigatorStructureObject nso, string writeFile)
         {
             List<IParameterTypeData> typeData = Parameters(host, objectType, nso);
@@ -220,7 +220,7 @@ namespace Pcm600Host
             dispatcher.EndSession();
         }
 
-        /// <summary>Job 8: the event list of the relay, and the EVT capability.</summary>
+        /// <summary>the event list of the relay, and the EVT capability.</summary>
         public static void Events(IPCMObjectType objectType, PCMNavigatorStructureObject nso)
         {
             IPCMEVTGUISettings settings = ((IPCMEVTCapabilityBroker)objectType).GetPCMEVTCapability().GetEVTGUISettings();
@@ -237,7 +237,7 @@ namespace Pcm600Host
             dispatcher.StopEventListHandling(nso);
         }
 
-        /// <summary>Job 9: the disturbance records of the relay, uploaded as COMTRADE files.</summary>
+        /// <summary>the disturbance records of the relay, uploaded as COMTRADE files.</summary>
         public static void Records(Host host, IPCMObjectType objectType, PCMNavigatorStructureObject nso)
         {
             IPCMDRDispatcher dispatcher = ((IPCMDRDispatcherBroker_V2)objectType).GetDRDispatcher(nso);
@@ -255,7 +255,7 @@ namespace Pcm600Host
                 Console.WriteLine("  uploaded " + file + " (" + new FileInfo(file).Length + " bytes)");
         }
 
-        /// <summary>Job 10: signal monitoring and forcing through the object type's dispatcher.</summary>
+        /// <summary>signal monitoring and forcing through the object type's dispatcher.</summary>
         public static void Monitor(IPCMObjectType objectType, PCMNavigatorStructureObject nso)
         {
             IPCMSignalMonitoringDispatcher_v15 dispatcher = (IPCMSignalMonitoringDispatcher_v15)((IPCMSignalMonitoringDispatcherBroker)objectType).GetSignalMonitoringDispatcher();
@@ -298,7 +298,7 @@ namespace Pcm600Host
             dispatcher.StopSignalMonitoringHandling(nso);
         }
 
-        /// <summary>Job 11: signal matrix grid settings and GDE settings of the IED.</summary>
+        /// <summary>signal matrix grid settings and GDE settings of the IED.</summary>
         public static void Smt(IPCMObjectType objectType, PCMNavigatorStructureObject nso)
         {
             IPCMSMTCapability capability = ((IPCMSMTCapabilityBroker)objectType).PCMCapability();
@@ -311,7 +311,7 @@ namespace Pcm600Host
             }
         }
 
-        /// <summary>Job 12: common read and common write transactions, on the IED with the function objects of its configuration
+        /// <summary>common read and common write transactions, on the IED with the function objects of its configuration
         /// (the write checks their parameters).</summary>
         public static void Crw(Host host, IPCMObjectType objectType, PCMNavigatorStructureObject nso)
         {
@@ -338,7 +338,7 @@ namespace Pcm600Host
             }
         }
 
-        /// <summary>Job 13: SCL type data for the IEC 61850 tools, and the SCL dispatcher.</summary>
+        /// <summary>SCL type data for the IEC 61850 tools, and the SCL dispatcher.</summary>
         public static void Scl(Host host, IPCMObjectType objectType, PCMNavigatorStructureObject nso)
         {
             ISCLTypeData typeData = ((ISCLTypeDataBroker)objectType).GetSCLTypeData(nso);
@@ -380,7 +380,7 @@ namespace Pcm600Host
             }
         }
 
-        /// <summary>Job 14: the time synchronisation verb writes the relay's clock registers and reads them back.</summary>
+        /// <summary>the time synchronisation verb writes the relay's clock registers and reads them back.</summary>
         public static void TimeSync(IPCMObjectType objectType, PCMNavigatorStructureObject nso)
         {
             foreach (PCMVerb verb in objectType.GetVerbs(nso))
@@ -391,7 +391,7 @@ namespace Pcm600Host
             Host.PumpUntilClosed(5000);
         }
 
-        /// <summary>Job 15: document verbs, template folders, localized strings and supported cultures.</summary>
+        /// <summary>document verbs, template folders, localized strings and supported cultures.</summary>
         public static void Documents(IPCMObjectType objectType, PCMNavigatorStructureObject nso)
         {
             foreach (PCMDocumentVerb verb in ((IPCMDocumentViewer)objectType).GetDocumentVerbs(nso))
@@ -410,7 +410,7 @@ namespace Pcm600Host
             }
         }
 
-        /// <summary>Job 16: project and structure hooks, the CDS resync of ACT, and the connection status of the IED.</summary>
+        /// <summary>project and structure hooks, the CDS resync of ACT, and the connection status of the IED.</summary>
         public static void Hooks(Host host, IPCMObjectType objectType, PCMNavigatorStructureObject nso)
         {
             IPCMStructureHooks hooks = (IPCMStructureHooks)objectType;

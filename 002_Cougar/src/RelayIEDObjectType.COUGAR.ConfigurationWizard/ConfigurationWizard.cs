@@ -901,11 +901,11 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
                     }
                     else
                     {
-                        //stk-8911 - auto populate Standard field - Start
+                        //auto populate Standard field - Start
                         txtStandard.Enabled = true;
                         txtStandard.BackColor = Color.White;
                         cmbStandard.Enabled = true;
-                        //stk-8911 - end
+                        //auto populate Standard field - end
                         txtVersion.Enabled = true;
                         txtVersion.BackColor = Color.White;
                         cmbVersion.Enabled = true;                      

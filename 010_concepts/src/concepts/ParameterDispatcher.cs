@@ -843,7 +843,7 @@ namespace ParameterDispatcher
                         }
                         
 
-                        //Bug524752--set IP address in proper format
+                        //set IP address in proper format
                         if(ipParameterList != null && ipParameterList.Contains(descriptions[i].Name))
                         {
                             descs[i].Value = ConPackUtilities.CleanIPAddressLeadingZeros(descriptions[i].Value.ToString());
@@ -1235,7 +1235,7 @@ namespace ParameterDispatcher
                                 string deviceName = iedNavigatorStructureObject.Caption;
                                 string message = resourceManager.GetString("settingGroupChanged") + "\n" + resourceManager.GetString("recommendReRead") + " [" + deviceName + "].";
 
-                                bool trueFalse = true;//bug530032
+                                bool trueFalse = true;
                                 if (string.IsNullOrEmpty(jobDesc[0].Value.ToString()) || !bool.TryParse(jobDesc[0].Value.ToString(), out trueFalse))
                                 {
                                     new PCMToolMessage("Could not read valid value for commit parameter.");
@@ -1253,7 +1253,7 @@ namespace ParameterDispatcher
                                         new PCMToolMessage("Commit was ongoing.");
                                         toReturn = true;
                                     }
-                                    else //bug530032
+                                    else
                                     {
                                         new PCMToolMessage("Could not read valid value for commit parameter.");
                                         toReturn = null;
@@ -2716,7 +2716,7 @@ namespace ParameterDispatcher
                     }
                 }
 
-                //Bug524752--IP address parameters are cleaned when read back
+                //IP address parameters are cleaned when read back
                 if (!string.IsNullOrEmpty(parameterList[i].TypeData.Format) && string.Compare(parameterList[i].TypeData.Format, "##0.##0.##0.##0", StringComparison.InvariantCulture) == 0
                     && !ipParameterList.Contains(description[i].Name))
                 {
@@ -2848,7 +2848,7 @@ namespace ParameterDispatcher
                 iec61850Desc.Name = description[i].Name;
                 iec61850Desc.Value = description[i].Value;
 
-                //Bug524752-set IP address in proper format
+                //set IP address in proper format
                 if (!string.IsNullOrEmpty(parameterList[i].TypeData.Format) && string.Compare(parameterList[i].TypeData.Format, "##0.##0.##0.##0", StringComparison.InvariantCulture) == 0)
                 {
                     iec61850Desc.Value = ConPackUtilities.CleanIPAddressLeadingZeros(description[i].Value.ToString());

@@ -223,7 +223,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                             funCategoryId = node.NextSibling.Attributes[strDescId].Value;
                             if (!funcDescIds.ContainsKey(keyString))
                                 funcDescIds.Add(keyString, funCategoryId);
-                            // Fix for 12100 : Added one more check so that a function is picked up only once though multiple BRs have the same IED
+                            // Added one more check so that a function is picked up only once though multiple BRs have the same IED
                             if (!functionDescs.ContainsKey(keyString))
                             {
                                 try
@@ -252,7 +252,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
 
                             #region Getting the structure path for each node
 
-                            //Fix for 12100 : Added one more check so that a function is picked up only once though multiple BRs have the same IED
+                            //Added one more check so that a function is picked up only once though multiple BRs have the same IED
                             try
                             {
                                 nodeDetais = null;

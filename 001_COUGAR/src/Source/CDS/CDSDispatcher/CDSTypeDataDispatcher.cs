@@ -32,7 +32,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                 string structRoot = string.Empty;
 
                 string orderCode = string.Empty;
-                bool isOther_gridVisibility = true; // ECP-17136
+                bool isOther_gridVisibility = true;
                 if (iedNso.Dso.HasProperty("OrderCode"))
                 {
                     orderCode = iedNso.Dso.GetPropertyValue("OrderCode").ToString();
@@ -115,7 +115,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                         {
                             this._logicType = LogicType.Undefined;
                             if (arrTypeName[1] == CommonConstants.AIBIGGIO1 || arrTypeName[1] == CommonConstants.BOGGIO1)
-                                this._pcmDataVisibility = PCMDataVisibility.Hidden; //ECP-37829
+                                this._pcmDataVisibility = PCMDataVisibility.Hidden;
                             else
                                 this._pcmDataVisibility = PCMDataVisibility.Hidden | PCMDataVisibility.Branding | PCMDataVisibility.Graphs;
 
@@ -143,7 +143,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                             else
                                 fnBlockProcessType = IECTypename;
 
-                            if (string.Join(CommonConstants.Underscore, arrTypeName).EndsWith("_") && string.Join(CommonConstants.Underscore, arrTypeName).Contains("__")) // ECP-16931
+                            if (string.Join(CommonConstants.Underscore, arrTypeName).EndsWith("_") && string.Join(CommonConstants.Underscore, arrTypeName).Contains("__"))
                                 this._pcmDataVisibility = PCMDataVisibility.Hidden;
 
                             if (string.Compare(arrTypeName[2], CommonConstants.Tests, StringComparison.InvariantCultureIgnoreCase) == 0)
@@ -237,7 +237,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                             {
                                 func = new FunctionBlockType(_funcOID, _fnBlockName, _fnBlockDescription, this, _fnBlockCategory,
                                   _maxNoInstances, counter, _fbVersion, _isSystemFunc, _logicType, structRoot, _pcmDataVisibility,logName, false);
-                            }//ECP-31038 
+                            }
 
                             _timeDriven = false;
                             _cycleTime = 3.0; // Default value for other IEDs
@@ -328,7 +328,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
 
                                     if (_IFunctionBlockType_v2)
                                     {
-                                        if (!_hwModuleFunctionTypes.ContainsKey(func_v2.TypeObjectId.ToString()) && !_invalidHWList.Contains(func_v2.InternalTypeName)) // TFS:2718
+                                        if (!_hwModuleFunctionTypes.ContainsKey(func_v2.TypeObjectId.ToString()) && !_invalidHWList.Contains(func_v2.InternalTypeName))
                                         {
                                             _hwModuleFunctionTypes.Add(func_v2.TypeObjectId.ToString(), func_v2);
                                             isFunctionsEmpty = true;// Ignore function which doesn't have signal and should not be removed from new project
@@ -341,7 +341,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                                     }
                                     else
                                     {
-                                        if (!_hwModuleFunctionTypes.ContainsKey(func.TypeObjectId.ToString()) && !_invalidHWList.Contains(func.InternalTypeName)) // TFS:2718
+                                        if (!_hwModuleFunctionTypes.ContainsKey(func.TypeObjectId.ToString()) && !_invalidHWList.Contains(func.InternalTypeName))
                                         {
                                             _hwModuleFunctionTypes.Add(func.TypeObjectId.ToString(), func);
                                             isFunctionsEmpty = true;// Ignore function which doesn't have signal and should not be removed from new project
@@ -405,7 +405,6 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                                
                                 if (isFunctionsEmpty)
                                 {
-                                    // ECP-33364
                                     func_v2.Visibility = PCMDataVisibility.Hidden;
 
                                 }
@@ -444,10 +443,8 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
 
                                 if (isFunctionsEmpty)
                                 {
-                                    // ECP-33364
                                     func.Visibility = PCMDataVisibility.Hidden;
                                 }
-								// ECP-31201, ECP-31341
                                 if (isOther_gridVisibility && func.InternalTypeName == "LD0.XGGIO90" && func.StructurePath.StartsWith("STD_Configuration"))
                                 {
                                     func.Visibility = PCMDataVisibility.Graphs;
@@ -539,7 +536,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                     _name = _name.Replace("'", string.Empty);
                 if (_description.Contains("'"))
                     _description = _description.Replace("'", string.Empty);
-                // ECP-30999 - Removing SF for which UI doesn't exist for protocol signal
+                // Removing SF for which UI doesn't exist for protocol signal
                 if (protocolSignals.Contains(systemSignalName))
                 {
 
@@ -547,7 +544,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                     removedProtocolSignals.Add(systemSignalName);
 
                 }
-                else if ((_signalPcmDataVisibility & PCMDataVisibility.Branding) != 0) // ECP-20668
+                else if ((_signalPcmDataVisibility & PCMDataVisibility.Branding) != 0)
                 {
                     _signalPcmDataVisibility -= (int)PCMDataVisibility.Branding;
                 }
@@ -601,13 +598,13 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                     _name = _name.Replace("'", string.Empty);
                 if (_description.Contains("'"))
                     _description = _description.Replace("'", string.Empty);
-                // ECP-30999 - Removing SF for which UI doesn't exist for protocol signal
+                // Removing SF for which UI doesn't exist for protocol signal
                 if (protocolSignals.Contains(systemSignalName))
                 {
                     protocolSignals.Remove(systemSignalName);
                     removedProtocolSignals.Add(systemSignalName);
                 }
-                else if ((_signalPcmDataVisibility & PCMDataVisibility.Branding) != 0) // ECP-20668
+                else if ((_signalPcmDataVisibility & PCMDataVisibility.Branding) != 0)
                 {
                     _signalPcmDataVisibility -= (int)PCMDataVisibility.Branding;
                 }

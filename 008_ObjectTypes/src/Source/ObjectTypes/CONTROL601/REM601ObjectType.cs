@@ -207,7 +207,6 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
         {
             get
             {
-                //issue 36183
                 try
                 {
 
@@ -706,7 +705,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
         /// </summary>
         /// <param name="dso"></param>
         /// <param name="objectType"></param>
-        public void InitializePropertyAttributes(IDataStructureObject dso, IPCMObjectType objectType)//Start - TFS-2132
+        public void InitializePropertyAttributes(IDataStructureObject dso, IPCMObjectType objectType)
         {
             if (dso.HasProperty("IEDType"))
             {
@@ -727,7 +726,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
                         }                                    
                 }
             }
-        }//End - TFS-2132
+        }
 
         /// <summary>
         /// Dispose method

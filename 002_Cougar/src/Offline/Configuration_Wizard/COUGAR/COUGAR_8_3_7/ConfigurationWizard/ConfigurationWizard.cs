@@ -642,13 +642,11 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
         {
             SetWizardRelayImage();
             string protocolSelected = GetProtocol(nso);
-            ///WF-13218
             ///suppose config wizard is running in offline mode and then selected online then 
             /// here onlinePathSelected = true but cmbBasicConfUpload.SelectedIndex = wrong index at that movement so
             ///after neext press ... it should to default index as previous.
             if (cmbBasicConfUpload.SelectedIndex == -1 && cmbBasicConfUpload.Items[1] != null)
                 cmbBasicConfUpload.SelectedIndex = 1; //PU_Upload 
-            ///WF-13218
             if (!CheckControlValidity())
             {
                 if (!isCompositionCodeGeneratedAtleastOnce)
@@ -708,7 +706,6 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
             ((WizardPage)sender).Dock = DockStyle.Fill;
 
 
-            //WF:13376
             ((WizardPage)sender).FindForm().ResumeLayout();
 
             //Clear the label for operation is done
