@@ -1235,20 +1235,20 @@ namespace ParameterDispatcher
                                 string deviceName = iedNavigatorStructureObject.Caption;
                                 string message = resourceManager.GetString("settingGroupChanged") + "\n" + resourceManager.GetString("recommendReRead") + " [" + deviceName + "].";
 
-                                bool trueFalse = true;
-                                if (string.IsNullOrEmpty(jobDesc[0].Value.ToString()) || !bool.TryParse(jobDesc[0].Value.ToString(), out trueFalse))
+                                bool commitOngoing = true;
+                                if (string.IsNullOrEmpty(jobDesc[0].Value.ToString()) || !bool.TryParse(jobDesc[0].Value.ToString(), out commitOngoing))
                                 {
                                     new PCMToolMessage("Could not read valid value for commit parameter.");
                                     toReturn = null;
                                 }
                                 else
                                 {
-                                    if (!trueFalse)
+                                    if (!commitOngoing)
                                     {
                                         new PCMToolMessage("Commit was not ongoing.");
                                         toReturn = false;
                                     }
-                                    else if (trueFalse)
+                                    else if (commitOngoing)
                                     {
                                         new PCMToolMessage("Commit was ongoing.");
                                         toReturn = true;

@@ -25,8 +25,8 @@ namespace DRAVEVIO.PCM.COUGAR.SCLDispatcher
             if (signal == null || signal.FBlock == null || signal.FBlock.GetTypeDescriptor() == null)
                 return false;
 
-		    bool aliH_Converted = conversionFunctions.Contains(signal.GetTypeDescriptor().InternalTypeName);
-		    if (signal.FBlock.GetTypeDescriptor().LogicType != DataTypes.LogicTypeFB || aliH_Converted)
+		    bool isConversionFunction = conversionFunctions.Contains(signal.GetTypeDescriptor().InternalTypeName);
+		    if (signal.FBlock.GetTypeDescriptor().LogicType != DataTypes.LogicTypeFB || isConversionFunction)
 					return false;
 
 		    return true;

@@ -35,7 +35,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
             DateTime start = System.DateTime.Now;
             System.Xml.XmlDocument sourceData = new System.Xml.XmlDocument();
             sourceData.XmlResolver = null;
-            System.Xml.XmlNode crownwoodsegment = null;
+            System.Xml.XmlNode actGraphicalNode = null;
             string ADFilePath = "";
             bool returnValue = false;
             onGoingOperation += resourceManager.GetString("generatingFunctions");
@@ -104,7 +104,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
                                 l_ProductTypeCodeFunctions.Add("DR.LLN0");
                             }
                             sourceData.Load(sThirdPartyADFile);
-                            crownwoodsegment = sourceData.SelectSingleNode("/BasicConfiguration/ACTGraphical");
+                            actGraphicalNode = sourceData.SelectSingleNode("/BasicConfiguration/ACTGraphical");
 
                             if (nso.Dso.HasPropertyTable(sACTTableName) == false)
                             {
@@ -114,7 +114,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
                             {
                                 nso.Dso.CreatePropertySpec(new PropertySpec(sConfigurationProperty, typeof(string)), sACTTableName);
                             }
-                            nso.Dso.SetPropertyValue(sConfigurationProperty, sACTTableName, crownwoodsegment.InnerXml);
+                            nso.Dso.SetPropertyValue(sConfigurationProperty, sACTTableName, actGraphicalNode.InnerXml);
                         }
                     }
                     else

@@ -579,36 +579,36 @@ namespace DRAVEVIO.PCM.COUGAR.Utilities
         private void CalculateAttributeGrpOffset(ref XmlDocument xDoc)
         {
             XmlNodeList xNTableGroup = null;
-            foreach (XmlNode xyz in xDoc.SelectNodes("//DATABASE/TABLE[@Name='SymTab']/DATA"))
+            foreach (XmlNode dataRow in xDoc.SelectNodes("//DATABASE/TABLE[@Name='SymTab']/DATA"))
             {
-                int attrGrpPrevTotFileVal = int.Parse(xyz.SelectSingleNode("attributeIndex").Attributes["Value"].Value);
+                int attrGrpPrevTotFileVal = int.Parse(dataRow.SelectSingleNode("attributeIndex").Attributes["Value"].Value);
 
                 if (attrGrpPrevTotFileVal > 0)
                 {
                     xNTableGroup = xDoc.SelectNodes("//DATABASE/TABLE[@Name='AttrGrpTab']/DATA/attrGrpId[@Value <'" + Convert.ToString(attrGrpPrevTotFileVal) + "']");
 
-                    xyz.SelectSingleNode("attributeIndex").Attributes["Value"].Value = (xNTableGroup.Count).ToString();
+                    dataRow.SelectSingleNode("attributeIndex").Attributes["Value"].Value = (xNTableGroup.Count).ToString();
                 }
                 else
                 {
-                    xyz.SelectSingleNode("attributeIndex").Attributes["Value"].Value = (65535).ToString();
+                    dataRow.SelectSingleNode("attributeIndex").Attributes["Value"].Value = (65535).ToString();
                 }
             }
 
-            foreach (XmlNode xyz in xDoc.SelectNodes("//DATABASE/TABLE[@Name='MeasurandTab']/DATA"))
+            foreach (XmlNode dataRow in xDoc.SelectNodes("//DATABASE/TABLE[@Name='MeasurandTab']/DATA"))
             {
                 //find out how many attrgrp attribute group value is less than the current attribute group id
-                int attrGrpPrevTotFileVal = int.Parse(xyz.SelectSingleNode("attributeIndex").Attributes["Value"].Value);
+                int attrGrpPrevTotFileVal = int.Parse(dataRow.SelectSingleNode("attributeIndex").Attributes["Value"].Value);
 
                 if (attrGrpPrevTotFileVal > 0)
                 {
                     xNTableGroup = xDoc.SelectNodes("//DATABASE/TABLE[@Name='AttrGrpTab']/DATA/attrGrpId[@Value <'" + Convert.ToString(attrGrpPrevTotFileVal) + "']");
 
-                    xyz.SelectSingleNode("attributeIndex").Attributes["Value"].Value = (xNTableGroup.Count).ToString();
+                    dataRow.SelectSingleNode("attributeIndex").Attributes["Value"].Value = (xNTableGroup.Count).ToString();
                 }
                 else
                 {
-                    xyz.SelectSingleNode("attributeIndex").Attributes["Value"].Value = (65535).ToString();
+                    dataRow.SelectSingleNode("attributeIndex").Attributes["Value"].Value = (65535).ToString();
                 }
             }
         }

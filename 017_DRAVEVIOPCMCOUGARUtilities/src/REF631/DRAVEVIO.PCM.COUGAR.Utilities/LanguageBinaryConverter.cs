@@ -38,8 +38,8 @@ namespace DRAVEVIO.PCM.COUGAR.Utilities
             int count = 0;
             int binCount = 0;
             int count3 = 0;
-            string str16 = string.Empty;
-            string str17 = string.Empty;
+            string stringHash = string.Empty;
+            string userText = string.Empty;
             string line = null;
             uint signalHashCode = 0;
             uint stringHashValueFromInstanceData = 0;
@@ -166,12 +166,12 @@ namespace DRAVEVIO.PCM.COUGAR.Utilities
                         {
                             if (attr.Name.Equals("StringHash"))
                             {
-                                str16 = node.Attributes["StringHash"].Value;
-                                str17 = node.ChildNodes[languageIndex].InnerText;
+                                stringHash = node.Attributes["StringHash"].Value;
+                                userText = node.ChildNodes[languageIndex].InnerText;
 
-                                binWriter.Write(Convert.ToUInt32(Int_little_To_BigEndian(uint.Parse(str16))));
+                                binWriter.Write(Convert.ToUInt32(Int_little_To_BigEndian(uint.Parse(stringHash))));
                                 binWriter.Write(Convert.ToUInt32(Int_little_To_BigEndian(signalHashCode)));
-                                binByteStr = encodeToBytes.GetBytes(str17);
+                                binByteStr = encodeToBytes.GetBytes(userText);
                                 signalHashCode += Convert.ToUInt32(binByteStr.Length + 2);
                             }
                         }
@@ -215,18 +215,18 @@ namespace DRAVEVIO.PCM.COUGAR.Utilities
                             if (attr.Name.Equals("StringHash"))
                             {
 
-                                str17 = node.ChildNodes[languageIndex].InnerText;
-                                binByteStr = encodeToBytes.GetBytes(str17);
+                                userText = node.ChildNodes[languageIndex].InnerText;
+                                binByteStr = encodeToBytes.GetBytes(userText);
 
-                                if (binByteStr.Length > str17.Length)
+                                if (binByteStr.Length > userText.Length)
                                 {                                    
                                     binWriter.Write(Convert.ToUInt16(Short_little_To_BigEndian(binByteStr.Length)));
                                     WriteByteArrayData(ref binWriter, binByteStr);
                                 }
                                 else
                                 {
-                                    binWriter.Write(Convert.ToUInt16(Short_little_To_BigEndian(str17.Length)));
-                                    WriteStringData(ref binWriter, str17);
+                                    binWriter.Write(Convert.ToUInt16(Short_little_To_BigEndian(userText.Length)));
+                                    WriteStringData(ref binWriter, userText);
                                 }
                             }
                         }

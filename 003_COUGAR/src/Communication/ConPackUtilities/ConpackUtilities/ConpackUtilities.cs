@@ -507,10 +507,10 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
             return signalname;
         }
 
-        private static int GetAvailableOrLogicInstanceNumber(IProgramOrganizationalUnit magicalPou)
+        private static int GetAvailableOrLogicInstanceNumber(IProgramOrganizationalUnit targetPou)
         {
             int availableInstanceNumber = 20;
-            availableInstanceNumber = (magicalPou.FunctionBlocks == null) ? (1) : (magicalPou.FunctionBlocks.Count() + 1);
+            availableInstanceNumber = (targetPou.FunctionBlocks == null) ? (1) : (targetPou.FunctionBlocks.Count() + 1);
             return availableInstanceNumber;
         }
 

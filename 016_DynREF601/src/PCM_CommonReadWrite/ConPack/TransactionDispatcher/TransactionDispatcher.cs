@@ -252,21 +252,19 @@ namespace DRAVEVIO.PCM.COUGAR.TransactionDispatcher
         private string GetVersionFromIED(IPCMNavigatorStructureObject nso)
         {
             string stationAdress = string.Empty;
-            ushort length_1;
+            ushort registerCount;
             Int32[] dataRead = null;
-            string s_Version_02_00 = string.Empty;
-            bool result_1 = false;
+            bool result = false;
             string versionString;
-            string s_Version_03_00 = string.Empty;
-            string Version = string.Empty;
-            int length_3;
-            ushort startAddress_1 = 40;            // The start address is fixed as 40 i.e. the Order code parameter. We need the station address.
+            string iedVersion = string.Empty;
+            int versionLength;
+            ushort startAddress = 40;            // The start address is fixed as 40 i.e. the Order code parameter. We need the station address.
 
             CommunicationHelper commHelper = new CommunicationHelper();
            
-            result_1 = commHelper.IsDeviceOnline(nso, ConPackUtilities.ConPackUtilities.ConnPackDispatcher.Any).Value;
+            result = commHelper.IsDeviceOnline(nso, ConPackUtilities.ConPackUtilities.ConnPackDispatcher.Any).Value;
 
-            if(result_1 && !commHelper.ModbusSession)
+            if(result && !commHelper.ModbusSession)
             {
                 new PCMToolMessage(resourceManager.GetString("iec103NotSupported"), Category.Exception);
                 throw new CommonReadWriteException(resourceManager.GetString("iec103NotSupported"), CommonReadWriteException.ExceptionSeverity.None);
@@ -274,40 +272,37 @@ namespace DRAVEVIO.PCM.COUGAR.TransactionDispatcher
             
             try
             {
-                s_Version_02_00 = "02.0";  //gets the configuration version
-
-                length_1 = Convert.ToUInt16(1);                                  // The number of parameters to be read from the IED is always 1.
-                dataRead = new int[Convert.ToInt32(length_1)];                   // Initializing the number of values read from the IED
+                registerCount = Convert.ToUInt16(1);                                  // The number of parameters to be read from the IED is always 1.
+                dataRead = new int[Convert.ToInt32(registerCount)];                   // Initializing the number of values read from the IED
 
 
                 if (nso.Dso.HasProperty("Station_Address"))
                 {
                     stationAdress = nso.Dso.GetPropertyValue("Station_Address").ToString();      // Gets the station address from the NSO object
                 }
-                if (result_1)
+                if (result)
                 {
                     for (int index = 0; index < 3; index++)
                     {
-                        result_1 = commHelper.ReadParameter(Convert.ToByte(stationAdress), (ushort)4, startAddress_1, length_1, ref dataRead);   // Reads the parameters from the IED
-                        if (result_1)
+                        result = commHelper.ReadParameter(Convert.ToByte(stationAdress), (ushort)4, startAddress, registerCount, ref dataRead);   // Reads the parameters from the IED
+                        if (result)
                         {
                             break;
                         }
                     }
                 }
-                if (result_1)
+                if (result)
                 {
                     versionString = Convert.ToString(dataRead[0], 16);                            // Converts the version to a hex string
-                    length_3 = versionString.Length;
-                    for (int index = 0; index < (4 - length_3 ); index++)
+                    versionLength = versionString.Length;
+                    for (int index = 0; index < (4 - versionLength ); index++)
                     {
                         versionString = "0" + versionString;
                     }
                     if (versionString.Length == 4)
                     {
                         var versionAfterDecimal = Convert.ToString(Convert.ToInt32(versionString.Substring(2, 2), 16));
-                        Version = versionString.Substring(0, 2) + "." + versionAfterDecimal;   // Type conversion (Retrieve the values required)
-                        s_Version_03_00 = Version;
+                        iedVersion = versionString.Substring(0, 2) + "." + versionAfterDecimal;   // Type conversion (Retrieve the values required)
                     }
 
                 }               
@@ -317,7 +312,7 @@ namespace DRAVEVIO.PCM.COUGAR.TransactionDispatcher
             {
             }
            
-            return s_Version_03_00;                                                  // Returns the version of the device
+            return iedVersion;                                                  // Returns the version of the device
         }
     }
 }

@@ -51,28 +51,28 @@ namespace PST
                 {
                     if (String.Compare(objectNode.Attributes["type"].Value, "FUNCTION", StringComparison.InvariantCultureIgnoreCase) == 0)
                     {
-                        foreach (XmlNode node_6 in objectNode.ChildNodes)
+                        foreach (XmlNode objectChild in objectNode.ChildNodes)
                         {
-                            if (node_6.NodeType != XmlNodeType.Comment)
+                            if (objectChild.NodeType != XmlNodeType.Comment)
                             {
-                                if (node_6.Name.Equals("commonSA:Name"))
+                                if (objectChild.Name.Equals("commonSA:Name"))
                                 {
                                     try
                                     {
-                                        menuRootReferenceName = (node_6.InnerText).ToUpperInvariant();
+                                        menuRootReferenceName = (objectChild.InnerText).ToUpperInvariant();
                                     }
                                     catch
                                     {
                                     }
                                 }
-                                else if (node_6.Name.Equals("commonSA:Node"))
+                                else if (objectChild.Name.Equals("commonSA:Node"))
                                 {
                                     try
                                     {
-                                        if (node_6.Attributes["descId"] != null)
+                                        if (objectChild.Attributes["descId"] != null)
                                         {
-                                            if ((resourceManager != null) && (resourceManager.GetString(node_6.Attributes["descId"].Value, null) != null)) captionForFirstMenuItem = resourceManager.GetString(node_6.Attributes["descId"].Value, null);
-                                            else captionForFirstMenuItem = node_6.Attributes["descId"].Value;
+                                            if ((resourceManager != null) && (resourceManager.GetString(objectChild.Attributes["descId"].Value, null) != null)) captionForFirstMenuItem = resourceManager.GetString(objectChild.Attributes["descId"].Value, null);
+                                            else captionForFirstMenuItem = objectChild.Attributes["descId"].Value;
                                         }
                                     }
                                     catch
@@ -83,44 +83,44 @@ namespace PST
                                     {
                                         if ((captionForFirstMenuItem == null) || (captionForFirstMenuItem == ""))
                                         {
-                                            if ((resourceManager != null) && (resourceManager.GetString(node_6.Attributes["id"].Value, null) != null))
-                                                captionForFirstMenuItem = resourceManager.GetString(node_6.Attributes["id"].Value, null);
+                                            if ((resourceManager != null) && (resourceManager.GetString(objectChild.Attributes["id"].Value, null) != null))
+                                                captionForFirstMenuItem = resourceManager.GetString(objectChild.Attributes["id"].Value, null);
                                             else
-                                                captionForFirstMenuItem = node_6.Attributes["id"].Value;
+                                                captionForFirstMenuItem = objectChild.Attributes["id"].Value;
                                         }
                                     }
                                     catch
                                     {
                                     }
                                 }
-                                else if (node_6.Name.Equals("commonSA:Menu"))
+                                else if (objectChild.Name.Equals("commonSA:Menu"))
                                 {
-                                    foreach (XmlNode node_7 in node_6.ChildNodes)
+                                    foreach (XmlNode innerChild in objectChild.ChildNodes)
                                     {
-                                        if (node_7.NodeType != XmlNodeType.Comment)
+                                        if (innerChild.NodeType != XmlNodeType.Comment)
                                         {
-                                            if (String.Compare(node_7.Attributes["name"].Value, menuRootReferenceName, true) == 0)
+                                            if (String.Compare(innerChild.Attributes["name"].Value, menuRootReferenceName, true) == 0)
                                             {
 
                                                 // The first menu item has no submenu
-                                                menuRootNode = node_7;
+                                                menuRootNode = innerChild;
 
                                                 // set the first menu id
-                                                if ((resourceManager != null) && (resourceManager.GetString(node_7.Attributes["id"].Value, null) != null))
-                                                    firstMenuID = resourceManager.GetString(node_7.Attributes["id"].Value, null);
+                                                if ((resourceManager != null) && (resourceManager.GetString(innerChild.Attributes["id"].Value, null) != null))
+                                                    firstMenuID = resourceManager.GetString(innerChild.Attributes["id"].Value, null);
                                                 else
-                                                    firstMenuID = node_7.Attributes["id"].Value;
+                                                    firstMenuID = innerChild.Attributes["id"].Value;
 
-                                                if (String.Compare(menuRootReferenceName, node_6.Attributes["id"].Value, true) == 0)
+                                                if (String.Compare(menuRootReferenceName, objectChild.Attributes["id"].Value, true) == 0)
                                                 {
                                                     hasFistTopMenu = true;
                                                 }
 
                                                 break;
                                             }
-                                            else if (node_7.HasChildNodes)
+                                            else if (innerChild.HasChildNodes)
                                             {
-                                                XmlNode testNode = this.GetFirstNonCommentChildNode(node_7);
+                                                XmlNode testNode = this.GetFirstNonCommentChildNode(innerChild);
                                                 if ((testNode != null) && (testNode.Attributes != null) && (testNode.Attributes["name"] != null) && (String.Compare(testNode.Attributes["name"].Value, menuRootReferenceName, true) == 0))
                                                 {
 
@@ -133,7 +133,7 @@ namespace PST
                                                     else
                                                         firstMenuID = testNode.Attributes["id"].Value;
 
-                                                    if (String.Compare(menuRootReferenceName, node_6.Attributes["id"].Value, true) == 0)
+                                                    if (String.Compare(menuRootReferenceName, objectChild.Attributes["id"].Value, true) == 0)
                                                     {
                                                         hasFistTopMenu = true;
                                                     }
@@ -147,7 +147,7 @@ namespace PST
                                                     {
 
                                                         // The first menu item has a submenu, this submenu's name is not the one which is referenced in the top node, leave it anonymys
-                                                        menuRootNode = this.GetFirstNonCommentChildNode(node_6);
+                                                        menuRootNode = this.GetFirstNonCommentChildNode(objectChild);
 
                                                         // set the first menu id
                                                         if ((resourceManager != null) && (resourceManager.GetString(menuRootNode.Attributes["id"].Value, null) != null))
@@ -155,7 +155,7 @@ namespace PST
                                                         else
                                                             firstMenuID = menuRootNode.Attributes["id"].Value;
 
-                                                        if (String.Compare(menuRootReferenceName, node_6.Attributes["id"].Value, true) == 0)
+                                                        if (String.Compare(menuRootReferenceName, objectChild.Attributes["id"].Value, true) == 0)
                                                         {
                                                             hasFistTopMenu = true;
                                                         }
@@ -166,7 +166,7 @@ namespace PST
                                                     {
 
                                                         // The first menu item has a submenu, this submenu's name is not the one which is referenced in the top node, leave it anonymys
-                                                        menuRootNode = this.GetFirstNonCommentChildNode(node_6);
+                                                        menuRootNode = this.GetFirstNonCommentChildNode(objectChild);
 
                                                         // set the first menu id
                                                         if ((resourceManager != null) && (resourceManager.GetString(menuRootNode.Attributes["id"].Value, null) != null))
@@ -174,7 +174,7 @@ namespace PST
                                                         else
                                                             firstMenuID = menuRootNode.Attributes["id"].Value;
 
-                                                        if (String.Compare(menuRootReferenceName, node_6.Attributes["id"].Value, true) == 0)
+                                                        if (String.Compare(menuRootReferenceName, objectChild.Attributes["id"].Value, true) == 0)
                                                         {
                                                             hasFistTopMenu = true;
                                                         }
@@ -185,7 +185,7 @@ namespace PST
                                                 else
                                                 {
 
-                                                    menuRootNode = node_6;
+                                                    menuRootNode = objectChild;
 
                                                     // set the first menu id
                                                     if ((resourceManager != null) && (resourceManager.GetString(menuRootNode.Attributes["id"].Value, null) != null))
@@ -193,7 +193,7 @@ namespace PST
                                                     else
                                                         firstMenuID = menuRootNode.Attributes["id"].Value;
 
-                                                    if (String.Compare(menuRootReferenceName, node_6.Attributes["id"].Value, true) == 0)
+                                                    if (String.Compare(menuRootReferenceName, objectChild.Attributes["id"].Value, true) == 0)
                                                     {
                                                         hasFistTopMenu = true;
                                                         IsMenuItemMovedDown = true;
@@ -204,7 +204,7 @@ namespace PST
                                             }
                                             else
                                             {
-                                                menuRootNode = node_6;
+                                                menuRootNode = objectChild;
 
                                                 if ((resourceManager != null) && (this.GetFirstNonCommentChildNode(objectNode).Attributes["id"] != null) && (resourceManager.GetString(this.GetFirstNonCommentChildNode(objectNode).Attributes["id"].Value, null) != null))
                                                     firstMenuID = resourceManager.GetString(this.GetFirstNonCommentChildNode(objectNode).Attributes["id"].Value, null);
@@ -217,7 +217,7 @@ namespace PST
                                                     firstMenuID = menuRootNode.Attributes["name"].Value;
                                                 }
 
-                                                if (String.Compare(menuRootReferenceName, node_6.Attributes["id"].Value, true) == 0)
+                                                if (String.Compare(menuRootReferenceName, objectChild.Attributes["id"].Value, true) == 0)
                                                 {
                                                     hasFistTopMenu = true;
                                                     IsMenuItemMovedDown = true;
@@ -238,33 +238,33 @@ namespace PST
                 {
                     if (String.Compare(objectNode.Attributes["type"].Value, "FUNCTIONGROUP", StringComparison.InvariantCultureIgnoreCase) == 0)
                     {
-                        foreach (XmlNode node_6 in objectNode.ChildNodes)
+                        foreach (XmlNode objectChild in objectNode.ChildNodes)
                         {
-                            if (node_6.NodeType != XmlNodeType.Comment)
+                            if (objectChild.NodeType != XmlNodeType.Comment)
                             {
-                                if (node_6.Name.Equals("commonSA:Name"))
+                                if (objectChild.Name.Equals("commonSA:Name"))
                                 {
                                     try
                                     {
                                         // If the parent function and the parent function group having same referencename
-                                        if (String.Compare(node_6.InnerText, menuRootReferenceName, true) == 0)
+                                        if (String.Compare(objectChild.InnerText, menuRootReferenceName, true) == 0)
                                         {
-                                            foreach (XmlNode node_7 in node_6.ParentNode.ChildNodes)
+                                            foreach (XmlNode innerChild in objectChild.ParentNode.ChildNodes)
                                             {
-                                                if (node_7.Name.Equals("commonSA:Node"))
+                                                if (innerChild.Name.Equals("commonSA:Node"))
                                                 {
 
                                                     // get the commonSA:Node name in the parent functiongroup
-                                                    groupMenuRootReferenceName = node_7.Attributes["name"].Value;
+                                                    groupMenuRootReferenceName = innerChild.Attributes["name"].Value;
 
                                                     try
                                                     {
-                                                        if (node_7.Attributes["descId"] != null)
+                                                        if (innerChild.Attributes["descId"] != null)
                                                         {
-                                                            if ((resourceManager != null) && (resourceManager.GetString(node_7.Attributes["descId"].Value, null) != null))
-                                                                captionForGroupMenuItem = resourceManager.GetString(node_7.Attributes["descId"].Value, null);
+                                                            if ((resourceManager != null) && (resourceManager.GetString(innerChild.Attributes["descId"].Value, null) != null))
+                                                                captionForGroupMenuItem = resourceManager.GetString(innerChild.Attributes["descId"].Value, null);
                                                             else
-                                                                captionForGroupMenuItem = node_7.Attributes["descId"].Value;
+                                                                captionForGroupMenuItem = innerChild.Attributes["descId"].Value;
                                                         }
                                                     }
                                                     catch
@@ -275,10 +275,10 @@ namespace PST
                                                     {
                                                         if ((captionForGroupMenuItem == null) || (captionForGroupMenuItem == ""))
                                                         {
-                                                            if ((resourceManager != null) && (resourceManager.GetString(node_7.Attributes["id"].Value, null) != null))
-                                                                captionForGroupMenuItem = resourceManager.GetString(node_7.Attributes["id"].Value, null);
+                                                            if ((resourceManager != null) && (resourceManager.GetString(innerChild.Attributes["id"].Value, null) != null))
+                                                                captionForGroupMenuItem = resourceManager.GetString(innerChild.Attributes["id"].Value, null);
                                                             else
-                                                                captionForGroupMenuItem = node_7.Attributes["id"].Value;
+                                                                captionForGroupMenuItem = innerChild.Attributes["id"].Value;
                                                         }
                                                     }
                                                     catch

@@ -51,7 +51,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
             Guid devicenso;
             string originalValue = string.Empty;
             bool isNodeProcessed = false;
-            string lineup = "0";
+            string cases = "0";
             OrderCodeVersionInfo orderCodeVersionInfo = null;
             string path = string.Empty;
             string resourcePath = string.Empty;
@@ -236,7 +236,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
 
                                         if (xmlTextReader.Prefix.Equals("commonSA") && xmlTextReader.LocalName.Equals("Parameter") && xmlTextReader.NodeType != XmlNodeType.EndElement)
                                         {
-                                            lineup = xmlTextReader.GetAttribute("cases");
+                                            cases = xmlTextReader.GetAttribute("cases");
                                             originalValue = xmlTextReader.ReadOuterXml();
                                             isNodeProcessed = true;
                                             parameterValue = string.Empty;
@@ -261,7 +261,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
                                                 }
                                             }
                                             PST.ParameterData p = null;
-                                            p = new PST.ParameterData(lineup, originalValue, rm, nso, multiply);
+                                            p = new PST.ParameterData(cases, originalValue, rm, nso, multiply);
                                             if (String.Compare(p.NativeName, "LD0.LLN0.SGCB.ActSG", StringComparison.InvariantCultureIgnoreCase) == 0)
                                             {
                                                 string maxvalue = (p.MaximumValue).ToString();
