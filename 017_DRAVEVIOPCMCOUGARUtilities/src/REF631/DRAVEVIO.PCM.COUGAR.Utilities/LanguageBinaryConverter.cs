@@ -31,8 +31,6 @@ namespace DRAVEVIO.PCM.COUGAR.Utilities
             string stdHashCode = string.Empty;
             string FontId = string.Empty;
             string binNumOfStrings = string.Empty;
-            string instanceHashCodeStr = string.Empty;
-            string typeValue = string.Empty;
             string NA = @"#""";
             string sign = @"""";
             int count = 0;
@@ -298,11 +296,6 @@ namespace DRAVEVIO.PCM.COUGAR.Utilities
             bool flag = false;
             string text = string.Empty;
 
-            string folderPath1 = string.Empty;
-            string folderPath2 = string.Empty;
-            string FolderPath3 = string.Empty;
-            string csvFileSavingName = string.Empty;
-            string instanceHashCodeStr = string.Empty;
 
             string VerStr = string.Empty;
             string DateTimeStr = string.Empty;

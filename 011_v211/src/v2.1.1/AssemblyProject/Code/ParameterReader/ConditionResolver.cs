@@ -84,7 +84,7 @@ namespace PST
                 string condition = oper;
 
                 // Checking if the Parameter is present.
-                double actualValueTest = 0, actualValue = 0;
+                double actualValueTest = 0;
                 if (accountEditedParameters)
                 {
                     IEditedParameter targetParameter = null;

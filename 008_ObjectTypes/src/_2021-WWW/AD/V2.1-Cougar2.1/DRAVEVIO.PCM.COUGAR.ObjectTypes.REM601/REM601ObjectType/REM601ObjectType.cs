@@ -82,7 +82,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
             resourceFileDirectory = "";
             if (nso.Dso.DataStructureObjectType != DRAVEVIO.PCM.Data.EnumTypes.DataStructureObjectType.dstIed)
             {
-                Exceptions.PCMToolMessage Marker_39 = new Exceptions.PCMToolMessage("Tried to get parameter menu from wrong kind of nso (not IED)", Logging.Category.Info);
+                new Exceptions.PCMToolMessage("Tried to get parameter menu from wrong kind of nso (not IED)", Logging.Category.Info);
                 return null;
             }
 
@@ -124,7 +124,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
             }
             catch
             {
-                Exceptions.PCMToolMessage Marker_53 = new Exceptions.PCMToolMessage(resourceManager.GetString("invalidProperties"), Logging.Category.Error);
+                new Exceptions.PCMToolMessage(resourceManager.GetString("invalidProperties"), Logging.Category.Error);
             }
             {
                 string descriptionFilePath = "";
