@@ -229,7 +229,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
             try
             {
                 Image img = System.Drawing.Image.FromFile(Path.Combine(Path.Combine(Path.Combine(DRAVEVIOPath, "FI IED Common"), "Configuration Wizard"), "dravevio_logo.gif"));
-                this.parentWizard.Picture = (Image)img.GetThumbnailImage(64, 32, null, new IntPtr());
+                this.parentWizard.Picture = img.GetThumbnailImage(64, 32, null, new IntPtr());
             }
             catch
             {
@@ -244,7 +244,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
                 Image img = System.Drawing.Image.FromFile(Path.Combine(ConnectivityPackagePath, IEDType + ".jpg"));
                 // resize the image to fit the picture box
                 Size sizeImg = parentWizard.Picture.Size;
-                this.parentWizard.Picture = (Image)img.GetThumbnailImage(sizeImg.Width, sizeImg.Height, null, new IntPtr());
+                this.parentWizard.Picture = img.GetThumbnailImage(sizeImg.Width, sizeImg.Height, null, new IntPtr());
             }
             catch
             {

@@ -83,7 +83,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypesFactory
 
         private string GetREF601Location()
         {
-            string runningLocation = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location.ToString());
+            string runningLocation = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             return Path.GetDirectoryName(Path.GetDirectoryName(runningLocation));
         }
     }

@@ -243,10 +243,10 @@ namespace DRAVEVIO.PCM.COUGAR.DRDispatcher
                         {
                             switch (settings[5])
                             {
-                                case (uint)0: this.SecondaryCurrent = 40; break;
-                                case (uint)1: this.SecondaryCurrent = 80; break;
-                                case (uint)2: this.SecondaryCurrent = 250; break;
-                                case (uint)3: this.SecondaryCurrent = 1250; break;
+                                case 0: this.SecondaryCurrent = 40; break;
+                                case 1: this.SecondaryCurrent = 80; break;
+                                case 2: this.SecondaryCurrent = 250; break;
+                                case 3: this.SecondaryCurrent = 1250; break;
                                 default: break;
                             }
                         }
@@ -254,10 +254,10 @@ namespace DRAVEVIO.PCM.COUGAR.DRDispatcher
                         {
                             switch (settings[5])
                             {
-                                case (uint)0: this.SecondaryCurrent = 12.8; break;
-                                case (uint)1: this.SecondaryCurrent = 25.6; break;
-                                case (uint)2: this.SecondaryCurrent = 80; break;
-                                case (uint)3: this.SecondaryCurrent = 400; break;
+                                case 0: this.SecondaryCurrent = 12.8; break;
+                                case 1: this.SecondaryCurrent = 25.6; break;
+                                case 2: this.SecondaryCurrent = 80; break;
+                                case 3: this.SecondaryCurrent = 400; break;
                                 default: break;
                             }
                         }
@@ -685,48 +685,48 @@ namespace DRAVEVIO.PCM.COUGAR.DRDispatcher
                     currents = new Current();
 
 
-                    currents.I1Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[4], fault.Response[3] }, 0) * phaseCurrentMfactor * (double)Math.Sqrt(2);
-                    currents.I2Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[6], fault.Response[5] }, 0) * phaseCurrentMfactor * (double)Math.Sqrt(2);
-                    currents.I3Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[8], fault.Response[7] }, 0) * phaseCurrentMfactor * (double)Math.Sqrt(2);
-                    currents.I0Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[10], fault.Response[9] }, 0) * IocurrentMfactor * (double)Math.Sqrt(2);
+                    currents.I1Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[4], fault.Response[3] }, 0) * phaseCurrentMfactor * Math.Sqrt(2);
+                    currents.I2Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[6], fault.Response[5] }, 0) * phaseCurrentMfactor * Math.Sqrt(2);
+                    currents.I3Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[8], fault.Response[7] }, 0) * phaseCurrentMfactor * Math.Sqrt(2);
+                    currents.I0Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[10], fault.Response[9] }, 0) * IocurrentMfactor * Math.Sqrt(2);
 
-                    double maxPhase = phaseCurrentMfactor * (double)Math.Sqrt(2);
-                    double maxIo = IocurrentMfactor * (double)Math.Sqrt(2);
+                    double maxPhase = phaseCurrentMfactor * Math.Sqrt(2);
+                    double maxIo = IocurrentMfactor * Math.Sqrt(2);
                     PCMToolMessage pcmDebugMsg2 = new PCMToolMessage(string.Format("AtStartMinus100:: I1={0}, I2={1}, I3={2}, I0={3} ", currents.I1Value / maxPhase, currents.I2Value / maxPhase, currents.I3Value / maxPhase, currents.I0Value / maxIo), Category.Debug);
 
                     faultRecord.CurrentValues.Add(FaultValueAtTypes.AtStartMinus100.ToString(), currents);
 
                     currents = new Current();
-                    currents.I1Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[12], fault.Response[11] }, 0) * phaseCurrentMfactor * (double)Math.Sqrt(2);
-                    currents.I2Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[14], fault.Response[13] }, 0) * phaseCurrentMfactor * (double)Math.Sqrt(2);
-                    currents.I3Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[16], fault.Response[15] }, 0) * phaseCurrentMfactor * (double)Math.Sqrt(2);
-                    currents.I0Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[18], fault.Response[17] }, 0) * IocurrentMfactor * (double)Math.Sqrt(2);
+                    currents.I1Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[12], fault.Response[11] }, 0) * phaseCurrentMfactor * Math.Sqrt(2);
+                    currents.I2Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[14], fault.Response[13] }, 0) * phaseCurrentMfactor * Math.Sqrt(2);
+                    currents.I3Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[16], fault.Response[15] }, 0) * phaseCurrentMfactor * Math.Sqrt(2);
+                    currents.I0Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[18], fault.Response[17] }, 0) * IocurrentMfactor * Math.Sqrt(2);
                     PCMToolMessage pcmDebugMsg3 = new PCMToolMessage(string.Format("AtStart:: I1={0}, I2={1}, I3={2}, I0={3} ", currents.I1Value / maxPhase, currents.I2Value / maxPhase, currents.I3Value / maxPhase, currents.I0Value / maxIo), Category.Debug);
                     faultRecord.CurrentValues.Add(FaultValueAtTypes.AtStart.ToString(), currents);
 
                     currents = new Current();
-                    currents.I1Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[28], fault.Response[27] }, 0) * phaseCurrentMfactor * (double)Math.Sqrt(2);
-                    currents.I2Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[30], fault.Response[29] }, 0) * phaseCurrentMfactor * (double)Math.Sqrt(2);
-                    currents.I3Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[32], fault.Response[31] }, 0) * phaseCurrentMfactor * (double)Math.Sqrt(2);
-                    currents.I0Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[34], fault.Response[33] }, 0) * IocurrentMfactor * (double)Math.Sqrt(2);
+                    currents.I1Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[28], fault.Response[27] }, 0) * phaseCurrentMfactor * Math.Sqrt(2);
+                    currents.I2Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[30], fault.Response[29] }, 0) * phaseCurrentMfactor * Math.Sqrt(2);
+                    currents.I3Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[32], fault.Response[31] }, 0) * phaseCurrentMfactor * Math.Sqrt(2);
+                    currents.I0Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[34], fault.Response[33] }, 0) * IocurrentMfactor * Math.Sqrt(2);
                     PCMToolMessage pcmDebugMsg4 = new PCMToolMessage(string.Format("AtTrip:: I1={0}, I2={1}, I3={2}, I0={3} ", currents.I1Value / maxPhase, currents.I2Value / maxPhase, currents.I3Value / maxPhase, currents.I0Value / maxIo), Category.Debug);
                     faultRecord.CurrentValues.Add(FaultValueAtTypes.AtTrip.ToString(), currents);
 
                     currents = new Current();
 
-                    currents.I1Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[44], fault.Response[43] }, 0) * phaseCurrentMfactor * (double)Math.Sqrt(2);
-                    currents.I2Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[46], fault.Response[45] }, 0) * phaseCurrentMfactor * (double)Math.Sqrt(2);
-                    currents.I3Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[48], fault.Response[47] }, 0) * phaseCurrentMfactor * (double)Math.Sqrt(2);
-                    currents.I0Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[50], fault.Response[49] }, 0) * IocurrentMfactor * (double)Math.Sqrt(2);
+                    currents.I1Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[44], fault.Response[43] }, 0) * phaseCurrentMfactor * Math.Sqrt(2);
+                    currents.I2Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[46], fault.Response[45] }, 0) * phaseCurrentMfactor * Math.Sqrt(2);
+                    currents.I3Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[48], fault.Response[47] }, 0) * phaseCurrentMfactor * Math.Sqrt(2);
+                    currents.I0Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[50], fault.Response[49] }, 0) * IocurrentMfactor * Math.Sqrt(2);
                     PCMToolMessage pcmDebugMsg5 = new PCMToolMessage(string.Format("AtTripPlus80:: I1={0}, I2={1}, I3={2}, I0={3} ", currents.I1Value / maxPhase, currents.I2Value / maxPhase, currents.I3Value / maxPhase, currents.I0Value / maxIo), Category.Debug);
 
                     faultRecord.CurrentValues.Add(FaultValueAtTypes.AtTripPlus80.ToString(), currents);
 
                     currents = new Current();
-                    currents.I1Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[52], fault.Response[51] }, 0) * phaseCurrentMfactor * (double)Math.Sqrt(2);
-                    currents.I2Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[54], fault.Response[53] }, 0) * phaseCurrentMfactor * (double)Math.Sqrt(2);
-                    currents.I3Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[56], fault.Response[55] }, 0) * phaseCurrentMfactor * (double)Math.Sqrt(2);
-                    currents.I0Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[58], fault.Response[57] }, 0) * IocurrentMfactor * (double)Math.Sqrt(2);
+                    currents.I1Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[52], fault.Response[51] }, 0) * phaseCurrentMfactor * Math.Sqrt(2);
+                    currents.I2Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[54], fault.Response[53] }, 0) * phaseCurrentMfactor * Math.Sqrt(2);
+                    currents.I3Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[56], fault.Response[55] }, 0) * phaseCurrentMfactor * Math.Sqrt(2);
+                    currents.I0Value = (double)BitConverter.ToInt16(new byte[2] { fault.Response[58], fault.Response[57] }, 0) * IocurrentMfactor * Math.Sqrt(2);
                     PCMToolMessage pcmDebugMsg6 = new PCMToolMessage(string.Format("AtTripPlus200:: I1={0}, I2={1}, I3={2}, I0={3} ", currents.I1Value / maxPhase, currents.I2Value / maxPhase, currents.I3Value / maxPhase, currents.I0Value / maxIo), Category.Debug);
 
                     faultRecord.CurrentValues.Add(FaultValueAtTypes.AtTripPlus200.ToString(), currents);

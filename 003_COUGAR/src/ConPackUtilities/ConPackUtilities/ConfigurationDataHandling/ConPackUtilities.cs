@@ -110,12 +110,12 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
 
                     if (xmlNode.Attributes[ordIdAttribute] != null)
                     {
-                        lmiInst = new LMIInstance((byte)UInt16.Parse(xmlNode.Attributes[instAttribute].Value), (byte)UInt16.Parse(xmlNode.Attributes[ordIdAttribute].Value), (uint)UInt32.Parse(xmlNode.Attributes[hashCodeAttribute].Value));
+                        lmiInst = new LMIInstance((byte)UInt16.Parse(xmlNode.Attributes[instAttribute].Value), (byte)UInt16.Parse(xmlNode.Attributes[ordIdAttribute].Value), UInt32.Parse(xmlNode.Attributes[hashCodeAttribute].Value));
              
                     }
                     else
                     {
-                        lmiInst = new LMIInstance((byte)UInt16.Parse(xmlNode.Attributes[instAttribute].Value), 0, (uint)UInt32.Parse(xmlNode.Attributes[hashCodeAttribute].Value));
+                        lmiInst = new LMIInstance((byte)UInt16.Parse(xmlNode.Attributes[instAttribute].Value), 0, UInt32.Parse(xmlNode.Attributes[hashCodeAttribute].Value));
                     }
 
                     List<LMIInstance> lmiList;

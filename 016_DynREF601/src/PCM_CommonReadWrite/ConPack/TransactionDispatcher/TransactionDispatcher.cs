@@ -284,7 +284,7 @@ namespace DRAVEVIO.PCM.COUGAR.TransactionDispatcher
                 {
                     for (int index = 0; index < 3; index++)
                     {
-                        result = commHelper.ReadParameter(Convert.ToByte(stationAdress), (ushort)4, startAddress, registerCount, ref dataRead);   // Reads the parameters from the IED
+                        result = commHelper.ReadParameter(Convert.ToByte(stationAdress), 4, startAddress, registerCount, ref dataRead);   // Reads the parameters from the IED
                         if (result)
                         {
                             break;

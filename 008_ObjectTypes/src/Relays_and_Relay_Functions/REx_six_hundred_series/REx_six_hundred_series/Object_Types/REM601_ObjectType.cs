@@ -436,7 +436,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
 
                         foreach (IParameterMenu pMenu in OvMenu.Menus)
                         {
-                            if (string.Compare(pMenu.Caption, (string)resourceManager.GetString("settingGroup") + " " + i, true, CultureInfo.InvariantCulture) == 0)
+                            if (string.Compare(pMenu.Caption, resourceManager.GetString("settingGroup") + " " + i, true, CultureInfo.InvariantCulture) == 0)
                             {
                                 ((PST.ParameterMenu)pMenu).addMenu(newMenu);
                                 menuBuilt = true;
@@ -445,8 +445,8 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
                         }
                         if (!menuBuilt)
                         {
-                            PST.ParameterMenu sgMenu = new PST.ParameterMenu((string)resourceManager.GetString("settingGroup") + " " + i);
-                            sgMenu.Caption = (string)resourceManager.GetString("settingGroup") + " " + i;
+                            PST.ParameterMenu sgMenu = new PST.ParameterMenu(resourceManager.GetString("settingGroup") + " " + i);
+                            sgMenu.Caption = resourceManager.GetString("settingGroup") + " " + i;
                             sgMenu.LinkedParameter = null;
                             sgMenu.Parent = OvMenu.Parent;
                             sgMenu.addMenu(newMenu);

@@ -244,7 +244,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
                         }
                         if (allCollected)
                         {
-                            return (IParameterTypeData[])parameterTypeDatas.ToArray();
+                            return parameterTypeDatas.ToArray();
                         }
                     }
                 }
@@ -376,7 +376,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes.REM601
                 }
                 if (temp2List.Count > 0)
                 {
-                    return (IParameterTypeData[])temp2List.ToArray();
+                    return temp2List.ToArray();
                 }
 
             #endregion

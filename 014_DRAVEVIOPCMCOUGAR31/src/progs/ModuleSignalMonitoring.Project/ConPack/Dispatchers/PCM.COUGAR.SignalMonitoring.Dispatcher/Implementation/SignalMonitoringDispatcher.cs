@@ -162,7 +162,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
             string paramName = String.Empty;
             if (refNso.Dso.HasProperty("Station_Address") == true)
             {
-                ((object)refNso.Dso.GetPropertyValue("Station_Address")).ToString();
+                refNso.Dso.GetPropertyValue("Station_Address").ToString();
             }
 
             foreach (DRAVEVIO.PCM.PCMInterfaces.Tools.MonitoringInterfaces.Module mod in fullSpectrum)
@@ -312,7 +312,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                         lock (readLockObj)
                         {
                             signalsToBeRead = allSignalSupervised;
-                            ReadSignalValues((bool)commHelper.ModbusSession, true);
+                            ReadSignalValues(commHelper.ModbusSession, true);
                         }
                     }
                 }
@@ -419,21 +419,21 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                 regHashTable.Add("3", "1250");
                 if (nso.Dso.HasProperty("Station_Address") == true)
                 {
-                    ((object)nso.Dso.GetPropertyValue("Station_Address")).ToString();
+                    nso.Dso.GetPropertyValue("Station_Address").ToString();
                 }
                 xHandler = new XMLHandling(XMLPath);
                 string iedType = string.Empty;
                 if (nso.Dso.HasProperty("IEDType"))
                 {
-                    iedType = ((object)nso.Dso.GetPropertyValue("IEDType")).ToString();
+                    iedType = nso.Dso.GetPropertyValue("IEDType").ToString();
                 }
                 if (modbusSession)
                 {
-                    xHandler.XmlFiltering(Path.Combine(Path.Combine(Path.Combine(((object)refNso.Dso.GetPropertyValue("Location")).ToString(), SIGNAL_DESC_PATH), "Modbus"), iedType + SIGNAL_FILE_NAME));
+                    xHandler.XmlFiltering(Path.Combine(Path.Combine(Path.Combine(refNso.Dso.GetPropertyValue("Location").ToString(), SIGNAL_DESC_PATH), "Modbus"), iedType + SIGNAL_FILE_NAME));
                 }
                 else
                 {
-                    xHandler.XmlFiltering(Path.Combine(Path.Combine(Path.Combine(((object)refNso.Dso.GetPropertyValue("Location")).ToString(), SIGNAL_DESC_PATH), "IEC103"), iedType + SIGNAL_FILE_NAME));
+                    xHandler.XmlFiltering(Path.Combine(Path.Combine(Path.Combine(refNso.Dso.GetPropertyValue("Location").ToString(), SIGNAL_DESC_PATH), "IEC103"), iedType + SIGNAL_FILE_NAME));
                 }
                 IEC103Signal iec103Signal = null;
                 int type = 0,infNumber=0;
@@ -450,7 +450,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                                 {
                                     if (!paramAddrs.ContainsKey(Convert.ToString(s.ConfigReference)))
                                     {
-                                        paramAddrs.Add(Convert.ToString(s.ConfigReference), (UInt16)0);
+                                        paramAddrs.Add(Convert.ToString(s.ConfigReference), 0);
                                     }
                                 }
                             }
@@ -748,7 +748,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                 {
                     if (nso.Dso.HasProperty("Station_Address") == true)
                     {
-                        stationId = ((object)nso.Dso.GetPropertyValue("Station_Address")).ToString();
+                        stationId = nso.Dso.GetPropertyValue("Station_Address").ToString();
                     }
 
                     uint[] commSettingValues = commHelper.ReadSettings(nso, stationId);
@@ -909,7 +909,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                 {
                     if (nso.Dso.HasProperty("Station_Address") == true)
                     {
-                        stationId = ((object)nso.Dso.GetPropertyValue("Station_Address")).ToString();
+                        stationId = nso.Dso.GetPropertyValue("Station_Address").ToString();
                     }
                     numOfRegistersToRead = Convert.ToUInt16(1);
                     commSettingValues = new int[Convert.ToInt32(numOfRegistersToRead)];
@@ -926,7 +926,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                             {
                                 status = false;
                                 Thread.Sleep(20);
-                                status = commHelper.ReadParameter(Convert.ToByte(stationId), 4, (ushort)52, numOfRegistersToRead, ref commSettingValues, true);
+                                status = commHelper.ReadParameter(Convert.ToByte(stationId), 4, 52, numOfRegistersToRead, ref commSettingValues, true);
                                 if (status)
                                 {
                                     if (!commSettingValues[0].Equals(0))
@@ -945,7 +945,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                             {
                                 status = false;
                                 Thread.Sleep(20);
-                                status = commHelper.ReadParameter(Convert.ToByte(stationId), 4, (ushort)53, numOfRegistersToRead, ref commSettingValues, true);
+                                status = commHelper.ReadParameter(Convert.ToByte(stationId), 4, 53, numOfRegistersToRead, ref commSettingValues, true);
                                 if (status)
                                 {
                                     ctRatio = commSettingValues[0];
@@ -957,7 +957,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                             {
                                 status = false;
                                 Thread.Sleep(20);
-                                status = commHelper.ReadParameter(Convert.ToByte(stationId), 4, (ushort)55, numOfRegistersToRead, ref commSettingValues, true);
+                                status = commHelper.ReadParameter(Convert.ToByte(stationId), 4, 55, numOfRegistersToRead, ref commSettingValues, true);
                                 if (status)
                                 {
                                     vtRatio = commSettingValues[0];
@@ -971,7 +971,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                                 for (int count = 0; count < 3; count++)
                                 {
                                     Thread.Sleep(20);
-                                    status = commHelper.ReadParameter(Convert.ToByte(stationId), 4, (ushort)33, numOfRegistersToRead, ref commSettingValues, true);
+                                    status = commHelper.ReadParameter(Convert.ToByte(stationId), 4, 33, numOfRegistersToRead, ref commSettingValues, true);
                                     if (status)
                                     {
                                         unvEFConf = commSettingValues[0];
@@ -1019,13 +1019,13 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                                     }
                                 }
                             }
-                           if (((object)nso.Dso.GetPropertyValue("IEDType")).ToString().Equals("REM601"))
+                           if (nso.Dso.GetPropertyValue("IEDType").ToString().Equals("REM601"))
                            {
                                for (int count = 0; count < 3; count++)
                                {
                                    status = false;
                                    Thread.Sleep(20);
-                                   status = commHelper.ReadParameter(Convert.ToByte(stationId), 4, (ushort)4907, numOfRegistersToRead, ref commSettingValues, true);
+                                   status = commHelper.ReadParameter(Convert.ToByte(stationId), 4, 4907, numOfRegistersToRead, ref commSettingValues, true);
                                    if (status)
                                    {
                                        is_200V_UNV_EF = commSettingValues[0];
@@ -1229,7 +1229,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
             {
                 if (nso.Dso.HasProperty("IEDType"))
                 {
-                    IEDType = ((object)nso.Dso.GetPropertyValue("IEDType")).ToString();
+                    IEDType = nso.Dso.GetPropertyValue("IEDType").ToString();
                 }
             }
             catch
@@ -1254,8 +1254,8 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
             }
             try
             {
-                minRate = (int)100;
-                maxRate = (int)5000;
+                minRate = 100;
+                maxRate = 5000;
             }
             catch
             {
@@ -1370,14 +1370,14 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                     {
                         int cntSignals;
                         string iedType = "";
-                        iedType = ((object)refNso.Dso.GetPropertyValue("IEDType")).ToString();
+                        iedType = refNso.Dso.GetPropertyValue("IEDType").ToString();
                         if (modbusSession)
                         {
-                            xHandler.XmlFiltering(Path.Combine(Path.Combine(Path.Combine(((object)refNso.Dso.GetPropertyValue("Location")).ToString(), SIGNAL_DESC_PATH), "Modbus"), iedType + SIGNAL_FILE_NAME));
+                            xHandler.XmlFiltering(Path.Combine(Path.Combine(Path.Combine(refNso.Dso.GetPropertyValue("Location").ToString(), SIGNAL_DESC_PATH), "Modbus"), iedType + SIGNAL_FILE_NAME));
                         }
                         else
                         {
-                            xHandler.XmlFiltering(Path.Combine(Path.Combine(Path.Combine(((object)refNso.Dso.GetPropertyValue("Location")).ToString(), SIGNAL_DESC_PATH), "IEC103"), iedType + SIGNAL_FILE_NAME));
+                            xHandler.XmlFiltering(Path.Combine(Path.Combine(Path.Combine(refNso.Dso.GetPropertyValue("Location").ToString(), SIGNAL_DESC_PATH), "IEC103"), iedType + SIGNAL_FILE_NAME));
                         }
                         modulesList3 = xHandler.GetModulesWithCases(iedType, validModuleNames, ref signalForceHash, out cntSignals, this.channelTypeMappings, refNso);
                         this.cntSignals = cntSignals;
@@ -1392,11 +1392,11 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                     int cntSignals;
                     if (modbusSession)
                     {
-                        xHandler.XmlFiltering(Path.Combine(Path.Combine(Path.Combine(((object)refNso.Dso.GetPropertyValue("Location")).ToString(), SIGNAL_DESC_PATH), "Modbus"), iedType + SIGNAL_FILE_NAME));
+                        xHandler.XmlFiltering(Path.Combine(Path.Combine(Path.Combine(refNso.Dso.GetPropertyValue("Location").ToString(), SIGNAL_DESC_PATH), "Modbus"), iedType + SIGNAL_FILE_NAME));
                     }
                     else
                     {
-                        xHandler.XmlFiltering(Path.Combine(Path.Combine(Path.Combine(((object)refNso.Dso.GetPropertyValue("Location")).ToString(), SIGNAL_DESC_PATH), "IEC103"), iedType + SIGNAL_FILE_NAME));
+                        xHandler.XmlFiltering(Path.Combine(Path.Combine(Path.Combine(refNso.Dso.GetPropertyValue("Location").ToString(), SIGNAL_DESC_PATH), "IEC103"), iedType + SIGNAL_FILE_NAME));
                     }
                     modulesList3 = xHandler.GetModulesWithCases(iedType, validModuleNames, ref signalForceHash, out cntSignals, this.channelTypeMappings, refNso);
                     this.cntSignals = cntSignals;
@@ -1500,7 +1500,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
             {
                 if (refNso.Dso.HasProperty("IEDType") == true)
                 {
-                    IEDType = ((object)refNso.Dso.GetPropertyValue("IEDType")).ToString();
+                    IEDType = refNso.Dso.GetPropertyValue("IEDType").ToString();
                    
                 }
               
@@ -1646,7 +1646,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                     measurand.IsValid = true;
                     if ((chan.Type != ChannelType.Input) && (chan.Type != ChannelType.Output))
                     {
-                        measurand.Value = Convert.ToDouble(((object)(values[0])), numberFormatInfo);
+                        measurand.Value = Convert.ToDouble(values[0], numberFormatInfo);
                     }
                 }
                 else
@@ -1673,7 +1673,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
             bool found = false;
             IPCMNavigatorStructureObject tempNso = null;
             string protocol = "";
-            if (!((object)nso.Kernel.Navigator.ActiveStructure).Equals(DataStructureType.CompositeStructure))
+            if (!nso.Kernel.Navigator.ActiveStructure.Equals(DataStructureType.CompositeStructure))
             {
 
                 IPCMNavigatorStructure[] structs = nso.Kernel.Navigator.GetStructures();
@@ -2512,7 +2512,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
         {
             try
             {
-                iedType = ((object)nso.Dso.GetPropertyValue("IEDType")).ToString();
+                iedType = nso.Dso.GetPropertyValue("IEDType").ToString();
                 if (iedType != null)
                 {
                     if (iedType.EndsWith("601"))
@@ -2563,7 +2563,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
             {
                 if (refNso.Dso.HasProperty("Station_Address") == true)
                 {
-                    stationAddress = ((object)refNso.Dso.GetPropertyValue("Station_Address")).ToString();
+                    stationAddress = refNso.Dso.GetPropertyValue("Station_Address").ToString();
                 }
 
                 foreach (Signal signal in signals)
@@ -2585,11 +2585,11 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                                 {
                                     if (signal.SignalPredefinedStates == null)
                                     {
-                                        actVal = Convert.ToInt32(Convert.ToBoolean(((object)signal.Value).ToString()));
+                                        actVal = Convert.ToInt32(Convert.ToBoolean(signal.Value.ToString()));
                                     }
                                     else
                                     {
-                                        actVal = Convert.ToInt32(((object)signal.CurrentSignalState.ID).ToString());
+                                        actVal = Convert.ToInt32(signal.CurrentSignalState.ID.ToString());
                                     }
                                 }
                                 catch
@@ -2666,7 +2666,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                 if (commHelper != null)
                 {
                     statusValue = (bool)commHelper.IsDeviceOnline(refNso, ConPackUtilities.ConnPackDispatcher.MON);
-                    modbus = (bool)commHelper.ModbusSession;
+                    modbus = commHelper.ModbusSession;
                 }
                 if (statusValue)
                 {
@@ -2723,15 +2723,15 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                 string iedType = string.Empty;
                 if (refNso.Dso.HasProperty("IEDType"))
                 {
-                    iedType = ((object)refNso.Dso.GetPropertyValue("IEDType")).ToString();
+                    iedType = refNso.Dso.GetPropertyValue("IEDType").ToString();
                 }
                 if (communicationSession)
                 {
-                    xHandler.XmlFiltering(Path.Combine(Path.Combine(Path.Combine(((object)refNso.Dso.GetPropertyValue("Location")).ToString(), SIGNAL_DESC_PATH), "Modbus"), iedType + SIGNAL_FILE_NAME));
+                    xHandler.XmlFiltering(Path.Combine(Path.Combine(Path.Combine(refNso.Dso.GetPropertyValue("Location").ToString(), SIGNAL_DESC_PATH), "Modbus"), iedType + SIGNAL_FILE_NAME));
                 }
                 else
                 {
-                    xHandler.XmlFiltering(Path.Combine(Path.Combine(Path.Combine(((object)refNso.Dso.GetPropertyValue("Location")).ToString(), SIGNAL_DESC_PATH), "IEC103"), iedType + SIGNAL_FILE_NAME));
+                    xHandler.XmlFiltering(Path.Combine(Path.Combine(Path.Combine(refNso.Dso.GetPropertyValue("Location").ToString(), SIGNAL_DESC_PATH), "IEC103"), iedType + SIGNAL_FILE_NAME));
                 }
                 foreach (Module mod in signalsToBeRead)
                 {
@@ -2745,7 +2745,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                                 {
                                     if (!paramAddrs.ContainsKey(Convert.ToString(s.ConfigReference)))
                                     {
-                                        paramAddrs.Add(Convert.ToString(s.ConfigReference), (UInt16)0);
+                                        paramAddrs.Add(Convert.ToString(s.ConfigReference), 0);
                                     }
                                 }
                             }
@@ -2783,9 +2783,9 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                             {
                                 if (refNso.Dso.HasProperty("Station_Address") == true)
                                 {
-                                    stationId = ((object)refNso.Dso.GetPropertyValue("Station_Address")).ToString();
+                                    stationId = refNso.Dso.GetPropertyValue("Station_Address").ToString();
                                 }
-                                paramName = ((object)signal.ConfigReference).ToString();
+                                paramName = signal.ConfigReference.ToString();
                                 if (paramAddrs.ContainsKey(paramName))
                                 {
                                     numOfRegistersToRead = paramAddrs[paramName];
@@ -2831,7 +2831,7 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                             }
                             if (statusValue == true)
                             {
-                                parameterReadDuration = (int)((TimeSpan)(DateTime.Now - startDateTime)).TotalMilliseconds;
+                                parameterReadDuration = (int)(DateTime.Now - startDateTime).TotalMilliseconds;
                                 exceptionCounter = 0;
                                 if ((c.Type == ChannelType.Input) || (c.Type == ChannelType.Output))
                                 {
@@ -2900,12 +2900,12 @@ namespace DRAVEVIO.PCM.COUGAR.SignalMonitoringDispatcher
                                 {
                                     foreach (SignalState state in signal.SignalPredefinedStates)
                                     {
-                                        ((object)tmpSig.Value).ToString();
-                                        if (String.Compare(((object)tmpSig.Value).ToString(), "false", StringComparison.InvariantCultureIgnoreCase) == 0)
+                                        tmpSig.Value.ToString();
+                                        if (String.Compare(tmpSig.Value.ToString(), "false", StringComparison.InvariantCultureIgnoreCase) == 0)
                                         {
                                             tmpSig.Value = false;
                                         }
-                                        else if (String.Compare(((object)tmpSig.Value).ToString(), "true", StringComparison.InvariantCultureIgnoreCase) == 0)
+                                        else if (String.Compare(tmpSig.Value.ToString(), "true", StringComparison.InvariantCultureIgnoreCase) == 0)
                                         {
                                             tmpSig.Value = true;
                                         }
