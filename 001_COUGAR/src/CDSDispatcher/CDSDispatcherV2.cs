@@ -309,7 +309,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
 
     private static COUGAR.ObjectTypes.IPropertyDescriptor GetPropertyDescriptor(IPCMNavigatorStructureObject nso)
     {
-      while ((int)nso.PCMObjectType.Type != 400)
+      while (nso.PCMObjectType.Type != DRAVEVIO.PCM.Data.EnumTypes.DataStructureObjectType.IED)
       {
         nso = nso.GetParent();
         if (nso == null)

@@ -419,7 +419,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
             }
             ConPackUtilities.SetIsLrSupportedProperty(nso);
             //Set IEDVariant property to IEC/ANSI
-            if (nso != null && (int)nso.Dso.DataStructureObjectType == 400)
+            if (nso != null && nso.Dso.DataStructureObjectType == DataStructureObjectType.IED)
             {
                 if (nso.Dso.HasProperty("IEDVariant") == true)
                 {

@@ -27,7 +27,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                 //if Hierarchy View is 'STA', then the variable is to be enabled only if the view is STA
                 if (view.Equals("STA"))
                 {
-                    pcmDataVisibility = (PCMDataVisibility)0;
+                    pcmDataVisibility = PCMDataVisibility.None;
                 }
                 //if Hierarchy View is 'GOOSE', then the variable is to be enabled if the view is either STA or GOOSE
                 else if (view.Equals("GOOSE"))
@@ -145,7 +145,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                                     // Default PCM Variable visibility
                                     if (!isStatic)
                                     {
-                                        _signalPcmDataVisibility = (PCMDataVisibility)1023;
+                                        _signalPcmDataVisibility = PCMDataVisibility.All;
                                     }
                                     else
                                     {
@@ -163,7 +163,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                                     {
                                         protocolSignals.Remove(sourcePin);
                                     }
-                                    else if ((_signalPcmDataVisibility & (PCMDataVisibility)4) != 0)
+                                    else if ((_signalPcmDataVisibility & PCMDataVisibility.Protocol) != 0)
                                     {
                                         _signalPcmDataVisibility = _signalPcmDataVisibility - 4;
                                     }
@@ -232,7 +232,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                         // Default PCM Variable visibility
                         if (!isStatic)
                         {
-                            _signalPcmDataVisibility = (PCMDataVisibility)1023;
+                            _signalPcmDataVisibility = PCMDataVisibility.All;
                         }
                         else
                         {
@@ -250,7 +250,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                         {
                             protocolSignals.Remove(sourcePin);
                         }
-                        else if ((_signalPcmDataVisibility & (PCMDataVisibility)4) != 0)
+                        else if ((_signalPcmDataVisibility & PCMDataVisibility.Protocol) != 0)
                         {
                             _signalPcmDataVisibility = _signalPcmDataVisibility - 4;
                         }
@@ -329,7 +329,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                 {
                     protocolSignals.Remove(sourcePin);
                 }
-                else if ((_signalPcmDataVisibility & (PCMDataVisibility)4) != 0)
+                else if ((_signalPcmDataVisibility & PCMDataVisibility.Protocol) != 0)
                 {
                     _signalPcmDataVisibility = _signalPcmDataVisibility - 4;
                 }
@@ -395,7 +395,7 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                 {
                     protocolSignals.Remove(sourcePin);
                 }
-                else if ((_signalPcmDataVisibility & (PCMDataVisibility)4) != 0)
+                else if ((_signalPcmDataVisibility & PCMDataVisibility.Protocol) != 0)
                 {
                     _signalPcmDataVisibility = _signalPcmDataVisibility - 4;
                 }

@@ -554,7 +554,7 @@
             {
                 ArrayList appIdNsoList = new ArrayList();
                 if (nso.Dso.DataStructureObjectType == DataStructureObjectType.AppIDReference ||
-                     (int)nso.PCMObjectType.Type == 1040)
+                     nso.PCMObjectType.Type == DataStructureObjectType.LogicalNode)
                 {
                     appIdNsoList.Add(nso);
                 }
