@@ -486,7 +486,8 @@ namespace DRAVEVIO.PCM.COUGAR.CDSDispatcher
                 XmlNode doiNodeLoc = null;
                 XmlNode signalNodeLoc = null;
 
-                string name = signalNode.InnerText.Split(new char[] { '.' }).Length > 2 ? signalNode.InnerText.Split(new char[] { '.' })[2] : string.Empty;
+                string[] nameParts = signalNode.InnerText.Split(new char[] { '.' });
+                string name = nameParts.Length > 2 ? nameParts[2] : string.Empty;
                 bool found = false;
 
 
