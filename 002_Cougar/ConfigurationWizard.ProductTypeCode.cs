@@ -380,11 +380,10 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
             }
         }
 
-        private List<string> PreselectOptions(string t_prodTypeCode, ref List<string> l_Verified_Options)
+        private List<string> PreselectOptions(string t_prodTypeCode)
         {
             List<string> t_Options = new List<string>();
             char[] split_chrs = new char[] { '+' };
-            int p;
             string basicUnitCode = "";
             string[] splitted = t_prodTypeCode.Split(split_chrs);
             int prodTypeCodeIndex = 0;
@@ -416,8 +415,6 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
             if (basicUnitCode == "")
                 prodTypeCodeIndex = 0;
 
-            p = 0;
-            
             foreach (OptionCodeGroup optCodeGroup in l_ProductTypeCodes[prodTypeCodeIndex].OptionCodeGroups)
             {
                 if (optCodeGroup.OptionCodes.Count == 1)
@@ -437,7 +434,6 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
                     }
                     t_Options.Add(t_Option);
                 }
-                ++p;
             }
             return t_Options;
         }
@@ -446,7 +442,6 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
         {
             int r = 0;
             string t_BasicUnitCode = "";
-            List<string> AllPossibleOptions = new List<string>();
             List<string> l_NewVerifiedOptionCodes = new List<string>();
             List<string> l_PreselectedOptions = null; // Note: Do not use new List<string> as this inits the list
 
@@ -460,7 +455,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
                 rxtProdTypeCode.Text = rxtProdTypeCode.Text.Remove(rxtProdTypeCode.Text.IndexOf('\n'), 1);
 
             // Check selections valid setting prod code to the list, option code verify
-            l_PreselectedOptions = PreselectOptions(rxtProdTypeCode.Text , ref AllPossibleOptions);
+            l_PreselectedOptions = PreselectOptions(rxtProdTypeCode.Text);
 
             // Set BU data from the product type code to the combo box
             if (t_BasicUnitCode != "")
