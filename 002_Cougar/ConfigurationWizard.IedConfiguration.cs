@@ -397,7 +397,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
             {
                 OptionSetConfiguration osc=null;
                 string productCode=string.Empty;
-                GetCompositionCodeFromFields();
+                productCode = GetCompositionCodeFromFields();
                 if (ConPackUtilities.ConPackUtilities.OrderNumber.l_ProductTypeCodes != null)
                 { 
                     productCode = this.FormProductTypeCode(nso);

@@ -194,6 +194,7 @@ namespace COUGAR.Tests
 
                 run.Type("txtAnalogInputOutput", "F4");
                 Assert.True(run.Wizard.NextButton.Enabled);
+                Assert.Equal("REM601CF446CB1NH", run.Value("ProductTypeCode"));
 
                 run.Type("txtStandard", "Z");
                 Assert.Equal(Color.Yellow, run.Find<TextBox>("txtStandard").BackColor);
