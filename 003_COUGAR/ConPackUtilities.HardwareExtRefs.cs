@@ -51,7 +51,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
                         {
                             signalpath = "";
                             src = null;
-                            targetSignals = new List<IConnectableObject>();
+                            targetSignals = new List<IConnectableObject> { t };
                             not = false;
                             refTarget.Clear();
                             logic = "OR";
