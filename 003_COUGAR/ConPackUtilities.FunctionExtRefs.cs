@@ -557,7 +557,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConPackUtilities
                             }
                             desRefSig.ExecutionOrder = desExecutionOrder;
                             ExtRefObject extRef = new ExtRefObject(srcRefSig, desRefSig);
-                            if (isConvertionFunc)
+                            if (isConvertionFunc || actSignal.FBlock.GetTypeDescriptor().LogicType != LogicType.NoLogic)
                             {
                                 if (!internalTypeNames.ContainsKey(srcRefFbType))
                                 {
