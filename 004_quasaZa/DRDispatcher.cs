@@ -234,6 +234,7 @@ namespace DRAVEVIO.PCM.COUGAR.DRDispatcher
                     this.SecondaryCurrent = settings[0];
                     this.PrimaryCurrent = settings[1];
                     this.Frequency = settings[4] == 0 ? 50 : 60;
+                    this.IoPrimaryCurrent = settings[3];
                     retVal = true;
 
                     if (this.SecondaryCurrent.Equals(0))
@@ -261,6 +262,10 @@ namespace DRAVEVIO.PCM.COUGAR.DRDispatcher
                                 default: break;
                             }
                         }
+                    }
+                    else
+                    {
+                        IEDType = "CT";
                     }
 
                 }
