@@ -2431,6 +2431,7 @@ namespace DRAVEVIO.PCM.COUGAR.ModbusUtilities
                 // So, fault record information would be maximum 5
                 // Start by Fault Record No 1, repeat sending request "max 5" times 
                 // Till the ASDU received != 253
+                int invalidReads = 0;
                 for (int faultNumber = 1; faultNumber <= 5; faultNumber++)
                 {
                     // Clean up the data in the serial port.
@@ -2529,7 +2530,7 @@ namespace DRAVEVIO.PCM.COUGAR.ModbusUtilities
                             faultRecords.Add(actualResponse);
                             new PCMToolMessage("Data Field from response is : " + BitConverter.ToString(actualResponse), Category.Trace);
                         }
-                        else
+                        else if (++invalidReads <= 5)
                         {
                             //This is to repeat reading the 5 fault records
                             // as faults are invalid in this case
