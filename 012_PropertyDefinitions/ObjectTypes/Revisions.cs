@@ -104,6 +104,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes
             _defaultType = GetDefaultValue<REF601Type>();
             _iedName = _defaultType.ToString();
             _defaultComPort = GetDefaultValue<REF601ComPort>();
+            _defaultBaudRate = ((int)GetDefaultValue<REF601BaudRate>()).ToString();
             _defaultParity = GetDefaultValue<REF601Parity>();
 
             #endregion
@@ -299,6 +300,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes
             _defaultType = GetDefaultValue<REJ601Type>();
             _iedName = _defaultType.ToString();
             _defaultComPort = GetDefaultValue<REJ601ComPort>();
+            _defaultBaudRate = ((int)GetDefaultValue<REJ601BaudRate>()).ToString();
             _defaultParity = GetDefaultValue<REJ601Parity>();
 
             #endregion
@@ -494,6 +496,7 @@ namespace DRAVEVIO.PCM.COUGAR.ObjectTypes
             _defaultType = GetDefaultValue<REM601Type>();
             _iedName = _defaultType.ToString();
             _defaultComPort = GetDefaultValue<REM601ComPort>();
+            _defaultBaudRate = ((int)GetDefaultValue<REM601BaudRate>()).ToString();
             _defaultParity = GetDefaultValue<REM601Parity>();
 
             #endregion
