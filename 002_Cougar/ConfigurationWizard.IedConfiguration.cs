@@ -396,8 +396,7 @@ namespace DRAVEVIO.PCM.COUGAR.ConfigurationWizard
             if (IsValidCompositionCodeFields())
             {
                 OptionSetConfiguration osc=null;
-                string productCode=string.Empty;
-                productCode = GetCompositionCodeFromFields();
+                string productCode = GetCompositionCodeFromFields();
                 if (ConPackUtilities.ConPackUtilities.OrderNumber.l_ProductTypeCodes != null)
                 { 
                     productCode = this.FormProductTypeCode(nso);
